@@ -1,0 +1,11 @@
+namespace Game
+{
+	/// <summary>
+	/// Marker type with no data. Its presence is the whole signal.
+	/// </summary>
+	public class Game_SoloRace : Exclusion
+	{
+
+	}
+	
+}

@@ -1,0 +1,15 @@
+using System;
+using Zenmetor.Localization;
+using Game.GUI;
+
+namespace Game
+{
+	/// <summary>
+	/// A time window from starts to ends.
+	/// </summary>
+	public class PatchState
+	{
+		public DateTime starts;
+		public DateTime ends;
+	}
+}

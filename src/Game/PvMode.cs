@@ -1,0 +1,8 @@
+namespace Game
+{
+	public enum PvMode
+	{
+		PvE,
+		PvP
+	}
+}

@@ -1,0 +1,10 @@
+namespace Game
+{
+	public enum RaceMode
+	{
+		Motocross,
+		SpeedAndStyle,
+		StepUp,
+		Freestyle
+	};
+}

@@ -1,0 +1,10 @@
+namespace Game
+{
+/// <summary>
+/// Marker type with no data. Its presence is the whole signal.
+/// </summary>
+public class Race_DisablePostRaceScreen : Exclusion
+{
+}
+
+}

@@ -1,0 +1,9 @@
+namespace Game
+{
+	public struct Reward
+	{
+		public int SC;
+		public int HC;
+		public int XP;
+	}
+}

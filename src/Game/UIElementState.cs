@@ -1,0 +1,12 @@
+namespace Game
+{
+	public enum UIElementState
+	{
+		/// <summary>
+		/// How a tutorial presents an element.
+		/// </summary>
+		Emphasized,
+		Inactive
+	}
+	
+}

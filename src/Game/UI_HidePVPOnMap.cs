@@ -1,0 +1,9 @@
+namespace Game
+{
+/// <summary>
+/// Marker type with no data. Its presence is the whole signal.
+/// </summary>
+public class UI_HidePVPOnMap:Exclusion
+{
+}
+}

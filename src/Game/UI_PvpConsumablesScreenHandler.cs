@@ -1,0 +1,14 @@
+using System;
+
+namespace Game
+{
+
+/// <summary>
+/// Show hook. It may be null when unassigned.
+/// </summary>
+public class UI_PvpConsumablesScreenHandler:Exclusion
+{
+    public System.Action onShow;
+}
+
+}

@@ -1,0 +1,10 @@
+namespace Game
+{
+/// <summary>
+/// Carries the event group to jump to.
+/// </summary>
+public class UI_ShortcutToLocalMap : Exclusion
+{
+	public StaticEventGroupRef eventGroup;
+}
+}

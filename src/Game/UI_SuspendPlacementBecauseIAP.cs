@@ -1,0 +1,10 @@
+namespace Game
+{
+/// <summary>
+/// Marker type with no data. Its presence is the whole signal.
+/// </summary>
+public class UI_SuspendPlacementBecauseIAP : Exclusion
+{
+}
+
+}

@@ -1,0 +1,12 @@
+namespace Game
+{
+	public enum VGPItemType
+	{
+		/// <summary>
+		/// None means no VGP item.
+		/// </summary>
+		None,
+		Bike,
+		MBox
+	}
+}

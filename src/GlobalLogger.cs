@@ -1,0 +1,10 @@
+public class GlobalLogger : LoggerSingleton<GlobalLogger>
+{
+	/// <summary>
+	/// Names this logger so its output is told apart from other loggers.
+	/// </summary>
+	public GlobalLogger ()
+	{	
+		SetLoggerName ("GlobalLogger");
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using Core;
+/// <summary>
+/// Which input devices the platform has.
+/// </summary>
+public struct InputCaps
+{
+    public bool HasMouse;
+    public bool HasMultiTouchSensor;
+    public bool HasTouchPad;
+    public bool HasGyroscope;
+    public bool HasMiddleMouseBotton;
+    public bool HasSensor;   
+}

@@ -1,0 +1,17 @@
+using Game;
+using ElnoTec.Statistics;
+using ElnoTec.Utilities;
+using Core;
+using UnityEngine;
+
+namespace Racing
+{
+    /// <summary>
+    /// Whether a hit landed correctly, with a text description.
+    /// </summary>
+    public struct HitPointInfo
+    {
+        public bool isCorrectHit;
+        public string description;
+    }
+} // namespace Racing

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Racing
+{
+    class PathDebugger : MonoBehaviour
+    {
+        public Path path;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using LitJson;
+
+namespace Racing
+{
+	/// <summary>
+	/// Has no members in this file.
+	/// </summary>
+	public class RaceCamera : MonoBehaviour
+	{
+
+
+	}
+}

@@ -1,0 +1,53 @@
+namespace Server {
+using System;
+using Game;
+using Zenmetor.JSON;
+
+/// <summary>
+/// Directive command; HandleDefaultResponse lets a forced success report OK without a server reply.
+/// </summary>
+public class Cmd_changeTutorialState : Cmd {
+	
+	public Action<Response> OnResponse;
+	
+	public Cmd_changeTutorialState(Request.Parameters args) {
+		this.BuildRequest(new Request { parameters = args });
+	}
+	
+	public override string GetCode() {
+		return "chts";
+	}
+	
+	protected override CmdFlow GetFlow() {
+		return CmdFlow.Directive;
+	}
+	
+	protected override object BuildResponse(string response) {
+		return JSONCodec.Decode<Response>(response);
+    }
+	
+	protected override void HandleResponse() {
+		if (this.OnResponse != null) this.OnResponse((Response)response);
+	}
+    
+    protected override void HandleDefaultResponse() {
+        // Fakes an OK reply so that ForceSucceed callers get the same callback shape as a real
+        // success.
+        if (this.OnResponse != null) this.OnResponse(new Response{ result = "OK" });
+    }
+
+	/* Command model */
+	public class Request : CmdRequest {
+		public string command = "changeTutorialState";
+		public Parameters parameters;
+
+		public new class Parameters : Cmd.Parameters {
+			public TutorialState newState;
+		}
+	}
+
+	public class Response {
+		public string result;
+	}
+}
+}

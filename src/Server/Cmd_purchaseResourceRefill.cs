@@ -1,0 +1,74 @@
+using UnityEngine;
+using System;
+using zenmetor;
+using zenmetor.Telbeto;
+using Zenmetor.JSON;
+
+namespace Server {
+/// <summary>
+/// Buys a refill of one resource. The resource is chosen by a ResourceType value and no id is sent.
+/// </summary>
+public class Cmd_purchaseResourceRefill : Cmd {
+
+	public class Request : CmdRequest {
+
+		public string command = "purchaseResourceRefill";
+		public Parameters parameters;
+	
+		public class Parameters : Cmd.Parameters {
+
+			public Game.ResourceType resource;
+
+		}
+
+	}
+	
+	public class Response{
+		public string result;
+	}
+	
+	public Action<Response> OnResponse;
+	
+	public Cmd_purchaseResourceRefill(Request.Parameters args) {
+		
+		this.BuildRequest(new Request { parameters = args });
+	
+	}
+	public override string GetCode() {
+	
+		return "prrr";
+	
+	}
+	
+	protected override CmdFlow GetFlow() {
+	
+		return CmdFlow.Directive;
+	
+	}
+	
+	protected override object BuildResponse(string response) {
+	
+		return JSONCodec.Decode<Response>(response);
+		
+	}
+		
+	protected override void HandleResponse() {
+	
+		if(OnResponse != null)
+			OnResponse((Response)this.response);
+		
+	}
+	
+	/// <summary>
+	/// Gives callers a Response set to "OK", so the callback fires whether or not a reply was
+	/// decoded.
+	/// </summary>
+	protected override void HandleDefaultResponse() {
+	
+		if(OnResponse != null)
+			OnResponse(new Response { result = "OK" });
+		
+	}
+
+}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Which side of the dialogue is speaking.
+/// </summary>
+public enum WhoTold
+{
+    LeftPersonage,
+    RightPersonage,
+};

@@ -1,0 +1,11 @@
+namespace zenmetor.Telbeto
+{
+	public enum EntityType
+	{
+		/// <summary>
+		/// PLAYER is 0 and is the default.
+		/// </summary>
+		PLAYER,
+		GROUP
+	}
+}
