@@ -1,6 +1,4 @@
-using ElnoTec.Utilities;
 using UnityEngine;
-using Core;
 
 /// <summary>
 /// Builds one game action when asked.

@@ -1,5 +1,4 @@
 using Game;
-using Mafia.Networking;
 using UnityEngine;
 
 

@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.Localization;
-using Game.GUI;
 using System.Linq;
 
 namespace Game

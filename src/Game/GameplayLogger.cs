@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
-using Zenmetor.CurryPowder.Parameters;
 using System.Text;
 using Analytics;
 

@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.Localization;
-using Game.GUI;
 
 namespace Game
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Engaged.Vlib;
 
 namespace Game {
 	public partial class PlayRules : IPlayInfo{

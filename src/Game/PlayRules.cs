@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using Zenmetor.JSON;
-using LitJSON;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Services.Utils;
-using Services.Playhaven;
 
 using Analytics;
 
@@ -638,7 +636,7 @@ namespace Game
 		{
 			return reference.GetAll<TrickRef>()
 			            	.Where(i => i.usedByAIOnly == false &&
-										GetTrickGradePurchaseState(GetTrickCurrentOrDefaultGrade(i)) != Services.Utils.PurchaseState.Invisible)
+										GetTrickGradePurchaseState(GetTrickCurrentOrDefaultGrade(i)) != PurchaseState.Invisible)
 							.ToList();
 		}
 		
@@ -708,12 +706,12 @@ namespace Game
 			return trick.pvpRPRequired;
 		}
 		
-		public Services.Utils.PurchaseState GetTrickGradePurchaseState(TrickGradeRef trickGrade)
+		public PurchaseState GetTrickGradePurchaseState(TrickGradeRef trickGrade)
 		{
 			// Check if it's delivering
 			bool isDelivering = GetOngoingDurables<TrickGradeDelivery>().Exists(d => d.trickGrade == trickGrade.id);
 			if (isDelivering)
-				return Services.Utils.PurchaseState.Delivering;
+				return PurchaseState.Delivering;
 			
 			TrickRef trick = GetTrick(trickGrade);
 			if (GetOwnedTricks().Contains(trick))
@@ -722,11 +720,11 @@ namespace Game
 				int gradeRank = GetTrickGradeRank(trickGrade);
 				int currentGradeRank = GetTrickGradeRank(GetTrickCurrentGrade(trick));
 				if (gradeRank <= currentGradeRank) // if it's <= player's current grade rank -> it's already purchased
-					return Services.Utils.PurchaseState.Purchased;
+					return PurchaseState.Purchased;
 				else if (gradeRank == currentGradeRank + 1) // if it's current grade rank + 1 -> it's unlocked to purchase
-					return Services.Utils.PurchaseState.Available;
+					return PurchaseState.Available;
 				else if (gradeRank > currentGradeRank + 1) // if it's > current grade rank + 1 -> it's still locked
-					return Services.Utils.PurchaseState.Locked;
+					return PurchaseState.Locked;
 			}
 
 			// trick not owned at all?
@@ -735,23 +733,23 @@ namespace Game
 				if (trick.tier <= GetCurrentTier()) // is it availabe? checks current tier vs trick tier.
 				{
 					if (CanTrickBePurchasedForFree(trickGrade))
-						return Services.Utils.PurchaseState.AvailableForFree;
+						return PurchaseState.AvailableForFree;
 					
 					if (trick.pvpRPRequired > 0)
-						return Services.Utils.PurchaseState.LockedByRPLimit;
+						return PurchaseState.LockedByRPLimit;
 
-					return Services.Utils.PurchaseState.Available;
+					return PurchaseState.Available;
 				}
 				else // if (trick.tier > GetCurrentTier())
 				{
 					if (!CanTrickBePurchasedForFree(trickGrade) && trick.pvpRPRequired > 0)
-						return Services.Utils.PurchaseState.LockedByRPLimit;
+						return PurchaseState.LockedByRPLimit;
 
-					return Services.Utils.PurchaseState.Locked;
+					return PurchaseState.Locked;
 				}
 			}
 			
-			return Services.Utils.PurchaseState.Invisible; // was is not in store (inStore == false)
+			return PurchaseState.Invisible; // was is not in store (inStore == false)
 		}
 		
 		public void PurchaseTrickGrade(TrickGradeRef trickGrade, Services.Utils.Purchase purchase)

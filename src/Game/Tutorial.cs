@@ -4,12 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Racing;
 using Zenmetor.Localization;
-using Services.Profile;
-using Services.Backend.Controllers;
-using Services.Reporting;
-using Services.Tapjoy;
-using Services.Netflow;
-using Utils;
 
 namespace Game
 {
@@ -39,7 +33,7 @@ namespace Game
             }
         }
         
-        public void HandleState(Services.Profile.TutorialState tutorialState)
+        public void HandleState(TutorialState tutorialState)
         {
             // Every state rebuilds its exclusions from scratch, so stale hooks from the previous
             // state never carry over.
@@ -58,14 +52,14 @@ namespace Game
             // on the enum order of TutorialState.
             switch (tutorialState)
             {
-                case Services.Profile.TutorialState.RACING_RACE_1_EXPLAINING_BASICS:
+                case TutorialState.RACING_RACE_1_EXPLAINING_BASICS:
                     Env.kontagent.PROG__TUTORIAL_STARTED();
                     RacingExplainBasicsTutor(tutorialState);
                     break;
-                case Services.Profile.TutorialState.RACING_RACE_2_WITH_TRIVIAL_OPPONENT:
+                case TutorialState.RACING_RACE_2_WITH_TRIVIAL_OPPONENT:
                     RacingWithTrivialOpponentTutor(tutorialState);
                     break;
-                case Services.Profile.TutorialState.SHOP_PURCHASING_BIKE:
+                case TutorialState.SHOP_PURCHASING_BIKE:
                     {
                         GameRef gameCfg = Env.play.reference.Get<GameRef>(Env.ids.gameRefCode);
                         // Without the starting bike the purchase step cannot be taught, so the
@@ -184,11 +178,11 @@ namespace Game
                         });
                     }
                     break;
-                case Services.Profile.TutorialState.RACING_RACE_3_WITH_HARD_POSSIBLE_OPPONENT:
+                case TutorialState.RACING_RACE_3_WITH_HARD_POSSIBLE_OPPONENT:
                     AddExclusion(new UI_DisableItemsBadges());
                     RacingWithStoryOpponent1Tutor(tutorialState);
                     break;
-                case Services.Profile.TutorialState.SHOP_EXPLAINING_UPGRADE_1:
+                case TutorialState.SHOP_EXPLAINING_UPGRADE_1:
                     VehicleState selectedVehicle = Env.play.cgsRules.GetSelectedVehicle();
                     List<VehiclePartRef> engineChain = Env.play.cgsRules.GetVehicleUpgradeChain(selectedVehicle.vehicle, VehiclePart.Engine);
                     // If the second engine upgrade is already fitted, the upgrade step is skipped;
@@ -274,18 +268,18 @@ namespace Game
                         }
                     });
                     break;
-                case Services.Profile.TutorialState.RACING_RACE_4_MX:
-                case Services.Profile.TutorialState.RACING_RACE_5_MX:
-                case Services.Profile.TutorialState.SHOP_EXPLAINING_UPGRADE_2:
-                case Services.Profile.TutorialState.RACING_RACE_6_MX:
-                case Services.Profile.TutorialState.RACING_RACE_7_MX:
+                case TutorialState.RACING_RACE_4_MX:
+                case TutorialState.RACING_RACE_5_MX:
+                case TutorialState.SHOP_EXPLAINING_UPGRADE_2:
+                case TutorialState.RACING_RACE_6_MX:
+                case TutorialState.RACING_RACE_7_MX:
                     // These stages are no longer used and jump straight to the stunts stage, which
                     // also moves old saves forward.
                     tutorialState = TutorialState.RACING_RACE_8_EXPLAINING_STUNTS;
                     Env.play.SaveTutorialState(tutorialState);
                     HandleState(tutorialState);
                     break;
-                case Services.Profile.TutorialState.RACING_RACE_8_EXPLAINING_STUNTS:
+                case TutorialState.RACING_RACE_8_EXPLAINING_STUNTS:
                     AddExclusion(new UI_DisableItemsBadges());
                     AddExclusion(new UI_ForceDailyBonusPlacement{ screen = GUIManager.GUIScreenType.RaceMap});
                     AddExclusion(new UI_TutorialGirlTooltip()
@@ -341,11 +335,11 @@ namespace Game
                     AddExclusion(new UI_HidePVPOnMap());
                     ExtendLockedPVPButtons();
                     break;
-                case Services.Profile.TutorialState.SHOP_EXPLAIN_TRICKS:
+                case TutorialState.SHOP_EXPLAIN_TRICKS:
                     AddExclusion(new UI_DisableItemsBadges());
                     FillTutorialForTricksShop();
                     break;
-                case Services.Profile.TutorialState.SHOP_CONGRATULATIONS:
+                case TutorialState.SHOP_CONGRATULATIONS:
                     AddExclusion(new UI_DisablePlayhavenPlacements());
                     AddExclusion(new UI_DisableItemsBadges());
                     AddExclusion(new UI_OverrideUIEntryPoint { entryPoint = UIScreen.GARAGE });
@@ -363,9 +357,9 @@ namespace Game
                     // post-tutorial map lock.
                     HandleState(tutorialState);
                     break;
-                case Services.Profile.TutorialState.CUSTOM_TUTORIAL:
+                case TutorialState.CUSTOM_TUTORIAL:
                     break;
-                case Services.Profile.TutorialState.SHOP_COMPLETE:
+                case TutorialState.SHOP_COMPLETE:
                     LockGlobalMapByTier();
                     break;
                 default:
@@ -427,7 +421,7 @@ namespace Game
             }
         }
 
-        public void StartCustomTutorialForEvent(EventProfile startedEvent, Services.Profile.TutorialState tutorState)
+        public void StartCustomTutorialForEvent(EventProfile startedEvent, TutorialState tutorState)
         {
             if (tutorialDisabled)
                 return;
@@ -1364,7 +1358,7 @@ namespace Game
             return stuntExplainExclusion;
         }
 
-        private void RacingExplainBasicsTutor(Services.Profile.TutorialState tutorialState)
+        private void RacingExplainBasicsTutor(TutorialState tutorialState)
         {
             AddExclusion(new Race_HandleStart()
                 {
@@ -1430,7 +1424,7 @@ namespace Game
         /// Racings the with trivial opponent tutor.
         /// <param name="tutorialState">Tutorial state.</param>
         /// </summary>
-        private void RacingWithTrivialOpponentTutor(Services.Profile.TutorialState tutorialState)
+        private void RacingWithTrivialOpponentTutor(TutorialState tutorialState)
         {
             AddExclusion(new System_DontLoadGUIOnStartup());
             AddExclusion(new UI_OverrideLoadingScreen()
@@ -1526,7 +1520,7 @@ namespace Game
             LoadTutorialRace("t1_tutorial_m2");
          }
 
-        private void RacingWithStoryOpponent1Tutor(Services.Profile.TutorialState tutorialState)
+        private void RacingWithStoryOpponent1Tutor(TutorialState tutorialState)
         {
             AddExclusion(new UI_OverrideUIEntryPoint { entryPoint = UIScreen.GARAGE });
             AddExclusion(new Race_DisablePauseMenu());

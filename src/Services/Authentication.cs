@@ -1,4 +1,3 @@
-using LitJson;
 
 using System;
 using Strings = Zenmetor.Localization.Strings;

@@ -6,7 +6,6 @@ using System.Text;
 using Zenmetor.JSON;
 using Game;
 using Server;
-using Environment = Game.Environment;
 
 
 namespace Services

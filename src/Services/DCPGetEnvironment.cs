@@ -33,7 +33,7 @@ namespace Services
 				public string gameId;
 				public string cgsId;
 
-				public Zenmetor.Telbeto.Endpoint endPoint;
+				public zenmetor.Telbeto.Endpoint endPoint;
 				public Dictionary<OperationCode, int> timeouts = new Dictionary<OperationCode, int>();
 
 				public string			tapjoyGameAppID;

@@ -7,13 +7,7 @@ using Game;
 using Zenmetor.Localization;
 using Zenmetor;
 using Server;
-using Game.Stats;
-using Game.Achievements;
-using DeltaDNA;
-using MiniJSON;
-using AJavaTools;
 using Zenmetor.Plugins.AInAppPurchase;
-using Zenmetor.Services;
 
 
 namespace Services

@@ -1,12 +1,10 @@
 using UnityEngine;
 using Game;
-using Playhaven;
 using Zenmetor.Localization;
 using Zenmetor.Plugins;
 using Zenmetor.Plugins.AAds;
 using System;
 using System.Collections.Generic;
-using SpeedRacer.Lockbox.State.Actions;
 
 
 namespace Services

@@ -5,8 +5,8 @@ using Zenmetor.Localization;
 using Zenmetor.Plugins.ASocial;
 using Server;
 using UnityEngine;
-using MaintenanceState = DCPGetEnvironment.Result.MaintenanceState;
-using ClientAction = DCPGetEnvironment.Result.ClientAction;
+using MaintenanceState = Services.DCPGetEnvironment.Result.MaintenanceState;
+using ClientAction = Services.DCPGetEnvironment.Result.ClientAction;
 
 
 namespace Services

@@ -1,7 +1,7 @@
 using Zenmetor.Plugins.ASocial;
 using UnityEngine;
-using MaintenanceState = DCPGetEnvironment.Result.MaintenanceState;
-using ClientAction = DCPGetEnvironment.Result.ClientAction;
+using MaintenanceState = Services.DCPGetEnvironment.Result.MaintenanceState;
+using ClientAction = Services.DCPGetEnvironment.Result.ClientAction;
 
 namespace Services
 {

@@ -2,8 +2,6 @@ using zenmetor;
 using Zenmetor;
 using Zenmetor.Tapjoy;
 using Zenmetor.Plugins.AAds;
-using Zenmetor.ScreenFlow;
-using SpeedRacer.Lockbox.State.Actions;
 using UnityEngine;
 
 namespace Services

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using zenmetor.Telbeto;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using Environment = Game.Environment;
 using System.Text;
 using Game;
 

@@ -2,8 +2,6 @@ using zenmetor;
 using Zenmetor;
 using Zenmetor.VideoAds;
 using Zenmetor.VideoAds.Providers;
-using Zenmetor.ScreenFlow;
-using SpeedRacer.Lockbox.State.Actions;
 
 namespace Services
 {

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Services;
+
+/// <summary>
+/// The game's environment: the boot scene's component that brings up the services, updates them
+/// every frame and passes pauses on to them. Its state is static, so every part of the game reads
+/// the services through Env.
+/// </summary>
+public class Env : MonoBehaviour
+{
+	/// <summary>
+	/// Identifiers of the game on the servers and outside services; the environment download fills
+	/// them.
+	/// </summary>
+	public class Ids
+	{
+		public string gameRefCode = "default";
+		public string baseUrl = "";
+		public zenmetor.Telbeto.Endpoint telbetoEndpoint = zenmetor.Telbeto.Endpoint.DEV;
+		public string gameCode = "";
+		public string cgsCode = "";
+		public string adColonyAppID = "";
+		public string adColonyZoneID = "";
+		public string tapjoyGameAppID = "";
+		public string tapjoyGameSecretKey = "";
+		public string tapjoyGamePPE = "";
+		public string playhavenAppToken = "";
+		public string playhavenSecretCode = "";
+		public string flurryAdsApiKey = "";
+		public string flurryAdsSpaceName = "";
+		public string AndroidBuildInfoText = "";
+	}
+
+	public static event Action OnUpdate;
+
+	public static FlagsWrapper<EnvFlags> flags = new FlagsWrapper<EnvFlags>();
+	public static Ids ids = new Ids();
+	public static string version = "";
+	public static string ab_group = "";
+	public static string DEBUG_startingScene = "Boot";
+	public static int leaderboardCap;
+	public static bool pvpLockedByThrottle;
+	public static bool? canAvoidMaintenance;
+
+	public static Play play;
+	public static PlayTime playTime;
+	public static Netflow netflow;
+	public static CGS cgs;
+	public static TelbeTo telbeto;
+	public static Kontagent kontagent;
+	public static MAT mat;
+	public static NanigansSrv nanigans;
+	public static Services.Playhaven playhaven;
+	public static Services.Tapjoy tapjoy;
+	public static IAPs iaps;
+	public static Notifications notifications;
+	public static Settings settings;
+
+	static readonly List<Service> services = new List<Service>();
+
+	/// <summary>
+	/// Makes the services and starts them, in the order that they read each other.
+	/// </summary>
+	public static void StartServices()
+	{
+		services.Clear();
+		play = Add(new Play());
+		playTime = Add(new PlayTime());
+		netflow = Add(new Netflow());
+		cgs = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new CGSOffline() : new CGS());
+		foreach (Service service in services.ToArray()) service.StartUp();
+	}
+
+	static T Add<T>(T service) where T : Service
+	{
+		services.Add(service);
+		return service;
+	}
+
+	public static void ShutDownServices()
+	{
+		foreach (Service service in services) service.ShutDown();
+		services.Clear();
+	}
+
+	public static void Restart()
+	{
+		ShutDownServices();
+		StartServices();
+	}
+
+	void Update()
+	{
+		foreach (Service service in services.ToArray()) service.Update();
+		if (OnUpdate != null) OnUpdate();
+	}
+
+	void OnApplicationPause(bool pause)
+	{
+		foreach (Service service in services.ToArray()) service.OnApplicationPause(pause);
+	}
+}
