@@ -48,7 +48,7 @@ namespace Services
 		public virtual void Initialize(String cgsServerCode, String gameCode)
 		{
 			this.cgsServerCode = cgsServerCode;
-			Telbeto.Telbeto.Instance.InitTelbeto(gameCode,
+			zenmetor.Telbeto.Telbeto.Instance.InitTelbeto(gameCode,
 			                               null,
 			                               Handle_TelbetoLogMessage,
 			                               Handle_TelbetoDisconnect,
@@ -65,7 +65,7 @@ namespace Services
 		public virtual void AttemptAuthentication(Action<bool> Handle_AuthenticationResult, float timeout)
 		{
 			AuthenticationState authenticationState = 
-				Telbeto.Telbeto.Instance.AuthenticatePlayer(
+				zenmetor.Telbeto.Telbeto.Instance.AuthenticatePlayer(
 					(success) =>
 					{
 						LangUtils.InvokeEvent(Handle_AuthenticationResult, success);
@@ -123,13 +123,13 @@ namespace Services
 			// Think.
 			if(this.srvState == SrvState.Running)
 			{
-				Telbeto.Telbeto.Instance.Think();
+				zenmetor.Telbeto.Telbeto.Instance.Think();
 			}
 		}
 
 		public virtual CustomGameServerMessageMessage SendCGSMessage(String requestBody)
 		{
-			return Telbeto.Telbeto.Instance.CustomGameServerMessage(
+			return zenmetor.Telbeto.Telbeto.Instance.CustomGameServerMessage(
 				requestBody,
 				cgsServerCode,
 				(msg) => {},
@@ -139,7 +139,7 @@ namespace Services
 		
 		public virtual void GetLeaderboardEntriesByRankRange(String leaderboardTelbeToId, long from, long to, Action<GetLeaderboardEntriesByRankRangeMessage> onResponse)
 		{
-			Telbeto.Telbeto.Instance.GetLeaderboardEntriesByRankRange(
+			zenmetor.Telbeto.Telbeto.Instance.GetLeaderboardEntriesByRankRange(
 				leaderboardTelbeToId,
 				from,
 				to,
@@ -151,11 +151,11 @@ namespace Services
 		
 		public virtual void GetLeaderboardPlayerEntry(String leaderboardTelbeToId, Action<GetLeaderboardEntriesMessage> onResponse)
 		{
-			Telbeto.Telbeto.Instance.GetLeaderboardEntries(
+			zenmetor.Telbeto.Telbeto.Instance.GetLeaderboardEntries(
 				leaderboardTelbeToId,
 				new List<string>()
 				{
-					Telbeto.Telbeto.Instance.playerInfo.playerId
+					zenmetor.Telbeto.Telbeto.Instance.playerInfo.playerId
 				},
 				EntityType.PLAYER,
 				msg => LangUtils.InvokeEvent(onResponse, msg),
@@ -259,7 +259,7 @@ namespace Services
 		/// </summary>
 		private void ResetTelbetoUser()
 		{
-			Telbeto.Telbeto.Instance.DeleteAllAttributes(Telbeto.Telbeto.Instance.playerInfo.playerId, deleteAllAttributesMessage =>
+			zenmetor.Telbeto.Telbeto.Instance.DeleteAllAttributes(zenmetor.Telbeto.Telbeto.Instance.playerInfo.playerId, deleteAllAttributesMessage =>
 			{
 				haveAnswer = true;
 				Log("Response succeeded: " + deleteAllAttributesMessage.succeeded);
@@ -281,10 +281,10 @@ namespace Services
 			
 			// When not yet authenticated, the client is re-initialized with local handlers, so any
 			// of them ends the wait; the reset runs only after a successful sign-in.
-			if (!Telbeto.Telbeto.Instance.IsAuthenticated())
+			if (!zenmetor.Telbeto.Telbeto.Instance.IsAuthenticated())
 			{
 				// Authenticate user
-				Telbeto.Telbeto.Instance.InitTelbeto(
+				zenmetor.Telbeto.Telbeto.Instance.InitTelbeto(
 					Env.ids.gameCode,
 					null,
 					(messageText, logLevel, systemId) =>
@@ -314,7 +314,7 @@ namespace Services
 				);
 				
 				// Do some stuff with TelbeTo such as resetting data, and waiting for response
-				Telbeto.Telbeto.Instance.AuthenticatePlayer(
+				zenmetor.Telbeto.Telbeto.Instance.AuthenticatePlayer(
 					success =>
 					{
 						if (!success)
@@ -336,7 +336,7 @@ namespace Services
 			{
 				// Think must be called inside the loop, because otherwise no callback runs and
 				// haveAnswer never changes.
-				Telbeto.Telbeto.Instance.Think();
+				zenmetor.Telbeto.Telbeto.Instance.Think();
 				// If response times out, abort. Taking longer than 5 seconds is meh, but not buggy
 				if (Time.realtimeSinceStartup - startTime >= timeoutS)
 				{
@@ -348,12 +348,12 @@ namespace Services
 		
 		public void Shutdown()
 		{
-			Telbeto.Telbeto.Instance.Disconnect();
+			zenmetor.Telbeto.Telbeto.Instance.Disconnect();
 		}
 		
 		public void SendEmailtoTelbeTo()
 		{
-			Telbeto.Telbeto.Instance.LoginEmail(AJavaTools.DeviceInfo.GetAccountEmails(), "password", 
+			zenmetor.Telbeto.Telbeto.Instance.LoginEmail(AJavaTools.DeviceInfo.GetAccountEmails(), "password", 
 			                                OnComplete, OnConflict, 
 			                                conflictAttributeNames
 			                                );
@@ -381,7 +381,7 @@ namespace Services
 			{
 				Debug.Log("  Player ID: " + playerAndAttributes.playerInfo.playerId + "\n"
 		                  	+ "  NickName: " + playerAndAttributes.playerInfo.nickName);
-				if(playerAndAttributes.playerInfo.playerId != Telbeto.Telbeto.Instance.playerInfo.playerId)
+				if(playerAndAttributes.playerInfo.playerId != zenmetor.Telbeto.Telbeto.Instance.playerInfo.playerId)
 				{
 					playerToKeep = playerAndAttributes.playerInfo.playerId;
 				}

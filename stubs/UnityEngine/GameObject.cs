@@ -18,6 +18,10 @@ namespace UnityEngine
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy { get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public GameObject gameObject { get { return this; } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
 		public GameObject() : this("New Game Object") { }
 

@@ -229,6 +229,7 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get; set; } = "stand-in-device";
+		public static string graphicsDeviceName { get { return "Stand-in"; } }
 		public static string deviceModel { get { return "Stand-in"; } }
 		public static string deviceName { get { return "Stand-in"; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }

@@ -46,6 +46,8 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
+		public int GetChildCount() { return children.Count; }
+
 		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
 
 		public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }

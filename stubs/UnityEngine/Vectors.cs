@@ -63,6 +63,12 @@ namespace UnityEngine
 		public void Normalize() { this = Normalize(this); }
 		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
+		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent, ref Vector3 binormal)
+		{
+			normal = Normalize(normal);
+			tangent = Normalize(ProjectOnPlane(tangent, normal));
+			binormal = Normalize(ProjectOnPlane(ProjectOnPlane(binormal, normal), tangent));
+		}
 		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1E-05f ? v / m : zero; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
