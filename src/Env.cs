@@ -57,6 +57,14 @@ public class Env : MonoBehaviour
 	public static IAPs iaps;
 	public static Notifications notifications;
 	public static Settings settings;
+	public static Sound sound;
+	public static Services.VideoAds videoAds;
+	public static ChartBoost chartBoost;
+	public static Cheats cheats;
+	public static Compatibility compatibility;
+	public static Services.Leaderboards.Leaderboards leaderboards;
+	public static Zenmetor.Localization.Localization localization = new Zenmetor.Localization.Localization();
+	public static FinishEventPopupHandler finishEventPopupHandler = new FinishEventPopupHandler();
 
 	static readonly List<Service> services = new List<Service>();
 
@@ -66,10 +74,25 @@ public class Env : MonoBehaviour
 	public static void StartServices()
 	{
 		services.Clear();
-		play = Add(new Play());
+		settings = Add(new Settings());
+		sound = Add(new Sound());
 		playTime = Add(new PlayTime());
 		netflow = Add(new Netflow());
+		telbeto = Add(new TelbeTo());
 		cgs = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new CGSOffline() : new CGS());
+		play = Add(new Play());
+		leaderboards = Add(new Services.Leaderboards.Leaderboards());
+		kontagent = Add(new Kontagent());
+		mat = Add(new MAT());
+		nanigans = Add(new NanigansSrv());
+		notifications = Add(new Notifications());
+		iaps = Add(new IAPs());
+		playhaven = Add(new Services.Playhaven());
+		tapjoy = Add(new Services.Tapjoy());
+		videoAds = Add(new Services.VideoAds());
+		chartBoost = Add(new ChartBoost());
+		cheats = Add(new Cheats());
+		compatibility = Add(new Compatibility());
 		foreach (Service service in services.ToArray()) service.StartUp();
 	}
 

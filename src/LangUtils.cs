@@ -34,7 +34,7 @@ public static class LangUtils
 		if (handler != null) handler(arg1, arg2, arg3, arg4);
 	}
 
-	public static void AddCollection<T>(ICollection<T> target, IEnumerable<T> source)
+	public static void AddCollection<T>(this ICollection<T> target, IEnumerable<T> source)
 	{
 		if (source == null) return;
 		foreach (T item in source) target.Add(item);

@@ -145,9 +145,9 @@ namespace Analytics {
 
       data.Add("md", calc.MissionDifficulty().ToString());
 
-      // The step number is attached only while the tutorial is still before the ST3_PVP_END state,
+      // The step number is attached only while the tutorial is still before the SHOP_COMPLETE state,
       // relying on the enum's integer order.
-      if((int)Env.play.state.tutorialState < (int)(TutorialState.ST3_PVP_END)) {
+      if((int)Env.play.state.tutorialState < (int)(Game.TutorialState.SHOP_COMPLETE)) {
         data.Add("step_number", calc.TutorialStepNumber(context).ToString());
       }
       return data;

@@ -70,16 +70,16 @@ namespace Game {
 			dict.Add("TYPE",raceMode.ToString());
 			dict.Add("DIFFICULTY",Env.play.info.GetEventDifficulty(evt).ToString());
 			// A loss counts as CRASHED when the player crashed and LOST otherwise.
-			dict.Add("RESULT",summary.winLose == Outcome.Won
+			dict.Add("RESULT",summary.winLose == WinLose.Win
 			         ?"WON"
 			         :summary.hasCrashed?"CRASHED":"LOST");
 
 			// Which of the time, score and jump columns gets the attempt list depends on the race
 			// mode; the others show n/a.
-			dict.Add("PLAYER_TIME",raceMode == RaceMode.Speed 	  
+			dict.Add("PLAYER_TIME",raceMode == RaceMode.Motocross 	  
 			         ?ListToString(pr.attemptValues)
 			         :raceMode == RaceMode.SpeedAndStyle ?pr.speedAndStyle_TimeBonus.ToString():"n/a");
-			dict.Add("OPPONENT_TIME",raceMode == RaceMode.Speed 	  
+			dict.Add("OPPONENT_TIME",raceMode == RaceMode.Motocross 	  
 			         ?ListToString(irp.attemptValues)
 			         :raceMode == RaceMode.SpeedAndStyle ?irp.speedAndStyle_TimeBonus.ToString():"n/a");
 			dict.Add("PLAYER_SCORE",raceMode == RaceMode.Freestyle || raceMode == RaceMode.SpeedAndStyle

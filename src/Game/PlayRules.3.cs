@@ -833,7 +833,7 @@ namespace Game
 		{
 			List<VehicleBuffRef> ret = new List<VehicleBuffRef>(vehicle.partsEquipped.Cast<VehicleBuffRef>());
 
-			if (context != StatsContext.Vehicles)
+			if (context != StatsContext.UI)
 			{
 				MechanicAssistanceRef assistance = GetOngoingMechanicAssistance(context == StatsContext.PvE ? PvMode.PvE : PvMode.PvP);
 

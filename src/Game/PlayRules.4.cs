@@ -120,7 +120,7 @@ namespace Game {
 		public List<PackageItemRef> GetPrizeContent (PrizeRef prize, DateTime dateGranted) {
 
 			// The list is copied so removing tokens does not change the prize's own itemsPackage.
-			var prizeContent = new List<PackageItemRef>(prize.itemsPackage);
+			var prizeContent = new List<PackageItemRef>(prize.get_itemsPackage());
 
 			// Remove all seasonal tokens if no season is running at the grant date
 			var season = GetSeasonByDate (dateGranted);

@@ -156,7 +156,7 @@ namespace Game
 		{
 			// The winner's points are the tier bonus, plus the global base, plus the selected
 			// vehicle's own rank bonus.
-			return GetCurrentTierSetup().pvpRankPerWinBonus + gameCfg.pvpRankPerWin + GetSelectedVehicle().vehicle.grant_rankBonus;
+			return GetCurrentTierSetup().pvpRankPerWinBonus + gameCfg.pvpRankPerWin + GetSelectedVehicle().vehicle.get_grant_rankBonus();
 		}
 
 		/// <returns>PvP score for the looser</returns>

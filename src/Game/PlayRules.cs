@@ -55,8 +55,8 @@ namespace Game
         {
             var transferablePlayState = new PlayStateTransferable(playState);
             var jsonString = JSONCodec.Encode(transferablePlayState);
-            var playState = JSONCodec.Decode<PlayStateTransferable>(jsonString).Deploy(reference);
-            return new PlayRules(reference, playState, gameCfg.id, profile);
+            var clonedPlayState = JSONCodec.Decode<PlayStateTransferable>(jsonString).Deploy(reference);
+            return new PlayRules(reference, clonedPlayState, gameCfg.id, profile);
         }
 		#endregion
 					

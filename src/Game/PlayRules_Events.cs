@@ -110,7 +110,7 @@ namespace Game
 
 					playState.pendingNotifications.Add(new UnlockEventGroupNotification { unlockedEventGroup = evtChain.unlockEventGroup.id });
 
-					Env.play.exclusions.RemoveExclusions<Exclusions.Exclusions.Exclusion>();
+					Env.play.exclusions.RemoveExclusions<Exclusion>();
 
 					int tier = GetCurrentTier();
 					// report Tier up?
@@ -402,7 +402,7 @@ namespace Game
 
 				for (int i = 0; i < adviceNotifications.Count; i++)
 				{
-					if (adviceNotifications[i].advice != Advice.EquipRandomTrick)
+					if (adviceNotifications[i].advice != Advice.Hire_Mechanic_After_Several_Loses)
 						continue;
 
 					// If win while advice, advice no longer usefull
@@ -494,7 +494,7 @@ namespace Game
 
 				if (profile.reportPlayhaven)
 				{
-					var missionEndProfile = new MissionEndProfile
+					var missionEndProfile = new Services.Playhaven.MissionEndProfile
 						{
 							isStory = isStory,
 							pvMode = pvMode,
@@ -547,7 +547,7 @@ namespace Game
 		// - - - - - - - - - - - -
 		public bool CanRestartPVEEventInRace(StaticEventRef evt)
 		{
-			if (playState.tutorialState < TutorialState.REACH_TIER_1)
+			if (playState.tutorialState < TutorialState.SHOP_COMPLETE)
 				return false;
 
             if (evt.parentEvtChain == null)
@@ -561,7 +561,7 @@ namespace Game
 		
 		public bool CanRestartPVEEventPostRace(StaticEventRef evt, WinLose result)
 		{
-			if (playState.tutorialState < TutorialState.REACH_TIER_1)
+			if (playState.tutorialState < TutorialState.SHOP_COMPLETE)
 				return false;
 
 			if (result == WinLose.Win) 
@@ -752,11 +752,11 @@ namespace Game
 			return PurchaseState.Invisible; // was is not in store (inStore == false)
 		}
 		
-		public void PurchaseTrickGrade(TrickGradeRef trickGrade, Services.Utils.Purchase purchase)
+		public void PurchaseTrickGrade(TrickGradeRef trickGrade, Purchase purchase)
 		{
 			switch (purchase)
 			{
-				case Services.Utils.Purchase.InstantByHC:
+				case Purchase.InstantByHC:
 					// Sink HC
 					SinkCurrency(trickGrade, ItemCategory.trick, CurrencyType.HC, trickGrade.price_HC);
 
@@ -764,7 +764,7 @@ namespace Game
 					InstallTrickGrade(trickGrade);
 
 					break;
-				case Services.Utils.Purchase.DurableBySC:
+				case Purchase.DurableBySC:
 					// Sink SC
 					SinkCurrency(trickGrade, ItemCategory.trick, CurrencyType.SC, trickGrade.price_SC);
 
@@ -775,7 +775,7 @@ namespace Game
 						StartTrickGradeDelivering(trickGrade);
 
 					break;
-				case Services.Utils.Purchase.FreeByRPLimit:
+				case Purchase.FreeByRPLimit:
 					// No price
 					
 					// Install new Trick
@@ -787,7 +787,7 @@ namespace Game
 			}
 		}
 		
-		public PlayRulesValidationResult PurchaseTrickGradeValidation(TrickGradeRef trickGrade, Services.Utils.Purchase purchase)
+		public PlayRulesValidationResult PurchaseTrickGradeValidation(TrickGradeRef trickGrade, Purchase purchase)
 		{
 			PlayRulesValidationResult outcome = new PlayRulesValidationResult();
 			if (ValidateParam(trickGrade, "trickGrade", outcome).result)

@@ -9,7 +9,7 @@ namespace Game
         {
             // Any positive pvpEnergy makes this PvP energy; otherwise it counts as PvE energy,
             // even when both are zero.
-            return pvpEnergy > 0 ? ItemCategory.PvpEnergy : ItemCategory.PveEnergy;
+            return pvpEnergy > 0 ? ItemCategory.pvp_fuel : ItemCategory.pve_fuel;
         }
     }
 }

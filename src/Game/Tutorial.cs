@@ -1650,7 +1650,7 @@ namespace Game
                 if (events[i].Length > j)
                 {
                     TutorialStep stepToSend = events[i][j];
-                    if (stepToSend != TutorialStep._INVALID_)
+                    if (stepToSend != TutorialStep.INVALID)
                     {
                         Env.kontagent.PROG__TUTORIAL_STEP_COMPLETED(stepToSend);
                     }
@@ -1697,7 +1697,7 @@ namespace Game
                 {
                     Env.netflow.DisableExceptionsHandling();
                     Racing.TrackLoader.LoadTrack(evtRef.track.trackPrefab);
-                }, FlushOptions.CheckMaintenanceStatus);
+                }, Services.Netflow.FlushOptions.CheckMaintenanceStatus);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ public class Cmd_validateIAP : Cmd {
 
 	public Action<Response> OnResponse;
 
-	public string productId;
+	public string associatedProductId;
 
 	/// <summary>
 	/// Set when the server refused the receipt.
@@ -37,7 +37,7 @@ public class Cmd_validateIAP : Cmd {
 
 	public Cmd_validateIAP(Request.Parameters args, string productId) {
 		this.BuildRequest(new Request { parameters = args });
-		this.productId = productId;
+		this.associatedProductId = productId;
 	}
 
 	public override string GetCode() {

@@ -106,7 +106,7 @@ namespace Services
 						iap,
 						delegate {
 							// check if the transaction is queued correctly
-							Server.Cmd_validateIAP validationCmd = (from cmd in Env.cgs.GetQueue().OfType<Server.Cmd_validateIAP>() where cmd.associatedProductId == iap.productId && (cmd.state == Server.CmdState.Queued || cmd.state == Server.CmdState.SentAndWaitingForResponse) select cmd).LastOrDefault();
+							Server.Cmd_validateIAP validationCmd = (from cmd in Env.cgs.GetQueue().OfType<Server.Cmd_validateIAP>() where cmd.associatedProductId == iap.productId && (cmd.state == Server.CmdState.PendingForStart || cmd.state == Server.CmdState.SentAndWaitingForResponse) select cmd).LastOrDefault();
 							if(validationCmd != null) {
 								LangUtils.InvokeEvent(OnValidationQueued, validationCmd);
 							}

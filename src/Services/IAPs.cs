@@ -7,6 +7,7 @@ using Game;
 using Zenmetor.Localization;
 using Zenmetor;
 using Server;
+using AJavaTools;
 using Zenmetor.Plugins.AInAppPurchase;
 
 

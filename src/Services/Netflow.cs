@@ -263,7 +263,7 @@ namespace Services
 			};
 			Action				openInBrowser	= delegate
 			{
-				UnityEngine.Application.OpenURL(ForcedUpdate.GetUpdateURL());
+				UnityEngine.Application.OpenURL(AJavaTools.Internet.GetGameURL());
 			};
 			Action				showDetails		= delegate
 			{

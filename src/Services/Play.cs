@@ -334,7 +334,7 @@ namespace Services
 		{
 			Env.cgs.SendCmd_findRankedPvpEvent( new Cmd_findRankedPvpEvent.Request.Parameters{ raceMode = raceMode }, ( Cmd_findRankedPvpEvent.Response response ) =>
 			{
-				if ( response.status == Cmd_findRankedPvpEvent.Response.Status.Ok )
+				if ( response.status == MatchmakingResult.OK )
 				{
 					// The event and the opponent state are set up on the client only when the
 					// status is Ok. Other statuses report just the status to onFound.
@@ -608,7 +608,7 @@ namespace Services
 			// plain string. For example "Max_1" is sent as "TWF4XzE=".
 			Env.cgs.SendCmd_changeNickname( new Cmd_changeNickname.Request.Parameters(){ nickname = Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( nickname ) ) }, ( Cmd_changeNickname.Response response ) =>
 			{
-				if( response.result == Cmd_changeNickname.Response.Result.Ok )
+				if( response.result == Cmd_changeNickname.Response.Code.OK )
 				{
 					// The local nickname changes only when the server reports Ok. onResponse is
 					// still invoked for any other result so the caller can react.

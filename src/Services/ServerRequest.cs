@@ -6,7 +6,6 @@ using Zenmetor.Plugins.ASocial;
 using Server;
 using UnityEngine;
 using MaintenanceState = Services.DCPGetEnvironment.Result.MaintenanceState;
-using ClientAction = Services.DCPGetEnvironment.Result.ClientAction;
 
 
 namespace Services

@@ -294,7 +294,7 @@ namespace Services
     public void PROG__TUTORIAL_STEP_COMPLETED(Game.TutorialStep customTutorialStep)
     {
       // Steps equal to None are not reported. The step's integer value is sent in the level slot.
-      if (!enabled || customTutorialStep == Game.TutorialStep.None) return;
+      if (!enabled || customTutorialStep == Game.TutorialStep.INVALID) return;
        LogEvent("PROG", tutorialStepSt2, tutorialStepSt3, string.Format("{0}", customTutorialStep.ToString()), 0, (int)customTutorialStep, data.GetDefaultData());
     }
 

@@ -1,7 +1,6 @@
 using Zenmetor.Plugins.ASocial;
 using UnityEngine;
 using MaintenanceState = Services.DCPGetEnvironment.Result.MaintenanceState;
-using ClientAction = Services.DCPGetEnvironment.Result.ClientAction;
 
 namespace Services
 {

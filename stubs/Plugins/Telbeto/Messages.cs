@@ -1,4 +1,5 @@
 // Stand-in for the Telbeto request messages (CustomGameServerMessageMessage, the leaderboard and attribute messages): each one ends unsucceeded, not connected.
+using System.Collections.Generic;
 namespace zenmetor.Telbeto
 {
 	/// <summary>
@@ -78,6 +79,8 @@ namespace zenmetor.Telbeto
 
 	public class GetLeaderboardEntriesMessage : TelbetoMessage
 	{
+		public List<LeaderboardEntry> entries = new List<LeaderboardEntry>();
+
 		internal GetLeaderboardEntriesMessage()
 		{
 		}
@@ -85,9 +88,19 @@ namespace zenmetor.Telbeto
 
 	public class GetLeaderboardEntriesByRankRangeMessage : TelbetoMessage
 	{
+		public List<LeaderboardEntry> entries = new List<LeaderboardEntry>();
+
 		internal GetLeaderboardEntriesByRankRangeMessage()
 		{
 		}
+	}
+
+	/// <summary>A player's place on a leaderboard.</summary>
+	public class LeaderboardEntry
+	{
+		public long rank;
+		public long value;
+		public PlayerInfo playerInfo;
 	}
 
 	public class DeleteAllAttributesMessage : TelbetoMessage
