@@ -78,7 +78,7 @@ public class Env : MonoBehaviour
 		sound = Add(new Sound());
 		playTime = Add(new PlayTime());
 		netflow = Add(new Netflow());
-		telbeto = Add(new TelbeTo());
+		telbeto = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new TelbeToOffline() : new TelbeTo());
 		cgs = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new CGSOffline() : new CGS());
 		play = Add(new Play());
 		leaderboards = Add(new Services.Leaderboards.Leaderboards());
@@ -94,6 +94,41 @@ public class Env : MonoBehaviour
 		cheats = Add(new Cheats());
 		compatibility = Add(new Compatibility());
 		foreach (Service service in services.ToArray()) service.StartUp();
+		flags.Set(EnvFlags.GameServicesStarted);
+	}
+
+	/// <summary>
+	/// The boot flow, one operation after another through Netflow: the connection and the
+	/// environment (TelbeToInit), the reference data (DCPUpdate), then the player's state, loaded
+	/// and the session started.
+	/// </summary>
+	public static void Boot()
+	{
+		TelbeToInit init = new TelbeToInit();
+		init.OnSucceed += delegate { flags.Set(EnvFlags.TelbeToConnectionEstablished); };
+		netflow.ExecuteOperation(init);
+		DCPUpdate update = new DCPUpdate();
+		update.OnSucceed += LoadPlayState;
+		netflow.ExecuteOperation(update);
+	}
+
+	static void LoadPlayState()
+	{
+		cgs.SendCmd_load(new Server.Cmd_load.Request.Parameters(), delegate(Server.Cmd_load.Response response)
+		{
+			play.AssignTransferedPlayState(response.data);
+			flags.Set(EnvFlags.PlayStateLoaded);
+			playTime.SyncClientTimeWithServer(null);
+			play.StartSession();
+			flags.Set(EnvFlags.SessionStarted);
+		});
+	}
+
+	void Start()
+	{
+		flags.Set(EnvFlags.EnvRunning);
+		StartServices();
+		Boot();
 	}
 
 	static T Add<T>(T service) where T : Service
@@ -108,10 +143,15 @@ public class Env : MonoBehaviour
 		services.Clear();
 	}
 
+	/// <summary>
+	/// Starts the game again from the boot flow; the offline flags that the host set stay.
+	/// </summary>
 	public static void Restart()
 	{
 		ShutDownServices();
+		flags.Reset(EnvFlags.PlayStateLoaded | EnvFlags.HasValidServerTime | EnvFlags.SessionStarted | EnvFlags.TelbeToConnectionEstablished | EnvFlags.GameServicesStarted);
 		StartServices();
+		Boot();
 	}
 
 	void Update()

@@ -20,8 +20,16 @@ namespace Services
 		{
 		}
 
+		/// <summary>
+		/// With SaveProgressionInOfflineBuild set, writes the current play state where
+		/// LoadOfflineGame reads it.
+		/// </summary>
 		public void SaveOfflineGame()
 		{
+			if (Env.flags.Has(EnvFlags.SaveProgressionInOfflineBuild) && Env.play.state != null)
+			{
+				StorageManager.Write("offline_progress.json", Encoding.UTF8.GetBytes(JSONCodec.Encode(new PlayStateTransferable(Env.play.state))));
+			}
 		}
 		
 		/// <summary>

@@ -183,11 +183,10 @@ namespace UnityEngine
 
 		static void Remap(Component c, Dictionary<Object, Object> map)
 		{
-			for (Type type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+			for (Type type = c.GetType(); type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
 			{
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
 					object value = f.GetValue(c);
 					if (value is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
 					else if (value is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))

@@ -1,6 +1,7 @@
 // Stand-in for Unity's plain services: Debug logs to the console, PlayerPrefs in memory saved to a file
 // under Application.persistentDataPath, Resources.Load reading the copied Resources folder (a text file
-// gives a TextAsset, a prefab gives null), Application, Screen and SystemInfo holding their values.
+// gives a TextAsset; a prefab or asset written as JSON gives its object, see Assets.cs), Application,
+// Screen and SystemInfo holding their values.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -139,6 +140,11 @@ namespace UnityEngine
 
 		public static Object Load(string path)
 		{
+			foreach (string ext in new[] { ".prefab", ".asset" })
+			{
+				string file = Path.Combine(Folder, path + ext);
+				if (File.Exists(file)) return Assets.Load(file);
+			}
 			foreach (string ext in textExtensions)
 			{
 				string file = Path.Combine(Folder, path + ext);
