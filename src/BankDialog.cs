@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UIManager;
 using Analytics;
 using Services;
 using StoreCapability = Zenmetor.Plugins.AInAppPurchase.StoreCapability;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game;
 using Zenmetor.Localization;
-using UIManager;
 using UnityEngine;
 
 /// <summary>
@@ -337,7 +336,7 @@ public class BikeShopScreen : GUIScreen
 				_selectedVehicleNum = num;
 				_needTryToScrollToSelectedItem = true;
 				UIManager.GUIManager.ParametersPlate.Show();
-				UIManager.GUIManager.ParametersPlate.Init(_selectedVehicle);
+				UIManager.GUIManager.ParametersPlate.Init(_selectedVehicle, null);
 				// The first-time-buyer bike is shown with the offer's customization, not its
 				// default look.
 				if (IsNeedFTB(_selectedVehicle))

@@ -205,7 +205,7 @@ public class BikeShopScreenElement : MonoBehaviour
 
 	private bool NeedBanner(ItemState state)
 	{
-		if (_vehicle.banner == VehicleBanner.None)
+		if (_vehicle.banner == VehicleBanner.NO_BANNER)
 		{
 			return false;
 		}

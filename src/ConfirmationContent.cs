@@ -19,7 +19,7 @@ public class ConfirmationContent : MonoBehaviour
 		_ownMBox = ownMBox;
 		Caption.text = caption;
 		Text.text = text;
-		Price.currencyType = isHardCurrency ? MoneyCounter.CurrencyType.HardCurrency : MoneyCounter.CurrencyType.SoftCurrency;
+		Price.currencyType = isHardCurrency ? MoneyCounter.CurrencyType.Hard : MoneyCounter.CurrencyType.Soft;
 		// The suffix is appended to the shown price by MoneyCounter.
 		Price.SetValue( price, " [FFFFFF]?" );
 		_OnYesClick = OnYesClick;

@@ -24,7 +24,7 @@ public class FTBOffer_Garage : OfferPlate {
     public override bool IsEnabled() {
         _offerData = FTBOfferData.CheckFTBOffer();
         return (_offerData != null &&
-                Env.play.info.GetTutorialState() >= TutorialState.TUTORIAL_COMPLETE);
+                Env.play.info.GetTutorialState() >= TutorialState.SHOP_COMPLETE);
     }
 
     protected override void Update() {
@@ -57,7 +57,7 @@ public class FTBOffer_Garage : OfferPlate {
 
     void OnOfferClick() {
         // already checkout
-        if(_showState != default(OfferShowState)) {
+        if(_showState != default(OfferPlate.ShowState)) {
             return;
         }
         // already expire

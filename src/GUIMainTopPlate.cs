@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UIManager;
 using Zenmetor;
 using Game;
 using Zenmetor.Plugins.ASocial;
@@ -156,8 +155,8 @@ public class GUIMainTopPlate : MonoBehaviour
 			{
 				MonoSingleton<GUISounds>.Instance.Play( 
 					( _prevSCValue > Env.play.info.GetSoftCurrencyOwned() ) ?
-					GUISounds.Sounds.GemsConsume : 
-					GUISounds.Sounds.GemsFill
+					GUISounds.Sounds.SpendHC : 
+					GUISounds.Sounds.RecieveHC
 					);
 			}
 			
@@ -171,8 +170,8 @@ public class GUIMainTopPlate : MonoBehaviour
 			{
 				MonoSingleton<GUISounds>.Instance.Play( 
 					( _prevHCValue > Env.play.info.GetHardCurrencyOwned() ) ?
-					GUISounds.Sounds.CoinsConsume : 
-					GUISounds.Sounds.CoinsFill
+					GUISounds.Sounds.SpendSC : 
+					GUISounds.Sounds.RecieveSC
 					);
 			}
 			
@@ -198,7 +197,7 @@ public class GUIMainTopPlate : MonoBehaviour
 		{
 			// The sign-in button stays hidden until the tutorial reaches PROMPT4_BUY_BOOST. After
 			// that it takes the back button's slot whenever the back button is hidden.
-			if ( Env.play.state.tutorialState < TutorialState.PROMPT4_BUY_BOOST )
+			if ( Env.play.state.tutorialState < TutorialState.SHOP_COMPLETE )
 			{
 				ButtonGPlus.gameObject.SetActive( false );
 			}
@@ -376,7 +375,7 @@ public class GUIMainTopPlate : MonoBehaviour
         {
             // Tags the back button with the flow of the current screen. Other screens clear the
             // tag with null.
-            switch ( GUIManager.ScreenToScrType ( UIManager.UIManager.GUIManager.CurrentVisibleScreen ) )
+            switch ( GUIManager.ScreenToScrType ( UIManager.GUIManager.CurrentVisibleScreen ) )
             {
 				case GUIManager.GUIScreenType.Upgrades:
 				{
@@ -451,7 +450,7 @@ public class GUIMainTopPlate : MonoBehaviour
 
     private void OnBackButtonClick()
     {
-        UIManager.UIManager.GUIManager.GoToBackwardScreen();
+        UIManager.GUIManager.GoToBackwardScreen();
     }
 
     private void OnBuyHardCurrencyButtonClick()
@@ -465,11 +464,11 @@ public class GUIMainTopPlate : MonoBehaviour
     /// </summary>
     private void ShowBuyEnergyScreen()
     {
-        if (UIManager.UIManager.IsOnGUI())
+        if (UIManager.IsOnGUI())
         {
             GUIManager.Instance.EnergyScreen.Show();
         }
-        else if (UIManager.UIManager.IsOnPostGameplay())
+        else if (UIManager.IsOnPostGameplay())
         {
             UIMessages.CreateEnergyPopupMessage();
         }
@@ -542,8 +541,8 @@ public class GUIMainTopPlate : MonoBehaviour
     {
         // The skills score plate hides on the upgrades screen, and the quality plate hides on the
         // skill shop. The cached flags avoid calling SetActive every frame.
-        bool needScoring = !(UIManager.UIManager.IsOnGUI() && GUIManager.Instance.UpgradesScreen.IsShown);
-        bool needQuality = !(UIManager.UIManager.IsOnGUI() && GUIManager.Instance.SkillShopScreen.IsShown);
+        bool needScoring = !(UIManager.IsOnGUI() && GUIManager.Instance.UpgradesScreen.IsShown);
+        bool needQuality = !(UIManager.IsOnGUI() && GUIManager.Instance.SkillShopScreen.IsShown);
 
         if (_needScoringPlate == null || _needScoringPlate.Value != needScoring)
         {
@@ -615,7 +614,7 @@ public class GUIMainTopPlate : MonoBehaviour
 	        CollidersForHideInPreviewMode[i].enabled = false;
 	    }
 
-	    UIManager.UIManager.GUIManager.Background3D.SnapTo(Background3D.CameraSnap.BikeShopPreview);
+	    UIManager.GUIManager.Background3D.SnapTo(Background3D.CameraSnap.BikeShopPreview);
 
     }
 
@@ -629,11 +628,11 @@ public class GUIMainTopPlate : MonoBehaviour
 		_switchStep		= 1;
 		_state			= ShowState.SwitchToNormal;
 
-		UIManager.UIManager.GUIManager.Background3D.SetBackgroundType(Background3D.BackType.Garage);
-		UIManager.UIManager.GUIManager.Background3D.SetBikerPose(Background3D.BikerPose.Garage);
-		UIManager.UIManager.GUIManager.Background3D.SnapTo(Background3D.CameraSnap.BikeShop);
+		UIManager.GUIManager.Background3D.SetBackgroundType(Background3D.BackType.Garage);
+		UIManager.GUIManager.Background3D.SetBikerPose(Background3D.BikerPose.Garage);
+		UIManager.GUIManager.Background3D.SnapTo(Background3D.CameraSnap.BikeShop);
 
-        UIManager.UIManager.GUIManager.Background3D.SetFreeMode();
+        UIManager.GUIManager.Background3D.SetFreeMode();
 	}
 	
 	private void UpdateShowState()

@@ -94,7 +94,7 @@ public class GarageScreen : GUIScreen
         if (Env.play.currentEvent == null)
             return;
         // Only need to check after an event ends
-        if (Env.play.currentEventSummary.winLose == WinLose.Current)
+        if (Env.play.currentEventSummary.winLose == Game.WinLose.Current)
             return;
         // Only check once after returning from an event
         if (alreadyChecked)

@@ -155,7 +155,7 @@ public class MysteryBoxScreen : GUIScreen
     private void TryToBuy(MysteryBoxRef mysBox)
     {
         // The currency chosen here must match the one in DoBuy, both from price_HC being nonzero.
-        if (BankDialog.CreateDialogIfNeedForPurchasing(mysBox, mysBox.price_HC != 0 ? Purchase.InstantByHC : Purchase.InstantBySC))
+        if (BankDialog.CreateDialogIfNeedForPurchasing(mysBox, mysBox.price_HC != 0 ? Purchase.InstantByHC : Purchase.DurableBySC))
             return;
         UIMessages.CreateConfirmationQuestionMessage(
             LocalizationStrings.GetParticularString("Mysteryboxike purchase confirmation question text", "DO YOU REALLY WANT PURCHASE MYSTERYBOX FOR"),
@@ -169,7 +169,7 @@ public class MysteryBoxScreen : GUIScreen
 
     private void DoBuy (MysteryBoxRef mysBox)
     {
-        Env.play.PurchaseMysteryBox(mysBox, mysBox.price_HC != 0 ? Purchase.InstantByHC : Purchase.InstantBySC);  
+        Env.play.PurchaseMysteryBox(mysBox, mysBox.price_HC != 0 ? Purchase.InstantByHC : Purchase.DurableBySC);  
     }
 	
 	protected override void OnAfterUpdate()

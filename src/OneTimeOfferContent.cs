@@ -20,17 +20,17 @@ public class OneTimeOfferContent : MonoBehaviour
     string GetOfferPercents(Game.ItemRef item)
     {
         float p1 = 0.0f;
-        if (item.originalprice_HC > 0)
+        if (item.get_originalprice_HC() > 0)
         {
             // Discount as a fraction of the original price. A zero original price skips that
             // currency, which avoids dividing by zero.
-            p1 = ((float)item.originalprice_HC - (float)item.offerprice_HC) / item.originalprice_HC;
+            p1 = ((float)item.get_originalprice_HC() - (float)item.offerprice_HC) / item.get_originalprice_HC();
         }
 
         float p2 = 0.0f;
-        if (item.originalprice_SC > 0)
+        if (item.get_originalprice_SC() > 0)
         {
-            p2 = ((float)item.originalprice_SC - (float)item.offerprice_SC) / item.originalprice_SC;
+            p2 = ((float)item.get_originalprice_SC() - (float)item.offerprice_SC) / item.get_originalprice_SC();
         }
         // The larger of the two currency discounts wins. For example, HC 100 to 25 gives 0.75,
         // shown as "75%".

@@ -152,7 +152,7 @@ public class PVPItemCard_InventoryItem : PVPItemCardBase
 	private void DoBuy()
 	{ 
 		// Buys one unit, picking the currency by the same HC-first rule as the price plate.
-		Env.play.PurchaseItemToInventory(_item, 1, _item.price_HC != 0 ? Purchase.InstantByHC : Purchase.InstantBySC); 
+		Env.play.PurchaseItemToInventory(_item, 1, _item.price_HC != 0 ? Purchase.InstantByHC : Purchase.DurableBySC); 
 	}
 
 	/// <summary>

@@ -78,7 +78,7 @@ public class PostGameplayBikes3D : MonoBehaviour
         // PVE opponents take customization through fresh default play rules; PVP opponents use the
         // event's pvp_opponentState.
         Game.PlayRules opponentPlayInfo = null;
-        if (Env.play.currentEvent.evtType == ModeType.PVE)
+        if (Env.play.currentEvent.evtType == Game.EventProfile.Type.PVE)
         {
             opponentPlayInfo = new Game.PlayRules(Env.play.reference, Env.ids.gameRefCode, Game.PlayRules.Profile.DefaultServerUnsynced());
         }

@@ -115,6 +115,6 @@ public class PostGameplayScreen : MonoBehaviour
         _grData = grData;
         _bikesAnimation = bikesAnimation;
         // Plays the win or lose sound as soon as the data is handed over, before Start.
-        MonoSingleton<GUISounds>.Instance.Play(grData.playerWin ? GUISounds.Sounds.SFX_POST_WIN : GUISounds.Sounds.SFX_POST_LOSE);
+        MonoSingleton<GUISounds>.Instance.Play(grData.playerWin ? GUISounds.Sounds.WinRace : GUISounds.Sounds.LoseRace);
     }
 }

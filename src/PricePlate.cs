@@ -81,7 +81,7 @@ public class PricePlate : MonoBehaviour {
 			changed = true;
 		}
 
-		int defPrice = (ValueType.HC == ValType) ? _iRef.originalprice_HC : _iRef.originalprice_SC;
+		int defPrice = (ValueType.HC == ValType) ? _iRef.get_originalprice_HC() : _iRef.get_originalprice_SC();
 		int salePrice = (ValueType.HC == ValType) ? _iRef.saleprice_HC : _iRef.saleprice_SC;
 
 		// An offer price replaces the sale price.

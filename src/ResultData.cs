@@ -83,7 +83,7 @@ public class GameplayResultData
         this.OpponentCar = nonPlayerVehicle.vehicle.name;
         this.OpponentCarTier = nonPlayerVehicle.vehicle.tier;
         this.OpponentCarIcon = nonPlayerVehicle.vehicle.icon;
-        if (Env.play.currentEvent.evtType == ModeType.PVE)
+        if (Env.play.currentEvent.evtType == Game.EventProfile.Type.PVE)
         {
             this.OpponentName = Env.play.reference.Get<Game.OpponentRef>(Env.play.currentEvent.evt.aiOpponentId).opponent_name_Localized;
             // The cast truncates the rating, while the override below rounds up: a rating of 7.2

@@ -119,13 +119,13 @@ public class SaleBadge : MonoBehaviour
     {
         float offerHC = 0;
         float offerSC = 0;
-        if ( 0 < item.originalprice_HC )
+        if ( 0 < item.get_originalprice_HC() )
         {
-            offerHC = ( (float)item.originalprice_HC - (float)item.offerprice_HC ) / ((float)item.originalprice_HC);
+            offerHC = ( (float)item.get_originalprice_HC() - (float)item.offerprice_HC ) / ((float)item.get_originalprice_HC());
         }
-        if ( 0 < item.originalprice_SC )
+        if ( 0 < item.get_originalprice_SC() )
         {
-            offerSC = ( (float)item.originalprice_SC - (float)item.offerprice_SC ) / ((float)item.originalprice_SC );
+            offerSC = ( (float)item.get_originalprice_SC() - (float)item.offerprice_SC ) / ((float)item.get_originalprice_SC() );
         }
         float percent = Mathf.Max( offerHC, offerSC );
         return Mathf.RoundToInt( percent * 100 ).ToString() + "%";

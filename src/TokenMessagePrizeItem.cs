@@ -120,7 +120,7 @@ public class TokenMessagePrizeItem : MonoBehaviour
 
             // The stamp and description visibility follow the purchase state, overriding the
             // description shown above.
-            if (Env.play.info.GetVehiclePurchaseState(vcr) == PurchaseState.PURCHASE_STATE_NOTPURCHASED)
+            if (Env.play.info.GetVehiclePurchaseState(vcr) != PurchaseState.Purchased)
             {
                 MainPrizeDescription.gameObject.SetActive(false);
                 if (null != BikeOwnedStamp)

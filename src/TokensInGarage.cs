@@ -37,7 +37,7 @@ public class TokensInGarage : OfferPlate
     private void OnOfferClick()
     {
         // Ignores taps while the plate is still animating in or out.
-        if (_showState != OfferShowState.Showed)
+        if (_showState != OfferPlate.ShowState.Show)
             return;
 
         if (!IsEnabled())
@@ -80,7 +80,7 @@ public class TokensInGarage : OfferPlate
 
         VehicleRef vehic = mainPrize.item as VehicleRef;
         SeasonPrizeRef offerPrize = null;
-        if(Env.play.info.GetVehiclePurchaseState(vehic) != PurchaseState.PURCHASE_STATE_NOTPURCHASED)
+        if(Env.play.info.GetVehiclePurchaseState(vehic) == PurchaseState.Purchased)
         {
             offerPrize = mainPrize;
             BikeIcon.spriteName = mainPrize.item.icon;

@@ -1045,15 +1045,15 @@ namespace Game
         /// </summary>
         public EventReward GetEventReward(StaticEventRef evt, WinLose result)
         {
-            int SC = (result == WinLose.WIN) ? evt.reward_winSC : evt.reward_loseSC;
+            int SC = (result == WinLose.Win) ? evt.reward_winSC : evt.reward_loseSC;
             // HC is paid only on a win.
-            int HC = (result == WinLose.WIN) ? evt.reward_winHC : 0;
-            int XP = (result == WinLose.WIN) ? evt.reward_winXP : evt.reward_loseXP;
+            int HC = (result == WinLose.Win) ? evt.reward_winHC : 0;
+            int XP = (result == WinLose.Win) ? evt.reward_winXP : evt.reward_loseXP;
 
             StaticEventChainRef evtChain = evt.parentEvtChain;
             StaticEventChainState evtChainState = GetEventChainRun(evtChain);
 
-            if (evtChain.isDaily && result == WinLose.WIN)
+            if (evtChain.isDaily && result == WinLose.Win)
             {
                 // A daily win adds a share of the last daily run's SC. Example: 300 over 3 events
                 // with reward_increase 0.5 adds 50.
@@ -1064,7 +1064,7 @@ namespace Game
             // and keeps the first-run XP.
             if (evtChain.isReplayable && evtChainState != null && evtChainState.eventsCompleted.Contains(evt))
             { // run again
-                SC = (result == WinLose.WIN) ? evt.reward_winAgainSC : evt.reward_loseAgainSC;
+                SC = (result == WinLose.Win) ? evt.reward_winAgainSC : evt.reward_loseAgainSC;
             }
 
             return new EventReward

@@ -38,7 +38,11 @@ namespace Game
     public enum WinLose
     {
 	    Win,
-	    Lose
+	    Lose,
+	    /// <summary>
+	    /// The event has no outcome yet.
+	    /// </summary>
+	    Current
     };
 	
     /// <summary>

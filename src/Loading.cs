@@ -1,0 +1,97 @@
+using UnityEngine;
+
+/// <summary>
+/// Moves between the game's scenes (Boot, GUI, the race tracks, PostGameplay): Load puts the
+/// loading screen up, when asked, and loads the level through Application.LoadLevel. The loading
+/// object is kept across the load, so it knows the level it came from.
+/// </summary>
+public class Loading : MonoBehaviour
+{
+	public static Loading CurrentInstance { get; private set; }
+
+	/// <summary>
+	/// The loading screen's picture; enabled while a loading screen shows.
+	/// </summary>
+	public UITexture LoadingScr;
+
+	private static string _fromLevelName = "";
+	private static bool _gameplayLoading;
+
+	/// <summary>
+	/// Level that was open when the current one was asked for ("Boot" after the start).
+	/// </summary>
+	public static string GetLoadingFromLevelName()
+	{
+		return _fromLevelName;
+	}
+
+	/// <summary>
+	/// True while a race track is being loaded, from Load until the track's scene starts.
+	/// </summary>
+	public static bool IsGameplayLoadingProgress()
+	{
+		return _gameplayLoading;
+	}
+
+	/// <summary>
+	/// Loads a level; showLoadingScreen puts the loading screen over the switch.
+	/// </summary>
+	public static void Load(string levelName, bool showLoadingScreen)
+	{
+		Load(levelName, showLoadingScreen, false);
+	}
+
+	/// <summary>
+	/// isGameplay marks a race track, for IsGameplayLoadingProgress.
+	/// </summary>
+	public static void Load(string levelName, bool showLoadingScreen, bool isGameplay)
+	{
+		if (null == CurrentInstance)
+		{
+			GameObject go = new GameObject("Loading");
+			CurrentInstance = go.AddComponent<Loading>();
+		}
+		_fromLevelName = Application.loadedLevelName;
+		_gameplayLoading = isGameplay;
+		if (null != CurrentInstance.LoadingScr)
+			CurrentInstance.LoadingScr.enabled = showLoadingScreen;
+		Application.LoadLevel(levelName);
+	}
+
+	void Awake()
+	{
+		if (null != CurrentInstance && CurrentInstance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
+		CurrentInstance = this;
+		DontDestroyOnLoad(gameObject);
+	}
+
+	/// <summary>
+	/// The new level's objects have started by the first frame after the load: the loading screen
+	/// goes down and UIManager is told.
+	/// </summary>
+	void Update()
+	{
+		if (null != LoadingScr && LoadingScr.enabled && UIManager.IsLoaded())
+		{
+			LoadingScr.enabled = false;
+			UIManager.OnLoadingFinished();
+		}
+		if (_gameplayLoading && UIManager.IsOnHUD())
+			_gameplayLoading = false;
+	}
+
+	public void ApplicationQuit()
+	{
+		Application.Quit();
+	}
+
+	void OnDestroy()
+	{
+		if (CurrentInstance == this)
+			CurrentInstance = null;
+	}
+}
