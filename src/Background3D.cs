@@ -3,7 +3,6 @@ using Zenmetor;
 using Zenmetor.Localization;
 using UnityEngine;
 using Game;
-using thelab.mvc;
 
 /// <summary>
 /// Handles background 3d scene at the garage or shop screens

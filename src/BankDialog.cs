@@ -4,7 +4,6 @@ using Analytics;
 using Services;
 using StoreCapability = Zenmetor.Plugins.AInAppPurchase.StoreCapability;
 using IAPPurchase = Services.IAPPurchase;
-using UnityHelpers;
 
 /// <summary>
 /// Shop dialog for hard (gold) and soft (cash) currency. Created only through the static

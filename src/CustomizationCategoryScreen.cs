@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Game;
 using Zenmetor.Localization;
-using SP;
-using Environment=Game.Environment;
 using System.Linq;
 
 public class CustomizationCategoryScreen : GUIScreen

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Game;
 using Zenmetor.Localization;
-using SP;
-using Environment=Game.Environment;
 
 public class CustomizationScreen : GUIScreen
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenmetor.Localization;
 using Game;
-using SP;
 
 public class EnergyScreenPVE : MonoBehaviour
 {

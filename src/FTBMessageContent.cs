@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Game;
-using UI;
 
 /// <summary>
 /// Pop-up content for the first-time-buyer offer. Which buttons, labels and badge show depends on

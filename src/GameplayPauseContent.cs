@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UI;
 
 /// <summary>
 /// Pause menu content. A null Restart or Quit callback hides that button, and the box height and

@@ -1,7 +1,5 @@
 using System.Collections;
-using EpicHeroes.Game;
 using UnityEngine;
-using SoundManagerLibrary;
 
 /// <summary>
 /// Keeps the first instance across scene loads; later copies destroy themselves.

@@ -1,4 +1,3 @@
-using ElnoTec.Debug;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
-using ElnoTec.Debug;
 using Zenmetor.UI;
-using LitJson;
 
 /// <summary>
 /// Object updated by a runner through DoUpdate.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenmetor.Localization;
 using Game;
-using UIExtensions;
 using Game.Logic;
 
 using LocalizationStrings = Zenmetor.Localization.Strings;

@@ -4,8 +4,6 @@ using UnityEngine;
 
 using Game;
 using Zenmetor.Localization;
-using GameLogic;
-using UIExtensions;
 using Game.Logic;
 
 using LocalizationStrings = Zenmetor.Localization.Strings;

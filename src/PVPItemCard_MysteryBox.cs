@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using EnchantStore;
 
 /// <summary>
 /// Card for a mystery box, optionally with a price and a contents button.

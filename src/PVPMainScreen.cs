@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Game;
 using Zenmetor.Localization;
-using Daikon;
 
 [AnalysisExclude]
 public class PVPMainScreen : GUIScreen

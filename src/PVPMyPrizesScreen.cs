@@ -3,7 +3,6 @@ using Zenmetor.Localization;
 using Game;
 using UnityEngine;
 using System.Collections.Generic;
-using Daikon;
 
 [AnalysisExclude]
 public class PVPMyPrizesScreen : GUIScreen {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Zenmetor.Localization;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// Map panel for one event group: shows its chain markers, picks one to highlight and fades in or

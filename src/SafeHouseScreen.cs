@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boomlagoon.JSON;
 using Zenmetor.Localization;
 using Zenmetor.Plugins.AAds;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Racing;
-using GameUtils.Serializable;
 
 [ExecuteInEditMode]
 public class TrickLineFire : MonoBehaviour

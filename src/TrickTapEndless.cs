@@ -1,6 +1,5 @@
 using UnityEngine;
 using Racing;
-using GameUtils.Serializable;
 
 public class TrickTapEndless :MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Lib.Utils;
 
 /// <summary>
 /// Runs in edit mode too, so the tube layout in the editor matches play; Start must have cached the

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Game;
 using Zenmetor;
 using Zenmetor.Localization;
-using Stats;
 using UnityEngine;
 
 /// <summary>

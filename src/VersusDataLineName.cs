@@ -1,5 +1,4 @@
 using UnityEngine;
-using ElnoTec.Racing.Balance;
 
 /// <summary>
 /// Row names for the versus stat lines, numbered from 0.
