@@ -1,11 +1,9 @@
 using UnityEngine;
 using System;
-using UIManager;
 using Analytics;
 using Services;
 using StoreCapability = Zenmetor.Plugins.AInAppPurchase.StoreCapability;
 using IAPPurchase = Services.IAPPurchase;
-using UnityHelpers;
 
 /// <summary>
 /// Shop dialog for hard (gold) and soft (cash) currency. Created only through the static
