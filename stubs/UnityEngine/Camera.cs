@@ -54,10 +54,14 @@ namespace UnityEngine
 		public float GetScreenWidth() { return Screen.width; }
 		public float GetScreenHeight() { return Screen.height; }
 
+		Matrix4x4? projectionOverride;
+
 		public Matrix4x4 projectionMatrix
 		{
+			set { projectionOverride = value; }
 			get
 			{
+				if (projectionOverride.HasValue) return projectionOverride.Value;
 				Matrix4x4 p = Matrix4x4.zero;
 				float n = nearClipPlane, f = farClipPlane;
 				if (orthographic)

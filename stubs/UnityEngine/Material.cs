@@ -40,6 +40,7 @@ namespace UnityEngine
 		public Vector2 mainTextureScale { get { return Get("_MainTex_Scale", Vector2.one); } set { Set("_MainTex_Scale", value); } }
 
 		public void SetFloat(string propertyName, float value) { Set(propertyName, value); }
+		public void SetMatrix(string propertyName, Matrix4x4 value) { Set(propertyName, value); }
 		public void SetColor(string propertyName, Color value) { Set(propertyName, value); }
 		public void SetTexture(string propertyName, Texture value) { Set(propertyName, value); }
 

@@ -40,6 +40,9 @@ namespace UnityEngine
 
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
+		/// <summary>Reads the screen into the texture: nothing is drawn, so the pixels stay as they are.</summary>
+		public void ReadPixels(Rect source, int destX, int destY) { }
+
 		public void SetPixels(Color[] colors)
 		{
 			if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
