@@ -100,6 +100,20 @@ namespace Game
 			return null;
 		}
 
+		/// <summary>
+		/// The screen that follows the given one: the one an override of the UI flow names, else the
+		/// usual next screen.
+		/// </summary>
+		public GUIScreen GetNextScreenThroughOverrided(UIScreen from, GUIScreen next)
+		{
+			foreach (Exclusion e in exclusions)
+			{
+				UI_OverrideUIFlow flow = e as UI_OverrideUIFlow;
+				if (flow != null && flow.from == from) return GUIManager.Instance.GetScreen(flow.to);
+			}
+			return next;
+		}
+
 		void SetUIElementState(UIElement element, UIElementState state, bool on)
 		{
 			exclusions.RemoveAll(e => e is UI_OverrideUIElementState && ((UI_OverrideUIElementState)e).element == element && ((UI_OverrideUIElementState)e).state == state);

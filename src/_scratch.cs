@@ -1,0 +1,1 @@
+namespace Racing { public class Vehicle : UnityEngine.MonoBehaviour {} public class Race : UnityEngine.MonoBehaviour {} }
