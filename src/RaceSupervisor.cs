@@ -116,7 +116,7 @@ public class RaceSupervisor : MonoBehaviour
 
 		playerGo = VehicleBuilder.BuildVehicleWithDriver(Env.play.currentEvent.playerVBP);
 
-		VehicleParams playerVehParams = Env.play.info.GetVehicleParams(playerVehicle, Env.play.currentEvent.evtType == EventProfile.Type.PVE ? StatsContext.Race_PVE : StatsContext.Race_PVP);
+		VehicleParams playerVehParams = Env.play.info.GetVehicleParams(playerVehicle, Env.play.currentEvent.evtType == EventProfile.Type.PVE ? StatsContext.PvE : StatsContext.PvP);
 		player = playerGo.GetComponent<Racing.Vehicle>();
 		player.GetComponent<Racing.VehiclePh>().Configure(playerVehParams);
 
@@ -179,7 +179,7 @@ public class RaceSupervisor : MonoBehaviour
 		}
 
 		VehicleState opponentVehicle = Env.play.currentEvent.usedOpponentVehicle;
-		VehicleParams opponentVehParams = opponentRules.GetVehicleParams(opponentVehicle, Env.play.currentEvent.evtType == EventProfile.Type.PVE ? StatsContext.Race_PVE : StatsContext.Race_PVP);
+		VehicleParams opponentVehParams = opponentRules.GetVehicleParams(opponentVehicle, Env.play.currentEvent.evtType == EventProfile.Type.PVE ? StatsContext.PvE : StatsContext.PvP);
 
 		if (raceCfg.parentEvtChain.isDaily) {
 			Env.play.currentEvent.opponentVBP = Env.play.currentEvent.playerVBP;

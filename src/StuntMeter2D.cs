@@ -1,6 +1,5 @@
 using UnityEngine;
 using Racing;
-using GameUtils.Serializable;
 
 /// <summary>
 /// Score label that sits above the bike, then over one second fades, scales and moves onto the HUD

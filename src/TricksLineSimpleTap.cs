@@ -1,4 +1,3 @@
-using UI.Racing;
 using UnityEngine;
 using Game;
 using Racing;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI.Racing;
 using Game;
 using Racing;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game;
 using Racing;
-using UI.Racing;
 
 public class TricksLineTapEndless : TricksLineBase
 {

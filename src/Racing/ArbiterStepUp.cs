@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Racing.Events;
 using Zenmetor.Localization;
-using GraphicsSettingsManager;
-using SoundManager;
-using Race = Zenmetor.DataTypes.Race;
 
 namespace Racing
 {

@@ -1,7 +1,4 @@
 using Game;
-using ElnoTec.Statistics;
-using ElnoTec.Utilities;
-using Core;
 using UnityEngine;
 
 namespace Racing

@@ -1,5 +1,4 @@
 using System;
-using Doozy.Engine;
 using UnityEngine;
 using Game;
 

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.Localization;
 using Analytics;
-using Racing.Environment;
 using Racing.Events;
-using ExitGames.Client.Photon;
 using Game;
 
 namespace Racing

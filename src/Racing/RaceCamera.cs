@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using LitJson;
 
 namespace Racing
 {

@@ -433,7 +433,7 @@ namespace Racing
                 {
                     VehiclePh targetBikePh = _targetVehicle.GetComponent<VehiclePh>();
 
-                    if (cbs.behaviorType == CameraBehaviorSettings.BehaviorType.FollowBike || cbs.behaviorType == CameraBehaviorSettings.BehaviorType.Default)
+                    if (cbs.behaviorType == CameraBehaviorSettings.BehaviorType.FollowBike || cbs.behaviorType == CameraBehaviorSettings.BehaviorType.AnimatedSequence)
                     {
                         float speedCoef = targetBikePh != null ? Mathf.Clamp01(targetBikePh.GetSpeed() / Mathf.Max(0.1f, cbs.followCamMaxSpeed)) : 0.0f;
                         float hiSpeedBlendInTime = cbs.hiSpeedBlendInTime == -987.654f ? cbs.blendInTime : cbs.hiSpeedBlendInTime;
@@ -443,7 +443,7 @@ namespace Racing
 
                     if (_currentCameraBehaviorSettings != null)
                     {
-                        if (_currentCameraBehaviorSettings.behaviorType == CameraBehaviorSettings.BehaviorType.FollowBike || _currentCameraBehaviorSettings.behaviorType == CameraBehaviorSettings.BehaviorType.Default)
+                        if (_currentCameraBehaviorSettings.behaviorType == CameraBehaviorSettings.BehaviorType.FollowBike || _currentCameraBehaviorSettings.behaviorType == CameraBehaviorSettings.BehaviorType.AnimatedSequence)
                         {
                             float speedCoef = targetBikePh != null ? Mathf.Clamp01(targetBikePh.GetSpeed() / Mathf.Max(0.1f, _currentCameraBehaviorSettings.followCamMaxSpeed)) : 0.0f;
                             float hiSpeedBlendOutTime = _currentCameraBehaviorSettings.hiSpeedBlendOutTime == -987.654f ? _currentCameraBehaviorSettings.blendOutTime : _currentCameraBehaviorSettings.hiSpeedBlendOutTime;
@@ -792,7 +792,7 @@ namespace Racing
             if (msg.vehicle != _targetVehicle)
                 return;
 
-            Attribute rawAttr = msg.node.GetAttribute<SpecialCameraAttribute>();
+            TrajectoryNodeAttribute rawAttr = msg.node.GetAttribute<SpecialCameraAttribute>();
             if (rawAttr != null)
             {
                 SpecialCameraAttribute attr = (SpecialCameraAttribute)rawAttr;
@@ -912,7 +912,7 @@ namespace Racing
             if (_camerasSet.CrashCamera != null)
             {
                 StartBehaviorOrDefault(_camerasSet.CrashCamera, false);
-                if (_camerasSet.CrashCamera.behaviorType != CameraBehaviorSettings.BehaviorType.Default)
+                if (_camerasSet.CrashCamera.behaviorType != CameraBehaviorSettings.BehaviorType.AnimatedSequence)
                 {
                     UIManager.CameraEffects.SetBaseColor(Color.black).Fade(1.0f, _crashFadeDuration, true);
                     Invoke("FinishCrashCamera", _crashFadeDuration);

@@ -243,7 +243,7 @@ namespace Racing
 
             // In Arcade finishing first is enough to win; otherwise the target must be the race
             // winner.
-            bool playWinAnim = (_finishedFirst && _currentRace.raceMode == Game.RaceMode.Arcade) ||
+            bool playWinAnim = (_finishedFirst && _currentRace.raceMode == Game.RaceMode.Motocross) ||
                 (_finishedFirst == false && _currentRace.GetWinner() == _targetVehicle);
 
             RaceCutscenes curCutscenes = raceCutscenes;

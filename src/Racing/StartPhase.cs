@@ -1,4 +1,3 @@
-using Doozy.Engine;
 using UnityEngine;
 using Game;
 

@@ -149,7 +149,7 @@ namespace Racing {
             _vehicleState = _vehicle.IsPlayer() ? Env.play.currentEvent.usedPlayerVehicle : Env.play.currentEvent.usedOpponentVehicle;
             // Any event type other than RACE uses the stunt stats context when looking up vehicle
             // stats.
-            _context = (Game.EventType.RACE == Env.play.currentEvent.evtType) ? Game.StatsContext.RACE_ACTION : Game.StatsContext.STUNT_ACTION;
+            _context = (Game.EventProfile.Type.PVE == Env.play.currentEvent.evtType) ? Game.StatsContext.PvE : Game.StatsContext.PvP;
             // The step-up node is searched from the phase start, so the node must lie ahead of
             // startDistance on the path.
             _stepUpNode = _navigator.FindNextNodeWithFlag(PathFlag.STEP_UP_JUMP, startDistance);

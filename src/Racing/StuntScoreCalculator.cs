@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 
 using Game;
-using SimpleMessaging;
 
 namespace Racing
 {
@@ -113,9 +112,9 @@ namespace Racing
 
             _trickStats = memory.pilotRules.GetTrickStats(
                 msg.trickGrade,
-                Env.play.currentEvent.evtType == EvntType.Race
-                    ?  StatsContext.Race
-                    : StatsContext.StepUp
+                Env.play.currentEvent.evtType == EventProfile.Type.PVE
+                    ?  StatsContext.PvE
+                    : StatsContext.PvP
             );
 
             _maxScore = _trickStats.BaseTrickScore;

@@ -380,7 +380,7 @@ namespace Racing
 		}
 
 		private void OnVehicleAnimPassedPreparePoint(Racing.Events.OnVehicleAnimPassedPreparePoint msg) {
-			if (Env.play.exclusions.Has<Game.Race_ExplainTurn>() && msg.preparePoint == PreparePoint.TURN && msg.vehicle.IsPlayer()) {
+			if (Env.play.exclusions.Has<Game.Race_ExplainTurn>() && msg.preparePoint == PreparePoint.TURN_PREPARE && msg.vehicle.IsPlayer()) {
 				Env.play.exclusions.Get<Game.Race_ExplainTurn>().onPassedPreparePoint();
 			}
 		}

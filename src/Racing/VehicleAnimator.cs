@@ -251,7 +251,7 @@ namespace Racing
 					// The && binds tighter than the ||. The win animation plays for a first finish
 					// in a SIMPLE race, or for a later finish when the race still names this
 					// vehicle as winner.
-					bool withWinAnim = _finishedFirst && _race.raceMode == RaceMode.SIMPLE || // 1 player race 
+					bool withWinAnim = _finishedFirst && _race.raceMode == RaceMode.Motocross || // 1 player race 
 						!_finishedFirst && _race.GetWinner() == _vehicle; 
 
 					SetAnimStateInt(_finishValId, withWinAnim? 2 : 1);

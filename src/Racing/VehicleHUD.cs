@@ -1,4 +1,3 @@
-using Game.Events;
 using UnityEngine;
 using System;
 using Racing.Events;

@@ -1,5 +1,4 @@
 using Racing.Events;
-using SimpleMessaging;
 using UnityEngine;
 
 namespace Racing

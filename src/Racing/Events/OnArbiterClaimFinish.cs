@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The arbiter declares the race finished.
+	/// </summary>
+	public class OnArbiterClaimFinish
+	{
+	}
+}

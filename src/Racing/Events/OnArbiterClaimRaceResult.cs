@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The arbiter announces the race result.
+	/// </summary>
+	public class OnArbiterClaimRaceResult
+	{
+	}
+}

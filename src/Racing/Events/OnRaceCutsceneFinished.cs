@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The finish cutscene is over.
+	/// </summary>
+	public class OnRaceCutsceneFinished
+	{
+	}
+}

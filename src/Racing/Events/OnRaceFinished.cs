@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The race is over.
+	/// </summary>
+	public class OnRaceFinished
+	{
+	}
+}

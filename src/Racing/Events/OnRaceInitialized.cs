@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The race scene is set up.
+	/// </summary>
+	public class OnRaceInitialized
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The intro camera sequence is over.
+	/// </summary>
+	public class OnRaceIntroCameraFinished
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Racing.Events
+{
+	/// <summary>
+	/// The race HUD is loaded.
+	/// </summary>
+	public class OnRaceUILoaded
+	{
+	}
+}

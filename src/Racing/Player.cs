@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Racing
+{
+	/// <summary>
+	/// Marks the vehicle the player drives.
+	/// </summary>
+	public class Player : MonoBehaviour
+	{
+	}
+}
