@@ -57,6 +57,14 @@ public class Env : MonoBehaviour
 	public static IAPs iaps;
 	public static Notifications notifications;
 	public static Settings settings;
+	public static Sound sound;
+	public static Services.VideoAds videoAds;
+	public static ChartBoost chartBoost;
+	public static Cheats cheats;
+	public static Compatibility compatibility;
+	public static Services.Leaderboards.Leaderboards leaderboards;
+	public static Zenmetor.Localization.Localization localization = new Zenmetor.Localization.Localization();
+	public static FinishEventPopupHandler finishEventPopupHandler = new FinishEventPopupHandler();
 
 	static readonly List<Service> services = new List<Service>();
 
@@ -66,11 +74,61 @@ public class Env : MonoBehaviour
 	public static void StartServices()
 	{
 		services.Clear();
-		play = Add(new Play());
+		settings = Add(new Settings());
+		sound = Add(new Sound());
 		playTime = Add(new PlayTime());
 		netflow = Add(new Netflow());
+		telbeto = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new TelbeToOffline() : new TelbeTo());
 		cgs = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new CGSOffline() : new CGS());
+		play = Add(new Play());
+		leaderboards = Add(new Services.Leaderboards.Leaderboards());
+		kontagent = Add(new Kontagent());
+		mat = Add(new MAT());
+		nanigans = Add(new NanigansSrv());
+		notifications = Add(new Notifications());
+		iaps = Add(new IAPs());
+		playhaven = Add(new Services.Playhaven());
+		tapjoy = Add(new Services.Tapjoy());
+		videoAds = Add(new Services.VideoAds());
+		chartBoost = Add(new ChartBoost());
+		cheats = Add(new Cheats());
+		compatibility = Add(new Compatibility());
 		foreach (Service service in services.ToArray()) service.StartUp();
+		flags.Set(EnvFlags.GameServicesStarted);
+	}
+
+	/// <summary>
+	/// The boot flow, one operation after another through Netflow: the connection and the
+	/// environment (TelbeToInit), the reference data (DCPUpdate), then the player's state, loaded
+	/// and the session started.
+	/// </summary>
+	public static void Boot()
+	{
+		TelbeToInit init = new TelbeToInit();
+		init.OnSucceed += delegate { flags.Set(EnvFlags.TelbeToConnectionEstablished); };
+		netflow.ExecuteOperation(init);
+		DCPUpdate update = new DCPUpdate();
+		update.OnSucceed += LoadPlayState;
+		netflow.ExecuteOperation(update);
+	}
+
+	static void LoadPlayState()
+	{
+		cgs.SendCmd_load(new Server.Cmd_load.Request.Parameters(), delegate(Server.Cmd_load.Response response)
+		{
+			play.AssignTransferedPlayState(response.data);
+			flags.Set(EnvFlags.PlayStateLoaded);
+			playTime.SyncClientTimeWithServer(null);
+			play.StartSession();
+			flags.Set(EnvFlags.SessionStarted);
+		});
+	}
+
+	void Start()
+	{
+		flags.Set(EnvFlags.EnvRunning);
+		StartServices();
+		Boot();
 	}
 
 	static T Add<T>(T service) where T : Service
@@ -85,10 +143,15 @@ public class Env : MonoBehaviour
 		services.Clear();
 	}
 
+	/// <summary>
+	/// Starts the game again from the boot flow; the offline flags that the host set stay.
+	/// </summary>
 	public static void Restart()
 	{
 		ShutDownServices();
+		flags.Reset(EnvFlags.PlayStateLoaded | EnvFlags.HasValidServerTime | EnvFlags.SessionStarted | EnvFlags.TelbeToConnectionEstablished | EnvFlags.GameServicesStarted);
 		StartServices();
+		Boot();
 	}
 
 	void Update()
