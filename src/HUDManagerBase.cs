@@ -24,7 +24,7 @@ public class HUDManagerBase : MonoBehaviour
     public StuntMeter StuntMeter;
 
     // '_onZoneTappedDelegate' - works, when player taps any zone (depends on current HUD mode)
-    public delegate void _onZoneTappedDelegate(PhaseInput playerInput, float? val);
+    public delegate void _onZoneTappedDelegate(PhaseInput playerInput, float? val = null);
 
     protected HUDEvent _onTAHPedalDownEvent = new HUDEvent();
 

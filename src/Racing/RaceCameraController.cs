@@ -549,7 +549,7 @@ namespace Racing
                 _cameraTransform.rotation = newCamData.rotation;
                 _camera.fov = newCamData.FOV * _testFovMultiplyer;
 
-                UIManager.CameraEffects.SetFadeAlpha(newCamData.Alpha);
+                UIManager.CameraEffects.SetFadeAlpha(newCamData.Alpha, false);
 
                 if (finished && !_cameraFinished)
                 {
@@ -753,7 +753,7 @@ namespace Racing
 
         void OnRaceUILoaded(OnRaceUILoaded msg)
         {
-            UIManager.HUDManager.HideImmediately();
+            UIManager.HUDManager.HideImmediately(true);
         }
 
         void OnForegroundClick()
@@ -771,7 +771,7 @@ namespace Racing
                     delegate
                     {
                         this.enabled = true;
-                        UIManager.CameraEffects.SetBaseColor(Color.black).Fade(1.0f, 0.0f, intFadeTime / 2, false);
+                        UIManager.CameraEffects.SetBaseColor(Color.black).Fade(1.0f, 0.0f, intFadeTime / 2, false, null);
                     });
             }
             Invoke("SwitchToNextBehavior", intFadeTime / 2);

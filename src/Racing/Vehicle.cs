@@ -30,6 +30,15 @@ namespace Racing
 		}
 
 		/// <summary>
+		/// Metres along the own racing line since the start, over all laps.
+		/// </summary>
+		public float GetDistanceTraveled()
+		{
+			VehicleNavigator navigator = GetComponent<VehicleNavigator>();
+			return navigator != null ? navigator.GetDistanceTraveled() : 0f;
+		}
+
+		/// <summary>
 		/// Progress along the race on the shared centre line, in metres over all laps, so that
 		/// vehicles on different lines compare.
 		/// </summary>
