@@ -1,1 +1,0 @@
-namespace Racing { public class Vehicle : UnityEngine.MonoBehaviour {} public class Race : UnityEngine.MonoBehaviour {} }
