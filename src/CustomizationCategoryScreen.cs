@@ -54,7 +54,7 @@ public class CustomizationCategoryScreen : GUIScreen
     /// With no slot it checks every customization item in the store for the selected vehicle; with
     /// a slot, only that slot's items.
     /// </summary>
-    public static bool CheckSalesInShopForCustItems(CustomizationSlot? slot)
+    public static bool CheckSalesInShopForCustItems(CustomizationSlot? slot = null)
     {
         VehicleState vehState = Env.play.info.GetSelectedVehicle();
         CustomizationRef[] items = slot.HasValue ? Env.play.info.GetAllCustomizationItemsInStoreByType(vehState.vehicle, slot.Value).ToArray() : Env.play.info.GetAllCustomizationItemsInStore(vehState.vehicle).ToArray();

@@ -48,7 +48,7 @@ public class FTBMessageContent : MonoBehaviour {
     public static void CreateFTBMessage(FTBOfferData ftbData,
         MsgFlow flow, Action onEquipAction) {
         MessageBox msg = MessageBox.Create(string.Empty, string.Empty, 1500f, 1080f);
-        Transform trOfMsg = msg.AddPrefabFromResources("Prefabs/Elements/FTBMessageContent");
+        Transform trOfMsg = msg.AddPrefabFromResources("Prefabs/Elements/FTBMessageContent").transform;
         FTBMessageContent content = trOfMsg.gameObject.GetComponent<FTBMessageContent>();
         
         // Init runs before the box is pushed on the stack, so the first frame already shows the

@@ -36,7 +36,7 @@ public class MemoContent : MonoBehaviour
     private bool _trPressed = false;
     private bool _scPressed = false;
 	
-    public static MessageBox Show(string Text, string Caption, string ButtonCaption, Action ButtonAction)
+    public static MessageBox Show(string Text, string Caption, string ButtonCaption, Action ButtonAction = null)
 	{	
         // A 1180 by 1070 modal box with empty text and caption, so its own labels are hidden and
         // the memo prefab supplies them.

@@ -355,8 +355,7 @@ public class PVPConsumablesInventoryPlate : MonoBehaviour
     {
         GameObject newItem = GameObject.Instantiate(_itemCardPrefab) as GameObject;
         PVPItemCard card = newItem.GetComponent<PVPItemCard>();
-        card.InitForMysteryBox(mysbox, showTimerIfCooldowning:true, 
-                               useButtonEnabled:false, OnUseButtonClick:null, ItemRecvMethod:FillList);
+        card.InitForMysteryBox(mysbox, false, false, null, FillList);
 
         ElementsList.AddTouchEventListener(card.GetEventListener());
         ElementsList.AddElement(newItem, card.GetCardWidth());

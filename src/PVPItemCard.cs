@@ -80,7 +80,7 @@ public class PVPItemCard : MonoBehaviour
     System.Action _onUse;
     System.Action _onAllUseds;
 
-    public void InitForInventoryItem( ItemRef item, PVPItemCard_InventoryItem.UseFlow useFlow, System.Action OnUse, System.Action OnAllUseds, int? overrideCount )
+    public void InitForInventoryItem( ItemRef item, PVPItemCard_InventoryItem.UseFlow useFlow, System.Action OnUse = null, System.Action OnAllUseds = null, int? overrideCount = null )
     {
         _item = item;
         _onUse = OnUse;

@@ -12,4 +12,11 @@ public class PVPItemCardBase : MonoBehaviour
     {
         return CardWidth;
     }
+
+    /// <summary>
+    /// Shows the card as selected or not; each card variant shows it its own way.
+    /// </summary>
+    public virtual void SetSelected(bool isSelected)
+    {
+    }
 }

@@ -32,7 +32,7 @@ public class PanelMover : MonoBehaviour
         MoveToSecondPosition(duration);
     }
 
-    public void MoveToSecondPosition(float duration)
+    public void MoveToSecondPosition(float duration = 0.0f)
     {
         // A duration under 0.001 snaps straight to SecondOffset; this also keeps 1/duration from
         // blowing up.
@@ -58,7 +58,7 @@ public class PanelMover : MonoBehaviour
         MoveToDefaultPosition(duration);
     }
 
-    public void MoveToDefaultPosition(float duration)
+    public void MoveToDefaultPosition(float duration = 0.0f)
     {
         if (duration < 0.001f)
         {

@@ -81,7 +81,7 @@ public class VehicleBuilder {
 		return profile;
 	}
 	
-	public static VehicleBuildProfile ApplyCustomizationDataToProfile (VehicleRef vehRef, VehicleBuildProfile profile, CustomizationItemRef helmet, CustomizationItemRef jersey, CustomizationItemRef pants, CustomizationItemRef bike) {
+	public static VehicleBuildProfile ApplyCustomizationDataToProfile (VehicleRef vehRef, VehicleBuildProfile profile, CustomizationItemRef helmet = null, CustomizationItemRef jersey = null, CustomizationItemRef pants = null, CustomizationItemRef bike = null) {
 		// A missing item in any biker slot uses the "Default" texture set, so the biker never
 		// keeps a texture from a previous profile.
 		profile.bikerHelmTextureId = helmet == null ? DefaultBikerSet : helmet.customTexture;

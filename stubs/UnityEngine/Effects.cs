@@ -19,5 +19,6 @@ namespace UnityEngine
 		public void Play() { isPlaying = true; }
 
 		public void Stop() { isPlaying = false; }
+		public void Stop(bool withChildren) { isPlaying = false; }
 	}
 }
