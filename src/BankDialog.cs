@@ -66,7 +66,7 @@ public class BankDialog : MonoBehaviour
     /// Returns true when a dialog was opened because the player cannot afford the price. In that
     /// case the caller should stop its purchase.
     /// </summary>
-    public static bool CreateDialogIfNeedForPurchasing(Game.PricedRef priceRef, Game.Purchase purchase, System.Action OnClose)
+    public static bool CreateDialogIfNeedForPurchasing(Game.PricedRef priceRef, Game.Purchase purchase, System.Action OnClose = null)
     {
         var price = Env.play.info.GetPurchaseItemCost(priceRef, purchase);
         return CreateDialogIfNeedForPurchasing(price.HC, price.SC, OnClose);
@@ -97,7 +97,7 @@ public class BankDialog : MonoBehaviour
     /// Same rule as the purchase check, but it works on the difference owned minus cost. A negative
     /// component is the shortfall, so it is negated before being passed on.
     /// </summary>
-    public static bool CreateDialogIfNeedForDelivery(Game.PricedRef priceRef, System.Action OnClose)
+    public static bool CreateDialogIfNeedForDelivery(Game.PricedRef priceRef, System.Action OnClose = null)
     {
         var price = Env.play.info.GetPurchaseItemForcedDevlieryCost(priceRef);
         var count = Env.play.info.GetCurrencyOwned();

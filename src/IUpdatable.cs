@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.UI;
 
 /// <summary>
 /// Object updated by a runner through DoUpdate.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core;
 /// <summary>
 /// Which input devices the platform has.
 /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObjectPoolManager;
 
     /// <summary>
     /// Numbered in groups: devices from 1, mouse buttons from 10, fingers from 20.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenmetor.Localization;
 using Game;
-using Game.Logic;
 
 using LocalizationStrings = Zenmetor.Localization.Strings;
 

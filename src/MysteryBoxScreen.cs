@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Game;
 using Zenmetor.Localization;
-using Game.Logic;
 
 using LocalizationStrings = Zenmetor.Localization.Strings;
 
@@ -212,7 +211,7 @@ public class MysteryBoxScreen : GUIScreen
         }
         else
         {
-            card.InitForInventoryItem(item, PVPItemCard_InventoryItem.UseFlow.View);
+            card.InitForInventoryItem(item, PVPItemCard_InventoryItem.UseFlow.View, null, null, null);
         }
         
         ElementsList.AddElement(go, card.GetCardWidth());

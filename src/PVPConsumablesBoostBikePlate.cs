@@ -1,5 +1,4 @@
 using Game;
-using Game.Logic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Zenmetor.Localization;

@@ -1,6 +1,5 @@
 using Zenmetor.Localization;
 using UnityEngine;
-using Core;
 using Game;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenmetor.X;
-using Zenmetor.Diagnostics;
 using Game;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.ScreenManagement;
 
 public class SettingsScreen : GUIScreen
 {

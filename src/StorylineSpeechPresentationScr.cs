@@ -188,7 +188,7 @@ public class StorylineSpeechPresentationScr : MonoBehaviour {
 
     private void SetText(StorylineSpeechElement se) {
         _timer = 1f;
-        if (se.Who == StorylineSpeechElement.Persone.LeftP) {
+        if (se.Who == WhoTold.LeftPersonage) {
             SpeechTextLeft.text = se.Text;
             SpeechTextRight.text = string.Empty;
         } else {
@@ -197,6 +197,6 @@ public class StorylineSpeechPresentationScr : MonoBehaviour {
         }
 
         // Left speaker drives _switchStep towards -1, any other speaker towards 1.
-        _switchVector = (se.Who == StorylineSpeechElement.Persone.LeftP ? -SWITCH_SPEED : SWITCH_SPEED);
+        _switchVector = (se.Who == WhoTold.LeftPersonage ? -SWITCH_SPEED : SWITCH_SPEED);
     }
 }

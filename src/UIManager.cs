@@ -139,7 +139,7 @@ public class UIManager: MonoBehaviour
     public static void OnLoadingFinished()
     {
         if(IsOnGUI())
-            ForegroundTouch.DeactivateBy(CameraForegroundTouch.Source.GUILoading);
+            ForegroundTouch.DeactivateBy(0);
     }
     
     /// <summary>

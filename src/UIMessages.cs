@@ -205,7 +205,7 @@ public class UIMessages
     }
 
 
-    public static void CreateConfirmationQuestionMessage(string Text, string Caption, int Price, bool IsHardCurrency, System.Action OnYesClick, System.Action OnNoClick)
+    public static void CreateConfirmationQuestionMessage(string Text, string Caption, int Price, bool IsHardCurrency, System.Action OnYesClick, System.Action OnNoClick = null)
     {
         var mBox = MessageBox.Create(string.Empty, string.Empty, 1100.0f, 760.0f);
         mBox.CloseButtonEnable = false;

@@ -1,7 +1,6 @@
 using Analytics;
 using Game;
 using System.Collections.Generic;
-using Assets.Scripts.UI;
 using System;
 
 /// <summary>
