@@ -65,6 +65,7 @@ public class Env : MonoBehaviour
 	public static Services.Leaderboards.Leaderboards leaderboards;
 	public static Zenmetor.Localization.Localization localization = new Zenmetor.Localization.Localization();
 	public static FinishEventPopupHandler finishEventPopupHandler = new FinishEventPopupHandler();
+	public static Zenmetor.Plugins.GameCenter gameCenter = new Zenmetor.Plugins.GameCenter();
 
 	static readonly List<Service> services = new List<Service>();
 
@@ -124,8 +125,14 @@ public class Env : MonoBehaviour
 		});
 	}
 
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	void Start()
 	{
+		OnUpdate = null;
 		flags.Set(EnvFlags.EnvRunning);
 		StartServices();
 		Boot();

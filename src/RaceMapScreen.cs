@@ -417,9 +417,9 @@ public class RaceMapScreen : GUIScreen
             {
                 PlayerPrefs.SetString(diffExtKey, "!");
                 RaceMode raceMode = Env.play.currentEvent.evt.rules.raceMode;
-                // Sim and StepUp races point the player to bike upgrades; all other modes point to
+                // Motocross and StepUp races point the player to bike upgrades; all other modes point to
                 // the trick shop.
-                if (raceMode == RaceMode.Sim || raceMode == RaceMode.StepUp)
+                if (raceMode == RaceMode.Motocross || raceMode == RaceMode.StepUp)
                 {
                     UIMessages.CreateExtremeDifficultyMessage(
                         Zenmetor.Localization.Strings.GetParticularString("Extreme race difficulty", "You should upgrade your bike first."),

@@ -191,7 +191,7 @@ public class RaceTypePanelController : MonoBehaviour {
 		// Assumes lastChain is non-null whenever evtToSelect is, which holds since both come from
 		// the same current event.
 		if(evtToSelect != null && _statEventGroupRef.tier == lastChain.tier) { 		// if last event in this tier
-			if(Env.play.currentEvent.evtType == Game.Router.EventType.RACE) 		// and if last event is RACE
+			if(Env.play.currentEvent.evtType == Game.EventProfile.Type.PVE) 		// and if last event is RACE
 				if(Env.play.info.IsEventChainVisible(lastChain)) {				// srandart srars are visible
 					// The last race's chain is kept unless its current event is non-replayable
 					// Extreme, or Hard and the last race was lost.

@@ -41,7 +41,7 @@ public static class UIUserOffers
 
         EconomyContext ec = new EconomyContext();
         ec.item = offer.item;
-        ec.itemCategory = ec.item.GetItemCategory();
+        ec.itemCategory = offer.item.GetItemCategory();
         Env.kontagent.ECO__ITEM_RECOMMEND(ec);
 
         UIMessages.CreateOneTimeOfferMessageBox(vehRef, false,

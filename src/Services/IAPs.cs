@@ -361,6 +361,17 @@ namespace Services
 						public int result_errorCode = 0;
 						public string result_errorMessage = null;
 				}
+
+				public static class TransactionState
+				{
+						/// <summary>
+						/// Error codes of a failed transaction; 0 is none.
+						/// </summary>
+						public enum FailedCodeType
+						{
+								PURCHASE_DENIED_BY_PARENTAL_CONTROL = 1
+						}
+				}
 		
 				public override void Update ()
 				{
