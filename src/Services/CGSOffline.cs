@@ -410,8 +410,9 @@ namespace Services
 
 		public override void SendCmd_validateIAP(string productId, Cmd_validateIAP.Request.Parameters args, Action<Cmd_validateIAP.Response> onResponse)
 		{
-			SaveOfflineGame();
+			// The purchase is granted in the response, so the game is saved after it.
 			LangUtils.InvokeEvent(onResponse, new Cmd_validateIAP.Response());
+			SaveOfflineGame();
 		}
 
 		public override void SendCmd_consumeTJCurrency(Cmd_consumeTJCurrency.Request.Parameters args, Action<Cmd_consumeTJCurrency.Response> onResponse)

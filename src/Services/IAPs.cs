@@ -179,6 +179,23 @@ namespace Services
 				public override void StartUp ()
 				{
 						base.StartUp ();
+
+						AInAppPurchase.PurchasePending += HandlePurchasePending;
+						AInAppPurchase.ReceiptReceived += HandleReceiptReceived;
+						AInAppPurchase.PurchaseFailed += HandlePurchaseFailed;
+						AInAppPurchase.PurchaseCancelled += HandlePurchaseCancelled;
+						AInAppPurchase.StoreItemsReceived += HandleStoreItemsReceived;
+				}
+
+				public override void ShutDown ()
+				{
+						base.ShutDown ();
+
+						AInAppPurchase.PurchasePending -= HandlePurchasePending;
+						AInAppPurchase.ReceiptReceived -= HandleReceiptReceived;
+						AInAppPurchase.PurchaseFailed -= HandlePurchaseFailed;
+						AInAppPurchase.PurchaseCancelled -= HandlePurchaseCancelled;
+						AInAppPurchase.StoreItemsReceived -= HandleStoreItemsReceived;
 				}
 
 				private void ValidateProducts ()

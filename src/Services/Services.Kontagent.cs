@@ -107,7 +107,7 @@ namespace Services
         }
       }
       // Every string argument is dereferenced here, so none may be null.
-      AStats.Kontagent.LogEvent(name.ToString(), new string[] {st1.ToString(), st2.ToString(), st3.ToString(), level.ToString(), value.ToString(), data.ToString() });
+      AStats.Kontagent.LogEvent(name.ToString(), new string[] {st1.ToString(), st2.ToString(), st3.ToString(), level.ToString(), value.ToString(), Zenmetor.JSON.JSONCodec.Encode(data) });
     }
 
     #region IAP FUNCTIONS

@@ -26,11 +26,13 @@ public static class Program
 	}
 
 	/// <summary>
-	/// A new run of the host: the boot scene's Env object with the given flags, frames run until
+	/// A new run of the host: the services of a run before are shut down (they hold the plug-ins'
+	/// static events), then the boot scene's Env object with the given flags, frames run until
 	/// the session has started; true when it has.
 	/// </summary>
 	public static bool Start(string persistentDataPath, EnvFlags flags, int maxFrames)
 	{
+		Env.ShutDownServices();
 		FrameLoop.Reset();
 		Application.persistentDataPath = persistentDataPath;
 		Application.LoadLevel("Boot");

@@ -7,9 +7,20 @@ public static class AAds
 {
 	public static class PlayHaven
 	{
-		/// <summary>Nothing to show: the request ends at once through PlayHavenInterface.OnDismiss.</summary>
+		static readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+
+		/// <summary>The placements the game asked to show, oldest first; none of them was shown.</summary>
+		public static System.Collections.Generic.IList<string> Requests { get { return requests.AsReadOnly(); } }
+
+		public static void ClearRequests()
+		{
+			requests.Clear();
+		}
+
+		/// <summary>Nothing to show: the request is kept in Requests and ends at once through PlayHavenInterface.OnDismiss.</summary>
 		public static void Show(string placement)
 		{
+			requests.Add(placement);
 			PlayHavenInterface.DismissWithoutContent(placement);
 		}
 
