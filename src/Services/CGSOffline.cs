@@ -357,8 +357,9 @@ namespace Services
 		/// </summary>
 		public override void SendCmd_changeNickname(Cmd_changeNickname.Request.Parameters args, Action<Cmd_changeNickname.Response> onResponse)
 		{
-			SaveOfflineGame();
+			// The new name is applied in the response handler, so the save comes after it.
 			LangUtils.InvokeEvent(onResponse, new Cmd_changeNickname.Response());
+			SaveOfflineGame();
 		}
 		
 		public override void SendCmd_restartRace(Cmd_restartRace.Request.Parameters args, Action<Cmd_restartRace.Response> onResponse)

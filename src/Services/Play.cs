@@ -343,6 +343,8 @@ namespace Services
 					// by the active Play service.
 					PlayState opponentPlayState = response.opponentPlayState.Deploy( Env.play.reference );
 					cgsRules.SetupRankedPVPEventOnClient( eventRef, opponentPlayState, response.opponentUserId );
+					// The race and the screens read the PvP event and its opponent from currentEvent.
+					currentEvent = new EventProfile(){ evt = eventRef, evtType = EventProfile.Type.PVP, pvp_opponentName = response.opponentName, pvp_opponentState = new PlayRules( reference, opponentPlayState, Env.ids.gameRefCode, PlayRules.Profile.DefaultServerUnsynced() ) };
 					
 					if( onFound != null )
 					{
