@@ -254,22 +254,11 @@ namespace Services
 						// never invoked.
 						this.iapsState = IAPsState.OPENING;
 
-						// The store's answers reach this service only while the IAPs are open.
-						EndIAPs ();
-						AInAppPurchase.PurchasePending += HandlePurchasePending;
-						AInAppPurchase.ReceiptReceived += HandleReceiptReceived;
-						AInAppPurchase.PurchaseFailed += HandlePurchaseFailed;
-						AInAppPurchase.PurchaseCancelled += HandlePurchaseCancelled;
-
 						this.iapsState = IAPsState.OPENED;
 				}
 
 				public void EndIAPs ()
 				{
-						AInAppPurchase.PurchasePending -= HandlePurchasePending;
-						AInAppPurchase.ReceiptReceived -= HandleReceiptReceived;
-						AInAppPurchase.PurchaseFailed -= HandlePurchaseFailed;
-						AInAppPurchase.PurchaseCancelled -= HandlePurchaseCancelled;
 				}
 
 				/// <summary>
