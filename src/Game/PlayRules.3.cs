@@ -910,6 +910,16 @@ namespace Game
 						HandleTrickGradeDelivering(durable as TrickGradeDelivery);
 					}
 
+					if (durable is CustomizationDelivery)
+					{
+						HandleCustomizationDelivering(durable as CustomizationDelivery);
+					}
+
+					if (durable is InventoryItemDelivery)
+					{
+						HandleInventoryItemDelivering(durable as InventoryItemDelivery);
+					}
+
 					if (durable is DailyEventCooldown)
 					{
 						HandleDailyEventCooldownFinished(durable as DailyEventCooldown);

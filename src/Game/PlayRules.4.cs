@@ -12,10 +12,10 @@ namespace Game {
 
 		public List<MysteryBoxDropNotification> OpenMysteryBox (MysteryBoxRef mbox) {
 
-			var notifications = new List<MysteryBoxDropNotification>();
+			// One drop notification per rolled item; the item is granted when its notification is
+			// marked as read.
+			var notifications = GetMysteryBoxDrop(mbox).Select(pi => new MysteryBoxDropNotification { mysteryBox = mbox.id, droppedItem = pi.id }).ToList();
 
-			// The box is removed and keysCount is added to the opened counter, but no drop is
-			// rolled here. The notification list always comes back empty.
 			RemoveItemFromInventory(mbox);
 			// The counter goes up by keys, not by boxes, so a 3-key box counts as 3 toward
 			// OpenNMBoxes.
