@@ -39,11 +39,11 @@ public class PlayJobsTests
 	}
 
 	[Fact]
-	public void Bikes_bought_by_soft_and_hard_currency_and_by_a_forced_delivery_can_be_ridden()
+	public void Bikes_bought_by_soft_currency_by_a_hard_currency_offer_and_by_a_forced_delivery_can_be_ridden()
 	{
 		StartWith(5000, 100);
 		VehicleRef alpha = Ref<VehicleRef>("t1b1"), beta = Ref<VehicleRef>("t1b2"), gamma = Ref<VehicleRef>("t2b1");
-		int betaHC = Info.GetPurchaseItemCost(beta, Purchase.InstantByHC).HC;
+		Env.play.state.activeOffers.Add(Ref<OfferRef>("offer_tier1_bike"));
 
 		Env.play.PurchaseVehicle(alpha, Purchase.DurableBySC);
 		Assert.Equal(alpha, Info.GetSelectedVehicle().vehicle);
@@ -58,8 +58,10 @@ public class PlayJobsTests
 		Assert.Equal(new[] { "t1b1", "t1b2", "t2b1" }, Info.GetVehiclesOwned().Select(v => v.vehicle.id).ToArray());
 		Assert.Equal(beta, Info.GetSelectedVehicle().vehicle);
 		Assert.Equal(5000 - 500 - 3000, Info.GetSoftCurrencyOwned());
+		// The bikes' XP reaches level 2, which pays its reward.
 		Assert.Equal(2, Info.GetCurrentLevel());
-		Assert.Equal(100 - betaHC - 10 + Ref<LevelRef>("level_2").reward_HC, Info.GetHardCurrencyOwned());
+		Assert.Equal(100 - 20 - 10 + 5, Info.GetHardCurrencyOwned());
+		Assert.Null(Info.GetActiveOneTimeOffer());
 	}
 
 	[Fact]
