@@ -176,7 +176,7 @@ public class PlayJobsTests
 	}
 
 	[Fact]
-	public void Boosts_bought_to_the_inventory_are_delivered_socketed_and_consumed()
+	public void Boosts_bought_to_the_inventory_are_delivered_socketed_until_they_wear_off_and_consumed()
 	{
 		StartWith(5000, 100);
 		Env.play.PurchaseVehicle(Ref<VehicleRef>("t1b1"), Purchase.DurableBySC);
@@ -203,6 +203,12 @@ public class PlayJobsTests
 		Assert.Equal(torque, Info.GetVehicleSocketedItemsBySockets(bike.vehicle)[Socket.Slot1]);
 		Assert.Equal(nitro, Info.GetVehicleSocketedItemsBySockets(bike.vehicle)[Socket.Slot2]);
 		Assert.Equal(7, Info.GetResources().pveEnergy);
+
+		MinutesPass(Env.play.config.socketBuffTimeMins);
+		GameRun.Frames(1);
+
+		Assert.Null(Info.GetTrickSocketedItems(nacNac));
+		Assert.Empty(Info.GetVehicleSocketedItemsBySockets(bike.vehicle));
 	}
 
 	[Fact]
