@@ -1,0 +1,123 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Builds the menu scene's UI root as the scene would hold it: UIRoot, its camera, the message-box
+/// camera and panels, and the given parts (screens, plates), each with the widgets its fields name.
+/// </summary>
+public static class DialogBuilder
+{
+	/// <summary>
+	/// Errors and exceptions logged since the last Root.
+	/// </summary>
+	public static readonly List<string> Errors = new List<string>();
+	static bool listening;
+
+	/// <summary>
+	/// The UI root with UIManager (added last, so its Awake finds the GUIManager and the parts).
+	/// </summary>
+	public static GameObject Root(params Type[] parts)
+	{
+		if (!listening)
+		{
+			listening = true;
+			Debug.logMessageReceived += (text, type) => { if (type == LogType.Error || type == LogType.Exception) Errors.Add(text); };
+		}
+		Errors.Clear();
+		GameObject root = new GameObject("UIRoot");
+		root.SetActive(false);
+		root.AddComponent<UIRoot>();
+		Child(root, "Camera").AddComponent<Camera>();
+		GameObject messages = Child(root, "MessagesCamera");
+		messages.AddComponent<Camera>();
+		messages.AddComponent<UICamera>();
+		Child(messages, "AnchorMessageBox/Panel").AddComponent<UIPanel>();
+		Child(messages, "AnchorMessageBox/PanelGB/GrayBackground").AddComponent<UISprite>();
+		GameObject touch = Child(root, "Camera/BackgroundTouch/AnchorCenter/Panel/TouchableRect");
+		touch.AddComponent<UIEventListener>();
+		touch.AddComponent<BoxCollider>();
+		root.AddComponent<GUIManager>();
+		foreach (Type part in parts)
+			Add(Child(root, part.Name), part);
+		root.AddComponent<UIManager>();
+		root.SetActive(true);
+		return root;
+	}
+
+	/// <summary>
+	/// Adds a component of the given type and fills its widget fields: each empty field of a scene
+	/// object type gets a child named after it holding that type (lists and arrays start empty).
+	/// </summary>
+	public static Component Add(GameObject go, Type type, int depth = 0)
+	{
+		Component c = go.GetComponent(type) ?? go.AddComponent(type);
+		for (Type t = type; t != null && t.Assembly != typeof(MonoBehaviour).Assembly && t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+			{
+				if (f.GetValue(c) != null) continue;
+				Type ft = f.FieldType;
+				if (ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+					f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+					f.SetValue(c, Activator.CreateInstance(ft));
+				else if (depth < 4 && (ft == typeof(GameObject) || ft == typeof(Transform)))
+				{
+					GameObject child = Child(go, f.Name);
+					f.SetValue(c, ft == typeof(GameObject) ? (object)child : child.transform);
+				}
+				else if (depth < 4 && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !typeof(GUIScreen).IsAssignableFrom(ft))
+					f.SetValue(c, Add(Child(go, f.Name), ft, depth + 1));
+			}
+		}
+		return c;
+	}
+
+	public static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return (T)Add(Child(parent, name), typeof(T));
+	}
+
+	/// <summary>
+	/// The object at the path under parent, made where missing.
+	/// </summary>
+	public static GameObject Child(GameObject parent, string path)
+	{
+		Transform t = parent.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = t.Find(name);
+			if (null == next)
+			{
+				next = new GameObject(name).transform;
+				next.parent = t;
+			}
+			t = next;
+		}
+		return t.gameObject;
+	}
+
+	public static T Screen<T>() where T : GUIScreen
+	{
+		return UIManager.Instance.gameObject.GetComponentsInChildren<T>(true)[0];
+	}
+
+	/// <summary>
+	/// The message box on top of the stack (the one shown), or null.
+	/// </summary>
+	public static MessageBox ShownBox()
+	{
+		foreach (MessageBox box in UIManager.Instance.gameObject.GetComponentsInChildren<MessageBox>(false))
+			return box;
+		return null;
+	}
+
+	public static T Content<T>() where T : Component
+	{
+		MessageBox box = ShownBox();
+		return null == box ? null : box.gameObject.GetComponentInChildren<T>();
+	}
+}
