@@ -205,6 +205,14 @@ public class GUIManager : MonoBehaviour
             first.Show();
     }
 
+    /// <summary>
+    /// The menu polls the pending notifications, which show as pop-ups.
+    /// </summary>
+    void Update()
+    {
+        UIManager.NotificationManager.CheckNewMessages();
+    }
+
     void OnDestroy()
     {
         if (_instance == this)

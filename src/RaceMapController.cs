@@ -49,6 +49,12 @@ public class RaceMapController : MonoBehaviour
 	public void ShowSlowly()
 	{
 		Init();
+		foreach (RaceMapGameEvent marker in _events)
+		{
+			Game.StaticEventGroupRef group = FindGroup(marker);
+			if (null != group)
+				marker.Init(group);
+		}
 		gameObject.SetActive(true);
 		_ownState = OwnState.HideToShow;
 		if (NeedMoveMapToPoint)
@@ -93,6 +99,20 @@ public class RaceMapController : MonoBehaviour
 			marker.OnPressEvent += (go, pressed) => OnMarkerPress(marker, pressed);
 			marker.OnDragEvent += (go, delta) => _dragged = true;
 		}
+	}
+
+	/// <summary>
+	/// The group whose marker this is: the marker is named "event_" plus the group's mapPositionId,
+	/// compared case-insensitively, as the city view names its chain markers.
+	/// </summary>
+	private Game.StaticEventGroupRef FindGroup(RaceMapGameEvent marker)
+	{
+		foreach (Game.StaticEventGroupRef group in Env.play.reference.GetAll<Game.StaticEventGroupRef>())
+		{
+			if (("event_" + group.mapPositionId).ToLower() == marker.gameObject.name.ToLower())
+				return group;
+		}
+		return null;
 	}
 
 	private void OnMarkerPress(RaceMapGameEvent marker, bool pressed)

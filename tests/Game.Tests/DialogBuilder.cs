@@ -17,20 +17,34 @@ public static class DialogBuilder
 	static bool listening;
 
 	/// <summary>
-	/// The UI root with UIManager (added last, so its Awake finds the GUIManager and the parts).
+	/// Starts the game offline for a player past the tutorial (the game's own SkipTutorial flag).
 	/// </summary>
+	public static void StartPastTutorial()
+	{
+		Xunit.Assert.True(Program.Start(GameRun.NewDataFolder(), Program.OfflineFlags | EnvFlags.SkipTutorial, 3000));
+	}
+
 	public static GameObject Root(params Type[] parts)
+	{
+		return Wake(Scene(parts));
+	}
+
+	/// <summary>
+	/// The UI root, not yet awake, so that a test can add what the scene holds besides.
+	/// </summary>
+	public static GameObject Scene(params Type[] parts)
 	{
 		if (!listening)
 		{
 			listening = true;
-			Debug.logMessageReceived += (text, type) => { if (type == LogType.Error || type == LogType.Exception) Errors.Add(text); };
+			Debug.logMessageReceived += (text, type) => { if (type == LogType.Error || type == LogType.Exception) Errors.Add(text) };
 		}
 		Errors.Clear();
 		GameObject root = new GameObject("UIRoot");
 		root.SetActive(false);
 		root.AddComponent<UIRoot>();
 		Child(root, "Camera").AddComponent<Camera>();
+		Child(root, "Camera").AddComponent<UICamera>();
 		GameObject messages = Child(root, "MessagesCamera");
 		messages.AddComponent<Camera>();
 		messages.AddComponent<UICamera>();
@@ -42,6 +56,14 @@ public static class DialogBuilder
 		root.AddComponent<GUIManager>();
 		foreach (Type part in parts)
 			Add(Child(root, part.Name), part);
+		return root;
+	}
+
+	/// <summary>
+	/// Adds UIManager last, so its Awake finds the GUIManager and the parts, and wakes the scene.
+	/// </summary>
+	public static GameObject Wake(GameObject root)
+	{
 		root.AddComponent<UIManager>();
 		root.SetActive(true);
 		return root;
@@ -60,9 +82,9 @@ public static class DialogBuilder
 			{
 				if (f.GetValue(c) != null) continue;
 				Type ft = f.FieldType;
-				if (ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+				if (ft.IsArray)
 					f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+				else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft)))
 					f.SetValue(c, Activator.CreateInstance(ft));
 				else if (depth < 4 && (ft == typeof(GameObject) || ft == typeof(Transform)))
 				{

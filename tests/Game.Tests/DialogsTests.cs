@@ -28,3 +28,51 @@ public class DialogsTests
 		Assert.Empty(DialogBuilder.Errors);
 	}
 }
+
+public class RaceMapTests
+{
+	static T Part<T>(GameObject root) where T : Component
+	{
+		return root.GetComponentsInChildren<T>(true)[0];
+	}
+
+	[Fact]
+	public void On_the_race_map_a_tier_then_a_chain_opens_its_event_and_go_starts_it_through_the_storyline()
+	{
+		DialogBuilder.StartPastTutorial();
+		GameObject root = DialogBuilder.Scene(typeof(RaceMapScreen), typeof(StorylineScreen), typeof(RaceMapController),
+			typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D));
+		RaceMapGameEvent tierMarker = DialogBuilder.Add<RaceMapGameEvent>(Part<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_t1");
+		GameObject chains = Part<RaceTypePanelController>(root).EventsParentTransform.gameObject;
+		foreach (string chain in new[] { "tutorial", "story", "expo", "ladder", "daily" })
+			DialogBuilder.Add(DialogBuilder.Add<RaceTypeGameEvent>(chains, "event_map_t1_" + chain).gameObject, typeof(RaceTypeSelectIndicator));
+		Part<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		DialogBuilder.Wake(root);
+		RaceMapScreen screen = DialogBuilder.Screen<RaceMapScreen>();
+
+		screen.Show();
+		Assert.True(screen.IsOnLocalMap());
+		Env.play.exclusions.RemoveExclusions<UI_ShortcutToLocalMap>();
+		screen.ButtonBackToMap.OnClick();
+		GameRun.Frames(60);
+		Assert.True(screen.IsOnGlobalMap());
+		Assert.Equal("Tier One", tierMarker.LabelSityName.text);
+		tierMarker.LabelsEventListener.onPress(tierMarker.LabelsEventListener.gameObject, true);
+		tierMarker.LabelsEventListener.onPress(tierMarker.LabelsEventListener.gameObject, false);
+		Assert.True(screen.IsOnLocalMap());
+		GameRun.Frames(60);
+
+		RaceTypeGameEvent story = chains.transform.Find("event_map_t1_story").GetComponent<RaceTypeGameEvent>();
+		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, true);
+		StaticEventRef opened = screen.GetSelectedEvent();
+		Assert.Equal("t1_story_m1", opened.id);
+		Assert.True(screen.mapEventInfoPanel.gameObject.activeSelf);
+		Assert.Equal(UIUtils.GetRaceModeStr(opened.rules.raceMode), screen.mapEventInfoPanel.RaceModeLabel.text);
+		Assert.Equal(Env.play.info.GetResourcesRequiredToStartEvent(opened).pveEnergy.ToString(), screen.mapEventInfoPanel.FuelPriceLabel.text);
+
+		screen.mapEventInfoPanel.ButtonGO.OnClick();
+		Assert.Same(opened, Env.play.currentEvent.evt);
+		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
