@@ -37,7 +37,7 @@ public static class DialogBuilder
 		if (!listening)
 		{
 			listening = true;
-			Debug.logMessageReceived += (text, type) => { if (type == LogType.Error || type == LogType.Exception) Errors.Add(text) };
+			Debug.logMessageReceived += (text, type) => { if (type == LogType.Error || type == LogType.Exception) Errors.Add(text); };
 		}
 		Errors.Clear();
 		GameObject root = new GameObject("UIRoot");
