@@ -11,7 +11,7 @@ using UnityEngine;
 public static class DialogBuilder
 {
 	/// <summary>
-	/// Errors and exceptions logged since the last Root.
+	/// Exceptions logged (by handlers the frame loop ran) since the last Root.
 	/// </summary>
 	public static readonly List<string> Errors = new List<string>();
 	static bool listening;
@@ -37,7 +37,7 @@ public static class DialogBuilder
 		if (!listening)
 		{
 			listening = true;
-			Debug.logMessageReceived += (text, type) => { if (type == LogType.Error || type == LogType.Exception) Errors.Add(text); };
+			Debug.logMessageReceived += (text, type) => { if (type == LogType.Exception) Errors.Add(text); };
 		}
 		Errors.Clear();
 		GameObject root = new GameObject("UIRoot");

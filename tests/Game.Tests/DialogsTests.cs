@@ -76,3 +76,33 @@ public class RaceMapTests
 		Assert.Empty(DialogBuilder.Errors);
 	}
 }
+
+public class NotificationDialogsTests
+{
+	[Fact]
+	public void Pending_level_up_and_tier_unlocked_notifications_show_one_dialog_at_a_time_each_closed_by_its_button()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root(typeof(RaceMapScreen), typeof(RaceMapController), typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D))
+			.GetComponentsInChildren<RaceMapScreen>(true)[0].ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		Env.play.state.pendingNotifications.Add(new LevelUpNotification { newLevel = 12, reward_HC = 5 });
+		Env.play.state.pendingNotifications.Add(new UnlockEventGroupNotification { unlockedEventGroup = "t2_group" });
+
+		GameRun.Frames(10);
+		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
+		LevelUpContent levelUp = DialogBuilder.Content<LevelUpContent>();
+		Assert.Equal("5", levelUp.RewardedHCLabel.text);
+		Assert.Equal(new[] { "1", "2" }, new[] { levelUp.LULevel.Sprite1.spriteName, levelUp.LULevel.Sprite2.spriteName });
+		levelUp.CollectButton.OnClick();
+
+		GameRun.Frames(10);
+		NewTierUnlockedContent tier = DialogBuilder.Content<NewTierUnlockedContent>();
+		Assert.Equal(UIUtils.GetTierName(2, true), tier.NewTierName.text);
+		Assert.Equal(UIUtils.GetTierName(1, true), tier.PrevTierName.text);
+		tier.CloseButton.OnClick();
+		Assert.Same(GUIManager.Instance.RaceMapScreen, GUIManager.Instance.CurrentVisibleScreen);
+
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
