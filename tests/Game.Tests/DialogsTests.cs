@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public class DialogsTests
+{
+	[Fact]
+	public void A_yes_no_message_box_calls_the_handler_of_the_button_pressed_and_closes()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		DialogBuilder.Root();
+		List<string> calls = new List<string>();
+
+		UIMessages.CreateYesNoQuestionMessage("Sure?", "QUESTION", () => calls.Add("yes"), () => calls.Add("no"));
+		YesNoContent first = DialogBuilder.Content<YesNoContent>();
+		UIMessages.CreateYesNoQuestionMessage("Really?", "QUESTION", () => calls.Add("yes"), () => calls.Add("no"));
+		YesNoContent second = DialogBuilder.Content<YesNoContent>();
+		Assert.Equal("Really?", second.LabelText.text);
+
+		second.ButtonNo.OnClick();
+		Assert.Same(first, DialogBuilder.Content<YesNoContent>());
+		first.ButtonYes.OnClick();
+
+		Assert.Equal(new[] { "no", "yes" }, calls);
+		Assert.Equal(0, UIMessages.GetMessageBoxesStackLength());
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
+
+public class RaceMapTests
+{
+	static T Part<T>(GameObject root) where T : Component
+	{
+		return root.GetComponentsInChildren<T>(true)[0];
+	}
+
+	[Fact]
+	public void On_the_race_map_a_tier_then_a_chain_opens_its_event_and_go_starts_it_through_the_storyline()
+	{
+		DialogBuilder.StartPastTutorial();
+		GameObject root = DialogBuilder.Scene(typeof(RaceMapScreen), typeof(StorylineScreen), typeof(RaceMapController),
+			typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D));
+		RaceMapGameEvent tierMarker = DialogBuilder.Add<RaceMapGameEvent>(Part<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_t1");
+		GameObject chains = Part<RaceTypePanelController>(root).EventsParentTransform.gameObject;
+		foreach (string chain in new[] { "tutorial", "story", "expo", "ladder", "daily" })
+			DialogBuilder.Add(DialogBuilder.Add<RaceTypeGameEvent>(chains, "event_map_t1_" + chain).gameObject, typeof(RaceTypeSelectIndicator));
+		Part<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		DialogBuilder.Wake(root);
+		RaceMapScreen screen = DialogBuilder.Screen<RaceMapScreen>();
+
+		screen.Show();
+		Assert.True(screen.IsOnLocalMap());
+		Env.play.exclusions.RemoveExclusions<UI_ShortcutToLocalMap>();
+		screen.ButtonBackToMap.OnClick();
+		GameRun.Frames(60);
+		Assert.True(screen.IsOnGlobalMap());
+		Assert.Equal("Tier One", tierMarker.LabelSityName.text);
+		tierMarker.LabelsEventListener.onPress(tierMarker.LabelsEventListener.gameObject, true);
+		tierMarker.LabelsEventListener.onPress(tierMarker.LabelsEventListener.gameObject, false);
+		Assert.True(screen.IsOnLocalMap());
+		GameRun.Frames(60);
+
+		RaceTypeGameEvent story = chains.transform.Find("event_map_t1_story").GetComponent<RaceTypeGameEvent>();
+		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, true);
+		StaticEventRef opened = screen.GetSelectedEvent();
+		Assert.Equal("t1_story_m1", opened.id);
+		Assert.True(screen.mapEventInfoPanel.gameObject.activeSelf);
+		Assert.Equal(UIUtils.GetRaceModeStr(opened.rules.raceMode), screen.mapEventInfoPanel.RaceModeLabel.text);
+		Assert.Equal(Env.play.info.GetResourcesRequiredToStartEvent(opened).pveEnergy.ToString(), screen.mapEventInfoPanel.FuelPriceLabel.text);
+
+		screen.mapEventInfoPanel.ButtonGO.OnClick();
+		Assert.Same(opened, Env.play.currentEvent.evt);
+		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
+
+public class NotificationDialogsTests
+{
+	[Fact]
+	public void Pending_level_up_and_tier_unlocked_notifications_show_one_dialog_at_a_time_each_closed_by_its_button()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root(typeof(RaceMapScreen), typeof(RaceMapController), typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D))
+			.GetComponentsInChildren<RaceMapScreen>(true)[0].ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		Env.play.state.pendingNotifications.Add(new LevelUpNotification { newLevel = 12, reward_HC = 5 });
+		Env.play.state.pendingNotifications.Add(new UnlockEventGroupNotification { unlockedEventGroup = "t2_group" });
+
+		GameRun.Frames(10);
+		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
+		LevelUpContent levelUp = DialogBuilder.Content<LevelUpContent>();
+		Assert.Equal("5", levelUp.RewardedHCLabel.text);
+		Assert.Equal(new[] { "1", "2" }, new[] { levelUp.LULevel.Sprite1.spriteName, levelUp.LULevel.Sprite2.spriteName });
+		levelUp.CollectButton.OnClick();
+
+		GameRun.Frames(10);
+		NewTierUnlockedContent tier = DialogBuilder.Content<NewTierUnlockedContent>();
+		Assert.Equal(UIUtils.GetTierName(2, true), tier.NewTierName.text);
+		Assert.Equal(UIUtils.GetTierName(1, true), tier.PrevTierName.text);
+		tier.CloseButton.OnClick();
+		Assert.Same(GUIManager.Instance.RaceMapScreen, GUIManager.Instance.CurrentVisibleScreen);
+
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
