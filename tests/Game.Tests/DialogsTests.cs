@@ -106,3 +106,37 @@ public class NotificationDialogsTests
 		Assert.Empty(DialogBuilder.Errors);
 	}
 }
+
+public class RateMeTests
+{
+	static ButtonHelper RateMeButton(string name)
+	{
+		foreach (ButtonHelper button in DialogBuilder.ShownBox().GetComponentsInChildren<ButtonHelper>())
+			if (button.name == name) return button;
+		return null;
+	}
+
+	[Fact]
+	public void Rate_me_asks_once_at_a_time_on_each_win_streak_until_the_player_rates_and_then_never_again()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root();
+
+		// What a win streak's notification calls.
+		RateMeContent.TryToShowOnWinStreak();
+		RateMeContent.TryToShowOnWinStreak();
+		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
+		RateMeButton("ButtonLater").OnClick();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
+
+		RateMeContent.TryToShowOnWinStreak();
+		RateMeButton("ButtonRateNow").OnClick();
+		GameRun.Frames(1);
+		Assert.Equal(AJavaTools.Internet.GetGameURL(), Application.OpenedUrls[Application.OpenedUrls.Count - 1]);
+
+		RateMeContent.TryToShowOnWinStreak();
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
