@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The menu scene as the scene file would give it, since none is written: the UI root (UIRoot,
+/// UIManager, GUIManager) with its cameras, the message-box panel, the shared plates and the given
+/// screens, each component's serialized widget fields filled with child objects holding widgets of
+/// the field's type, and the prefabs its screens' fields name.
+/// </summary>
+public static class ScreenBuilder
+{
+	static readonly Type[] plates = { typeof(Background2D), typeof(Background3D), typeof(GUIMainTopPlate), typeof(CarParametersPlate), typeof(SkillParametersPlate) };
+
+	/// <summary>
+	/// The menu scene with every screen, woken as its load does, and the frames that start it run.
+	/// </summary>
+	public static GameObject Menu()
+	{
+		GameObject root = new GameObject("UIRoot");
+		root.SetActive(false);
+		root.AddComponent<UIRoot>();
+		root.AddComponent<GUIManager>();
+		GameObject camera = Child(root, "Camera", typeof(Camera), typeof(UICamera));
+		Child(Child(Child(Child(camera, "BackgroundTouch"), "AnchorCenter"), "Panel"), "TouchableRect", typeof(UIEventListener), typeof(BoxCollider));
+		GameObject messages = Child(root, "MessagesCamera", typeof(Camera), typeof(UICamera));
+		Child(Child(messages, "AnchorMessageBox"), "Panel", typeof(UIPanel));
+		Child(Child(Child(messages, "AnchorMessageBox"), "PanelGB"), "GrayBackground", typeof(UISprite));
+		foreach (Type t in plates) Fill(Child(root, t.Name), t, 0);
+		foreach (Type t in typeof(GUIScreen).Assembly.GetTypes())
+			if (typeof(GUIScreen).IsAssignableFrom(t) && t != typeof(GUIScreen) && !t.IsAbstract) Fill(Child(root, t.Name), t, 0);
+		BikeShopScreen shop = Screen<BikeShopScreen>(root);
+		shop.BikeShopElementPrefab = Prefab(typeof(BikeShopScreenElement), typeof(UIEventListener));
+		shop.BikeShopElementsDividorPrefab = Prefab(typeof(BikeShopScreenElementDividor));
+		EnergyScreen energy = Screen<EnergyScreen>(root);
+		energy.PrefabPVE = Prefab(typeof(EnergyScreenPVE));
+		energy.PrefabPVP = Prefab(typeof(EnergyScreenPVP));
+		root.AddComponent<UIManager>();
+		root.SetActive(true);
+		FrameLoop.Run(2);
+		return root;
+	}
+
+	public static T Screen<T>(GameObject root) where T : Component
+	{
+		return root.GetComponentsInChildren<T>(true)[0];
+	}
+
+	/// <summary>A prefab holding the given component: kept under an inactive holder, so only its copies wake.</summary>
+	public static GameObject Prefab(Type type, params Type[] others)
+	{
+		GameObject holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		GameObject prefab = Child(holder, type.Name, others);
+		Fill(prefab, type, 0);
+		return prefab;
+	}
+
+	/// <summary>A press and release without a drag, sent to the object as the UI camera does, in the next frame.</summary>
+	public static void Tap(GameObject go)
+	{
+		FrameLoop.Run(1);
+		go.SendMessage("OnPress", true);
+		go.SendMessage("OnPress", false);
+	}
+
+	/// <summary>A click, sent to the button's object as the UI camera does, in the next frame.</summary>
+	public static void Click(Component button)
+	{
+		FrameLoop.Run(1);
+		button.gameObject.SendMessage("OnClick");
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		Transform found = parent.transform.Find(name);
+		if (found != null) return found.gameObject;
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	/// <summary>
+	/// Adds the component and gives each of its unset widget fields (GameObject, Transform, or a
+	/// concrete component other than a screen) a child of that name, filled the same way, a few
+	/// levels deep; a renderer gets a material. Other serialized fields get what Unity's serializer gives
+	/// them when unset: "" for a string, an empty array or list, a new object of a serializable class.
+	/// </summary>
+	static Component Fill(GameObject go, Type type, int depth)
+	{
+		Component component = go.GetComponent(type) ?? go.AddComponent(type);
+		if (component is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);
+		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				object value = f.GetValue(component);
+				if (value as UnityEngine.Object != null) continue;
+				Type ft = f.FieldType;
+				if (value != null && !typeof(UnityEngine.Object).IsAssignableFrom(ft)) continue;
+				if (ft == typeof(string)) f.SetValue(component, "");
+				else if (ft.IsArray) f.SetValue(component, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && (ft.IsSerializable || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
+					&& ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(ft));
+				else if (ft == typeof(GameObject)) f.SetValue(component, Child(go, f.Name));
+				else if (ft == typeof(Transform)) f.SetValue(component, Child(go, f.Name).transform);
+				else if (depth < 3 && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !typeof(GUIScreen).IsAssignableFrom(ft)
+					&& ft != typeof(MonoBehaviour) && ft != typeof(Behaviour) && ft != typeof(Component))
+					f.SetValue(component, Fill(Child(go, f.Name), ft, depth + 1));
+			}
+		}
+		return component;
+	}
+}
