@@ -18,6 +18,9 @@ namespace UnityEngine
 
 		TouchScreenKeyboard(string text) { this.text = text; }
 
+		/// <summary>The last keyboard opened, which the user types into.</summary>
+		public static TouchScreenKeyboard Shown { get { return shown; } }
+
 		/// <summary>True while the last keyboard opened is active.</summary>
 		public static bool visible { get { return shown != null && shown.active; } }
 

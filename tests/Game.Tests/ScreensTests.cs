@@ -27,4 +27,46 @@ public class ScreensTests
 		Assert.Same(bike, Env.play.info.GetSelectedVehicle().vehicle);
 		Assert.Same(garage, GUIManager.Instance.CurrentVisibleScreen);
 	}
+
+	[Fact]
+	public void The_settings_switches_turn_music_off_and_keep_it_off_in_the_next_start()
+	{
+		string folder = GameRun.NewDataFolder();
+		GameRun.Start(folder);
+		GameObject menu = ScreenBuilder.Menu();
+		SettingsScreen settings = ScreenBuilder.Screen<SettingsScreen>(menu);
+		settings.Show();
+
+		ScreenBuilder.Click(settings.settingsPlate.MusicSwitcher.TouchListener);
+		GameRun.Frames(1);
+		GameRun.Start(folder);
+		settings = ScreenBuilder.Screen<SettingsScreen>(ScreenBuilder.Menu());
+		settings.Show();
+
+		Assert.Equal(0f, SRSoundManager.smInstance.VolumeMusic);
+		Assert.Equal(UIBoolSwitcher.SwitcherState.Left, settings.settingsPlate.MusicSwitcher.CurrentState);
+		Assert.Equal(UIBoolSwitcher.SwitcherState.Right, settings.settingsPlate.SoundSwitcher.CurrentState);
+	}
+
+	[Fact]
+	public void The_change_name_dialog_refuses_an_empty_name_and_takes_a_valid_one()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		GameObject menu = ScreenBuilder.Menu();
+		string nickname = Env.play.info.GetNickname();
+		UIMessages.CreateChangeNameMessageBox();
+		ChangeNameContent content = ScreenBuilder.Screen<ChangeNameContent>(menu);
+
+		TouchScreenKeyboard.Shown.text = "";
+		ScreenBuilder.Click(content.ButtonOk);
+		Assert.True(content.ErrorObj.activeSelf);
+		Assert.Equal(nickname, Env.play.info.GetNickname());
+
+		ScreenBuilder.Click(content.ErrorButtonOk);
+		TouchScreenKeyboard.Shown.text = "Rider42";
+		ScreenBuilder.Click(content.ButtonOk);
+		GameRun.Frames(10);
+		Assert.Equal("Rider42", Env.play.info.GetNickname());
+		Assert.True(content == null);
+	}
 }
