@@ -71,7 +71,8 @@ public class Loading : MonoBehaviour
 
 	/// <summary>
 	/// The new level's objects have started by the first frame after the load: the loading screen
-	/// goes down and UIManager is told.
+	/// goes down and UIManager is told. A race track has loaded once its HUD is up; its objects are
+	/// then told OnLoadingComplete (the Race starts the race on it).
 	/// </summary>
 	void Update()
 	{
@@ -81,7 +82,11 @@ public class Loading : MonoBehaviour
 			UIManager.OnLoadingFinished();
 		}
 		if (_gameplayLoading && UIManager.IsOnHUD())
+		{
 			_gameplayLoading = false;
+			foreach (GameObject go in FindObjectsOfType(typeof(GameObject)))
+				go.SendMessage("OnLoadingComplete", null, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	public void ApplicationQuit()

@@ -99,10 +99,37 @@ namespace Racing
 			return memory != null ? memory.jumpAttempts.ToArray() : new float[0];
 		}
 
+		/// <summary>
+		/// The laps done; for a vehicle still racing, the laps left follow, sharing evenly the rest
+		/// of its estimated race time (see GetVehicleRaceTime), so that every vehicle has as many.
+		/// </summary>
 		public override float[] GetLapTimesForVehicle(Vehicle vehicle)
 		{
 			List<float> laps;
-			return _lapTimes.TryGetValue(vehicle, out laps) ? laps.ToArray() : new float[0];
+			if (!_lapTimes.TryGetValue(vehicle, out laps))
+			{
+				return new float[0];
+			}
+
+			List<float> result = new List<float>(laps);
+			VehicleNavigator navigator = vehicle.GetComponent<VehicleNavigator>();
+			int left = navigator != null ? navigator.GetLapsCount() - laps.Count : 0;
+			if (left > 0 && !_raceTimes.ContainsKey(vehicle) && (_raceState == RaceState.STARTED || _raceState == RaceState.FINISHED))
+			{
+				float done = 0f;
+				foreach (float lap in laps)
+				{
+					done += lap;
+				}
+
+				float rest = Mathf.Max(0f, GetVehicleRaceTime(vehicle) - done) / left;
+				for (int i = 0; i < left; ++i)
+				{
+					result.Add(rest);
+				}
+			}
+
+			return result.ToArray();
 		}
 
 		/// <summary>
@@ -394,7 +421,8 @@ namespace Racing
 
 		private void OnVehicleNavPassedTrajectoryNode(OnVehicleNavPassedTrajectoryNode msg)
 		{
-			if (_raceState != RaceState.STARTED || !msg.node.HasFlag(PathFlag.FINISH) || !_lapTimes.ContainsKey(msg.vehicle))
+			// Laps are timed after the race is decided too, for the vehicles still finishing.
+			if ((_raceState != RaceState.STARTED && _raceState != RaceState.FINISHED) || !msg.node.HasFlag(PathFlag.FINISH) || !_lapTimes.ContainsKey(msg.vehicle))
 			{
 				return;
 			}

@@ -111,7 +111,10 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
 				}
 			}
-			return found.ToArray();
+			// As in Unity, the array is of the asked type, so that "as T[]" gives it.
+			Object[] result = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, found.Count) : new Object[found.Count];
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

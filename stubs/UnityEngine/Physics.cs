@@ -1,4 +1,5 @@
-// Stand-in for Unity's physics (colliders, Rigidbody, CharacterJoint, Physics, Ray, RaycastHit, LayerMask): keeps values, simulates nothing, Raycast finds nothing.
+// Stand-in for Unity's physics (colliders, Rigidbody, CharacterJoint, Physics, Ray, RaycastHit, LayerMask): keeps values, simulates nothing;
+// Raycast finds the nearest enabled collider on an active object whose world box (Collider.bounds) the ray crosses, such as a level's ground.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -62,6 +63,13 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
+		internal RaycastHit(Vector3 point, Vector3 normal, Collider collider)
+		{
+			this.point = point;
+			this.normal = normal;
+			this.collider = collider;
+		}
+
 		public Vector3 point { get; }
 		public Vector3 normal { get; }
 		public Collider collider { get; }
@@ -69,17 +77,61 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		/// <summary>Nothing is simulated, so a ray hits nothing.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{
-			hitInfo = default(RaycastHit);
-			return false;
+			return Raycast(ray, out hitInfo, distance, -1);
 		}
 
+		/// <summary>The nearest collider box that the ray enters within the distance, on the layers of the mask.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			float nearest = distance;
+			bool found = false;
+			foreach (GameObject go in GameObject.All.ToArray())
+			{
+				if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+				foreach (Collider c in go.GetComponents<Collider>())
+				{
+					float t;
+					Vector3 normal;
+					if (c.enabled && Enter(ray, c.bounds, out t, out normal) && t <= nearest)
+					{
+						nearest = t;
+						hitInfo = new RaycastHit(ray.origin + ray.direction * t, normal, c);
+						found = true;
+					}
+				}
+			}
+			return found;
+		}
+
+		// Slab test: the distance along the ray where it enters the box, and the face's normal.
+		static bool Enter(Ray ray, Bounds box, out float enter, out Vector3 normal)
+		{
+			enter = 0f;
+			normal = Vector3.zero;
+			float exit = float.PositiveInfinity;
+			for (int axis = 0; axis < 3; axis++)
+			{
+				float o = ray.origin[axis], d = ray.direction[axis], min = box.min[axis], max = box.max[axis];
+				if (Mathf.Abs(d) < 1e-8f)
+				{
+					if (o < min || o > max) return false;
+					continue;
+				}
+				float t1 = (min - o) / d, t2 = (max - o) / d;
+				if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
+				if (t1 > enter)
+				{
+					enter = t1;
+					normal = Vector3.zero;
+					normal[axis] = d > 0 ? -1f : 1f;
+				}
+				exit = Mathf.Min(exit, t2);
+				if (enter > exit) return false;
+			}
+			return true;
 		}
 	}
 

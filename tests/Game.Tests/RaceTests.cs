@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Analytics;
+using Game;
+using Racing;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests
+{
+	[Fact]
+	public void A_motocross_race_started_from_its_event_runs_to_a_finish_with_a_winner_and_times()
+	{
+		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+
+		EventResults results = Env.play.currentEventResults;
+		Assert.True(results.playerResult.finalValue > 0f);
+		Assert.True(results.opponentResult.finalValue > 0f);
+		Assert.Equal(results.playerResult.finalValue <= results.opponentResult.finalValue, results.playerResult.won);
+		Assert.NotEqual(results.playerResult.won, results.opponentResult.won);
+		Assert.Same(results, Env.play.currentEventSummary.eventResults);
+	}
+}
+
+/// <summary>
+/// What the scenes of a race hold, since they are not written: the track's level (its path of
+/// PathNodeEditor nodes under a PathEditor, the Race object, the race camera and the finish
+/// cutscenes) and the HUD2 level that the Race adds (the UI root with its HUD).
+/// </summary>
+static class RaceLevel
+{
+	public class Node
+	{
+		public Vector3 position;
+		public PathFlag[] flags;
+		public List<KeyValuePair<string, object[]>> attributes = new List<KeyValuePair<string, object[]>>();
+
+		/// <summary>An attribute editor of the node (by class name) with its field values, name then value.</summary>
+		public Node With(string editor, params object[] fieldsAndValues)
+		{
+			attributes.Add(new KeyValuePair<string, object[]>(editor, fieldsAndValues));
+			return this;
+		}
+	}
+
+	public static Node At(float x, params PathFlag[] flags)
+	{
+		return new Node { position = new Vector3(x, 0f, 0f), flags = flags };
+	}
+
+	/// <summary>A straight track along x: the start, a node every 20 m, the finish.</summary>
+	public static Node[] Straight(float length, params Node[] actions)
+	{
+		List<Node> nodes = new List<Node> { At(0f, PathFlag.START) };
+		for (float x = 20f; x < length; x += 20f)
+		{
+			Node action = Array.Find(actions, a => Mathf.Abs(a.position.x - x) < 0.01f);
+			nodes.Add(action ?? At(x));
+		}
+		nodes.Add(At(length, PathFlag.FINISH));
+		nodes.Add(At(length + 40f));
+		return nodes.ToArray();
+	}
+
+	/// <summary>
+	/// Starts the game, picks the event as the race map does, starts it and loads its track as the
+	/// pre-race screen does, and builds the track's level; the race starts once the HUD is up.
+	/// </summary>
+	public static Race Start(string eventId, Node[] nodes)
+	{
+		// A player past the tutorial, whose first start would load the tutorial's own race.
+		string folder = GameRun.NewDataFolder();
+		GameRun.Start(folder);
+		Env.play.SaveTutorialState(TutorialState.SHOP_COMPLETE);
+		GameRun.Start(folder);
+
+		StaticEventRef evt = Env.play.reference.Get<StaticEventRef>(eventId);
+		Env.play.currentEvent = new EventProfile { evt = evt };
+		Env.play.StartEvent(evt);
+		TrackLoader.LoadTrack(evt.track.trackPrefab);
+
+		Race race = BuildTrack(nodes);
+		BuildHud();
+		Assert.True(FrameLoop.RunUntil(() => race.PlayerVehicle != null, 10), "the race did not start");
+		return race;
+	}
+
+	/// <summary>Runs frames until the race's result is applied and the post-race level is loaded.</summary>
+	public static bool RunToResult(Race race, int maxFrames)
+	{
+		if (!FrameLoop.RunUntil(() => Application.loadedLevelName == "PostGameplay", maxFrames))
+		{
+			return false;
+		}
+		BuildPostGameplay();
+		return true;
+	}
+
+	static Race BuildTrack(Node[] nodes)
+	{
+		GameObject path = new GameObject("Path");
+		PathEditor editor = path.AddComponent<PathEditor>();
+		for (int i = 0; i < nodes.Length; i++)
+		{
+			GameObject go = new GameObject("Node" + i.ToString("00"));
+			go.transform.parent = path.transform;
+			go.transform.position = nodes[i].position;
+			PathNodeEditor node = go.AddComponent<PathNodeEditor>();
+			node.Flags.AddRange(nodes[i].flags);
+			foreach (KeyValuePair<string, object[]> attribute in nodes[i].attributes)
+			{
+				Component c = go.AddComponent(typeof(Race).Assembly.GetType("Racing." + attribute.Key, true));
+				for (int f = 0; f < attribute.Value.Length; f += 2)
+				{
+					c.GetType().GetField((string)attribute.Value[f]).SetValue(c, attribute.Value[f + 1]);
+				}
+			}
+		}
+
+		GameObject ground = new GameObject("Ground");
+		BoxCollider box = ground.AddComponent<BoxCollider>();
+		box.center = new Vector3(500f, -0.5f, 0f);
+		box.size = new Vector3(2000f, 1f, 200f);
+
+		GameObject camera = new GameObject("RaceCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<RaceCameraController>();
+
+		// The intro camera: a one-second shot of the start, after which the countdown begins.
+		GameObject intro = new GameObject("IntroCamera");
+		intro.SetActive(false);
+		CameraBehaviorSettings shot = intro.AddComponent<CameraBehaviorSettings>();
+		shot.cameraPath = new List<CameraBehaviorSettings.PathPoint> { new CameraBehaviorSettings.PathPoint { time = 0f, localPoint = new Vector3(-5f, 2f, 5f) }, new CameraBehaviorSettings.PathPoint { time = 1f, localPoint = new Vector3(5f, 2f, 5f) } };
+		shot.targetPath = new List<CameraBehaviorSettings.PathPoint> { new CameraBehaviorSettings.PathPoint { time = 1f } };
+		camera.AddComponent<RaceDefaultCamerasSet>().IntroCameraPrefab = intro;
+
+		GameObject raceGo = new GameObject("Race");
+		RaceCutsceneManager cutscenes = raceGo.AddComponent<RaceCutsceneManager>();
+		RaceCutsceneManager.CutsceneDesc[] finish = { new RaceCutsceneManager.CutsceneDesc { cutsceneAnimation = new AnimationClip { length = 1f } } };
+		cutscenes.raceCutscenes.winFinishCutscenes = finish;
+		cutscenes.raceCutscenes.loseFinishCutscenes = finish;
+		Race race = raceGo.AddComponent<Race>();
+		race.PathCfg = editor;
+		return race;
+	}
+
+	static T Widget<T>(Transform parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
+	}
+
+	/// <summary>The post-race level: the UI root with the post-race manager, which reports the result.</summary>
+	public static void BuildPostGameplay()
+	{
+		GameObject root = UIRootWithCameras();
+		root.AddComponent<PostGameplayManager>();
+		root.AddComponent<UIManager>();
+	}
+
+	static GameObject UIRootWithCameras()
+	{
+		GameObject root = new GameObject("UIRoot");
+		root.AddComponent<UIRoot>();
+		Widget<Camera>(root.transform, "Camera").gameObject.AddComponent<UICamera>();
+		Camera messages = Widget<Camera>(root.transform, "MessagesCamera");
+		messages.gameObject.AddComponent<UICamera>();
+		Transform anchor = Widget<Transform>(messages.transform, "AnchorMessageBox");
+		Widget<UIPanel>(anchor, "Panel");
+		Widget<UISprite>(Widget<Transform>(anchor, "PanelGB"), "GrayBackground");
+		return root;
+	}
+
+	static void BuildHud()
+	{
+		GameObject root = UIRootWithCameras();
+
+		HUDManager2 hud = root.AddComponent<HUDManager2>();
+		hud.LabelSpeed = Widget<UILabel>(root.transform, "Speed");
+		hud.PlayernameLabel = Widget<UILabel>(root.transform, "PlayerName");
+		hud.OpponentnameLabel = Widget<UILabel>(root.transform, "OpponentName");
+		hud.GasButton = Widget<ButtonHelper>(root.transform, "Gas");
+		hud.TrickButton = Widget<ButtonHelper>(root.transform, "Trick");
+		hud.PauseButton = Widget<ButtonHelper>(root.transform, "Pause");
+		hud.StartButtonSprite = Widget<UISprite>(root.transform, "StartButton");
+		hud.PanelsForAlphaZero = new List<UIPanel>();
+		hud.StartButtonPanel = new List<PanelMover>();
+		hud.TricksButtonPanel = new List<PanelMover>();
+		hud.PausePanels = new List<PanelMover>();
+		hud.OtherPanels = new List<PanelMover>();
+		hud.StuntMeter = Widget<StuntMeter>(root.transform, "StuntMeter");
+		hud.StuntMeter.OwnCamera = root.transform.FindChild("Camera").GetComponent<Camera>();
+		hud.StuntMeter.ValueLabel = Widget<UILabel>(hud.StuntMeter.transform, "Value");
+		hud.StuntMeter.NameLabel = Widget<UILabel>(hud.StuntMeter.transform, "Name");
+		HUDTopPlate top = Widget<HUDTopPlate>(root.transform, "TopPlate");
+		top.PlayerInfoParameterNameLabel = Widget<UILabel>(top.transform, "PlayerParameter");
+		top.PlayerResulsInfoLabel = Widget<UILabel>(top.transform, "PlayerResult");
+		top.PlayerInfoLabels = new[] { Widget<UILabel>(top.transform, "Player1"), Widget<UILabel>(top.transform, "Player2"), Widget<UILabel>(top.transform, "Player3") };
+		top.OpponentInfoParameterNameLabel = Widget<UILabel>(top.transform, "OpponentParameter");
+		top.OpponentResulsInfoLabel = Widget<UILabel>(top.transform, "OpponentResult");
+		top.OpponentInfoLabels = new[] { Widget<UILabel>(top.transform, "Opponent1"), Widget<UILabel>(top.transform, "Opponent2"), Widget<UILabel>(top.transform, "Opponent3") };
+		hud.hudTopPlate = top;
+		root.AddComponent<UIManager>();
+	}
+}
