@@ -76,6 +76,7 @@ public static class DialogBuilder
 	public static Component Add(GameObject go, Type type, int depth = 0)
 	{
 		Component c = go.GetComponent(type) ?? go.AddComponent(type);
+		if (c is Renderer renderer && null == renderer.sharedMaterial) renderer.sharedMaterial = new Material((Shader)null);
 		for (Type t = type; t != null && t.Assembly != typeof(MonoBehaviour).Assembly && t != typeof(MonoBehaviour); t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))

@@ -140,3 +140,38 @@ public class RateMeTests
 		Assert.Empty(DialogBuilder.Errors);
 	}
 }
+
+public class SafeHouseTests
+{
+	[Fact]
+	public void The_safe_house_opens_first_and_its_buttons_lead_to_the_garage_settings_and_pvp_leaderboards_unless_pvp_is_throttled()
+	{
+		DialogBuilder.StartPastTutorial();
+		GameObject root = DialogBuilder.Scene(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(SettingsScreen), typeof(PVPLeaderboardsScreen),
+			typeof(PVPMyPrizesScreen), typeof(Background2D), typeof(Background3D));
+		SafeHouseScreen screen = root.GetComponentsInChildren<SafeHouseScreen>(true)[0];
+		screen.ButtonLeaderboards = DialogBuilder.Add<UIBottomButton>(screen.gameObject, "LeaderboardsBottomButton");
+		DialogBuilder.Wake(root);
+		GameRun.Frames(2);
+		Assert.Same(screen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.False(((UIBottomButton)screen.ButtonLeaderboards).Locked);
+
+		Env.pvpLockedByThrottle = true;
+		screen.ButtonLeaderboards.OnClick();
+		Assert.Same(screen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
+		DialogBuilder.ShownBox().Close();
+		Env.pvpLockedByThrottle = false;
+		screen.ButtonLeaderboards.OnClick();
+		Assert.Same(GUIManager.Instance.PVPLeaderboardsScreen, GUIManager.Instance.CurrentVisibleScreen);
+		GUIManager.Instance.GoToBackwardScreen();
+		Assert.Same(screen, GUIManager.Instance.CurrentVisibleScreen);
+
+		screen.ButtonOptions.OnClick();
+		Assert.Same(GUIManager.Instance.SettingsScreen, GUIManager.Instance.CurrentVisibleScreen);
+		GUIManager.Instance.GoToBackwardScreen();
+		screen.ButtonNext.OnClick();
+		Assert.Same(GUIManager.Instance.GarageScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
