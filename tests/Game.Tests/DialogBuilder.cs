@@ -54,6 +54,9 @@ public static class DialogBuilder
 		touch.AddComponent<UIEventListener>();
 		touch.AddComponent<BoxCollider>();
 		root.AddComponent<GUIManager>();
+		// The home screen's leaderboards button is one of the bottom bar's (the screen casts it so).
+		if (Array.IndexOf(parts, typeof(SafeHouseScreen)) >= 0)
+			Child(root, "SafeHouseScreen").AddComponent<SafeHouseScreen>().ButtonLeaderboards = Add<UIBottomButton>(Child(root, "SafeHouseScreen"), "ButtonLeaderboards");
 		foreach (Type part in parts)
 			Add(Child(root, part.Name), part);
 		return root;

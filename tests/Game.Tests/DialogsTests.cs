@@ -147,11 +147,9 @@ public class SafeHouseTests
 	public void The_safe_house_opens_first_and_its_buttons_lead_to_the_garage_settings_and_pvp_leaderboards_unless_pvp_is_throttled()
 	{
 		DialogBuilder.StartPastTutorial();
-		GameObject root = DialogBuilder.Scene(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(SettingsScreen), typeof(PVPLeaderboardsScreen),
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(SettingsScreen), typeof(PVPLeaderboardsScreen),
 			typeof(PVPMyPrizesScreen), typeof(Background2D), typeof(Background3D));
-		SafeHouseScreen screen = root.GetComponentsInChildren<SafeHouseScreen>(true)[0];
-		screen.ButtonLeaderboards = DialogBuilder.Add<UIBottomButton>(screen.gameObject, "LeaderboardsBottomButton");
-		DialogBuilder.Wake(root);
+		SafeHouseScreen screen = DialogBuilder.Screen<SafeHouseScreen>();
 		GameRun.Frames(2);
 		Assert.Same(screen, GUIManager.Instance.CurrentVisibleScreen);
 		Assert.False(((UIBottomButton)screen.ButtonLeaderboards).Locked);
@@ -172,6 +170,48 @@ public class SafeHouseTests
 		GUIManager.Instance.GoToBackwardScreen();
 		screen.ButtonNext.OnClick();
 		Assert.Same(GUIManager.Instance.GarageScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Empty(DialogBuilder.Errors);
+	}
+}
+
+public class LeaderboardsScreenTests
+{
+	/// <summary>
+	/// The board's entries come from the online client, which answers from its Think; the offline
+	/// client never calls it, so the test does, as the online client's Update does with no network.
+	/// </summary>
+	static void OnlineClientAnswers()
+	{
+		zenmetor.Telbeto.Telbeto.Instance.Think();
+		zenmetor.Telbeto.Telbeto.Instance.Think();
+	}
+
+	[Fact]
+	public void The_leaderboards_screen_syncs_the_weekly_board_and_says_when_its_entries_cannot_be_loaded()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(LeaderboardsScreen), typeof(PVPMyPrizesScreen), typeof(Background2D), typeof(Background3D));
+		GameRun.Frames(2);
+		LeaderboardsScreen screen = DialogBuilder.Screen<LeaderboardsScreen>();
+
+		screen.Show();
+		Assert.NotNull(DialogBuilder.Content<TimeBlockContent>());
+		GameRun.Frames(100);
+		Assert.NotNull(Env.leaderboards.GetLeaderboardByTimeScope(TimeScope.Week));
+		OnlineClientAnswers();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.Content<TimeBlockContent>());
+		Assert.Contains("Unable to Load Leaderboards", DialogBuilder.ShownBox()._text.text);
+		Assert.False(screen.ScrollPointSprite.gameObject.activeSelf);
+		DialogBuilder.ShownBox().transform.FindChild("CenterPoint").GetComponentsInChildren<ButtonHelper>()[0].OnClick();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
+
+		screen.ButtonPrizes.OnClick();
+		Assert.Same(GUIManager.Instance.PVPPrizesScreen, GUIManager.Instance.CurrentVisibleScreen);
+		screen.Show();
+		GUIManager.Instance.GoToBackwardScreen();
+		Assert.Same(GUIManager.Instance.SafeHouseScreen, GUIManager.Instance.CurrentVisibleScreen);
 		Assert.Empty(DialogBuilder.Errors);
 	}
 }
