@@ -16,6 +16,11 @@ public static class DialogBuilder
 	public static readonly List<string> Errors = new List<string>();
 	static bool listening;
 
+	public static void NoErrors()
+	{
+		Xunit.Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+	}
+
 	/// <summary>
 	/// Starts the game offline for a player past the tutorial (the game's own SkipTutorial flag).
 	/// </summary>

@@ -137,7 +137,7 @@ public class RateMeTests
 
 		RateMeContent.TryToShowOnWinStreak();
 		Assert.Null(DialogBuilder.ShownBox());
-		Assert.Empty(DialogBuilder.Errors);
+		DialogBuilder.NoErrors();
 	}
 }
 
@@ -170,7 +170,7 @@ public class SafeHouseTests
 		GUIManager.Instance.GoToBackwardScreen();
 		screen.ButtonNext.OnClick();
 		Assert.Same(GUIManager.Instance.GarageScreen, GUIManager.Instance.CurrentVisibleScreen);
-		Assert.Empty(DialogBuilder.Errors);
+		DialogBuilder.NoErrors();
 	}
 }
 
@@ -212,6 +212,26 @@ public class LeaderboardsScreenTests
 		screen.Show();
 		GUIManager.Instance.GoToBackwardScreen();
 		Assert.Same(GUIManager.Instance.SafeHouseScreen, GUIManager.Instance.CurrentVisibleScreen);
-		Assert.Empty(DialogBuilder.Errors);
+		DialogBuilder.NoErrors();
+	}
+}
+
+public class MatchMakingScreenTests
+{
+	[Fact]
+	public void The_matchmaking_screen_clears_the_3d_background_and_its_back_leads_to_the_garage_wherever_it_was_opened_from()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(MatchMakingScreen), typeof(Background2D), typeof(Background3D));
+		GameRun.Frames(2);
+		Background3D background = GUIManager.Instance.Background3D;
+		background.SetBackgroundType(Background3D.BackType.Garage);
+
+		GUIManager.Instance.MatchMakingScreen.Show();
+		Assert.False(background.BackgroundCamera.enabled);
+		GUIManager.Instance.GoToBackwardScreen();
+		Assert.Same(GUIManager.Instance.GarageScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.True(background.BackgroundCamera.enabled);
+		DialogBuilder.NoErrors();
 	}
 }
