@@ -95,6 +95,8 @@ public static class DialogBuilder
 					f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 				else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft)))
 					f.SetValue(c, Activator.CreateInstance(ft));
+				else if (ft == typeof(Material))
+					f.SetValue(c, new Material((Shader)null));
 				else if (depth < 4 && (ft == typeof(GameObject) || ft == typeof(Transform)))
 				{
 					GameObject child = Child(go, f.Name);

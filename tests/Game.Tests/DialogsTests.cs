@@ -235,3 +235,38 @@ public class MatchMakingScreenTests
 		DialogBuilder.NoErrors();
 	}
 }
+
+public class StorylineTests
+{
+	[Fact]
+	public void Before_a_story_race_the_storyline_plays_its_dialogue_line_by_line_on_skip_then_starts_the_event_and_loads_its_track()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(StorylineScreen), typeof(Background2D), typeof(Background3D));
+		GameRun.Frames(2);
+		StaticEventRef evt = Env.play.reference.Get<StaticEventRef>("t1_story_m2");
+		Env.play.currentEvent = new EventProfile { evt = evt };
+		StorylineScreen.TypeOfStory = StorylineDialogueWrapper.StoryType.PreRace;
+		StorylineSpeechPresentationScr speech = DialogBuilder.Screen<StorylineScreen>().SpeechPresentationScr;
+		int energy = Env.play.info.GetResources().pveEnergy;
+
+		GUIManager.Instance.StorylineScreen.Show();
+		List<string> lines = new List<string>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameRun.Frames(30);
+			lines.Add(speech.SpeechTextLeft.text + "|" + speech.SpeechTextRight.text);
+			speech.ButtonSkip.OnClick();
+		}
+		DialogBuilder.NoErrors();
+		Assert.Equal(new[] { "Welcome to the dirt track|", "|Not bad for a rookie", "Told you I could ride|" }, lines);
+		Assert.Equal(new[] { "Ace", "Boss One" }, new[] { speech.LeftPersNameLabel.text, speech.RightPersNameLabel.text });
+		Assert.Equal(energy, Env.play.info.GetResources().pveEnergy);
+
+		GameRun.Frames(30);
+		Assert.Equal(energy - Env.play.info.GetResourcesRequiredToStartEvent(evt).pveEnergy, Env.play.info.GetResources().pveEnergy);
+		GameRun.Frames(300);
+		Assert.Equal(evt.track.trackPrefab, Application.loadedLevelName);
+		DialogBuilder.NoErrors();
+	}
+}
