@@ -270,3 +270,73 @@ public class StorylineTests
 		DialogBuilder.NoErrors();
 	}
 }
+
+public class PostRaceTests
+{
+	/// <summary>
+	/// The current event as the race sets it up (RaceSupervisor): both bikes, the AI's rules.
+	/// </summary>
+	static StaticEventRef RaceRun(string eventId)
+	{
+		StaticEventRef evt = Env.play.reference.Get<StaticEventRef>(eventId);
+		Env.play.currentEvent = new EventProfile { evt = evt };
+		Env.play.StartEvent(evt);
+		PlayRules opponent = new PlayRules(Env.play.reference, Env.ids.gameRefCode, PlayRules.Profile.DefaultServerUnsynced());
+		Env.play.currentEvent.usedPlayerVehicle = Env.play.info.GetSelectedVehicle();
+		Env.play.currentEvent.usedOpponentVehicle = opponent.GetDefaultVehicleState(evt.aiVehicle);
+		Env.play.currentEvent.pve_opponentState = opponent;
+		Env.play.currentEventResults = new Analytics.EventResults()
+		{
+			playerResult = new Analytics.EventResults.PilotResult() { won = true, attemptValues = new List<float>() },
+			opponentResult = new Analytics.EventResults.PilotResult() { won = false, attemptValues = new List<float>() }
+		};
+		return evt;
+	}
+
+	[Fact]
+	public void The_post_race_scene_reports_a_won_race_shows_both_riders_and_the_rewards_and_next_goes_to_the_menus_storyline()
+	{
+		DialogBuilder.StartPastTutorial();
+		StaticEventRef evt = RaceRun("t1_story_m1");
+		int sc = Env.play.info.GetSoftCurrencyOwned();
+		PostGameplayManager.ResultData = GameplayResultData.CreateClear();
+		PostGameplayManager.ResultData.playerWin = true;
+		PostGameplayManager.ResultData.CurrencyData = new GameplayPVEResult
+		{
+			WinLose = new GameplayResultCurrencyLine { CurrencyType = GameplayResultData.CurrencyType.SoftCurrency, Value = 250 },
+			TotalSCCurrencyValue = 250, TotalHCCurrencyValue = 2
+		};
+		// The post-race scene's UI root holds the post-race manager in place of the menus' GUIManager.
+		GameObject root = DialogBuilder.Scene();
+		Object.DestroyImmediate(root.GetComponent<GUIManager>());
+		PostGameplayManager manager = (PostGameplayManager)DialogBuilder.Add(root, typeof(PostGameplayManager));
+		manager.BikesAnimation = null;
+		PostGameplayScreen screen = manager.PGScreen;
+		screen.FullScreenCollider.gameObject.AddComponent<ButtonHelper>();
+		ResultLine line = DialogBuilder.Add<ResultLine>(screen.InfoPanel.gameObject, "Line1");
+		line.NameLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Name"));
+		line.ValueLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Value"));
+		screen.InfoPanel.Lines.Add(line);
+		screen.InfoPanel.Totals.Add(DialogBuilder.Add<TotalLine>(screen.InfoPanel.gameObject, "Total"));
+		DialogBuilder.Wake(root);
+		GameRun.Frames(2);
+
+		DialogBuilder.NoErrors();
+		Assert.Equal("t1_story_m2", Env.play.info.GetCurrentEventInChain(evt.parentEvtChain).id);
+		Assert.Equal(sc + evt.reward_winSC, Env.play.info.GetSoftCurrencyOwned());
+		Assert.Equal(Env.play.info.GetNickname(), screen.VSInfoPanel.PlayerNameLabel.text);
+		Assert.Equal(Env.play.reference.Get<OpponentRef>(evt.aiOpponentId).opponent_name_Localized, screen.VSInfoPanel.OpponentNameLabel.text);
+		Assert.Equal(evt.aiVehicle.name, screen.VSInfoPanel.OpponentCarLabel.text);
+		screen.FullScreenCollider.gameObject.SendMessage("OnPress", true);
+		GameRun.Frames(5);
+		Assert.Equal(new[] { "RACE:", "250" }, new[] { line.NameLabels[0].text, line.ValueLabels[0].text });
+		TotalLine total = screen.InfoPanel.Totals[0];
+		Assert.Equal(new[] { "250", "2" }, new[] { total.Line1.ValueLabel.text, total.Line2.ValueLabel.text });
+		Assert.False(screen.FullScreenCollider.enabled);
+
+		screen.NextButton.OnClick();
+		Assert.Equal("GUI", Application.loadedLevelName);
+		Assert.Equal(StorylineDialogueWrapper.StoryType.PostRaceWin, StorylineScreen.TypeOfStory);
+		DialogBuilder.NoErrors();
+	}
+}
