@@ -1,20 +1,50 @@
 using UnityEngine;
 using Game;
+using Racing.Events;
 
 namespace Racing
 {
 	/// <summary>
-	/// Shows the referee's standing on the HUD's top plate while racing: the stunt scores in the
-	/// stunt modes, the race time in Motocross, the higher or better one in green. StepUp's
-	/// referee shows its own.
+	/// Shows the referee's calls on the HUD: the ready check sets it up for the start with both
+	/// names, the player's countdown brings in the start button, the player's start switches it to
+	/// racing (DRAG in Motocross, STUNT in the other modes); while racing the top plate shows the
+	/// stunt scores in the stunt modes, the race time in Motocross, the higher or better one in
+	/// green. StepUp's referee shows its own standing.
 	/// </summary>
 	public class ArbiterHUD : MonoBehaviour
 	{
 		private RaceSupervisor _raceSvr;
 
-		private void Start()
+		private void Awake()
 		{
 			_raceSvr = GetComponent<RaceSupervisor>();
+		}
+
+		private void OnArbiterClaimReadyCheck(OnArbiterClaimReadyCheck msg)
+		{
+			if (UIManager.HUDManager == null)
+			{
+				return;
+			}
+
+			string opponentName = Env.play.currentEvent.evtType == EventProfile.Type.PVP ? Env.play.currentEvent.pvp_opponentName : _raceSvr.opponentCfg.opponent_name_Localized;
+			UIManager.HUDManager.Init(HUDManagerBase.HUDMode.START, Env.play.info.GetNickname(), opponentName);
+		}
+
+		private void OnArbiterClaimCountdownForVehicle(OnArbiterClaimCountdownForVehicle msg)
+		{
+			if (UIManager.HUDManager != null && msg.vehicle == _raceSvr.player)
+			{
+				UIManager.HUDManager.ShowStartButton();
+			}
+		}
+
+		private void OnPilotPerformStart(OnPilotPerformStart msg)
+		{
+			if (UIManager.HUDManager != null && msg.vehicle == _raceSvr.player)
+			{
+				UIManager.HUDManager.SwitchHUDMode(_raceSvr.raceRules.raceMode == RaceMode.Motocross ? HUDManagerBase.HUDMode.DRAG : HUDManagerBase.HUDMode.STUNT);
+			}
 		}
 
 		private void Update()

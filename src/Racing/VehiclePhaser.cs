@@ -6,12 +6,13 @@ using Racing.Events;
 namespace Racing
 {
 	/// <summary>
-	/// Runs a vehicle's race as a sequence of phases read from its racing line: START, then for
-	/// every action node (a turn's SLOWDOWN, JUMP_UP, STUNT_UP, MOGUL_START, STEP_UP_JUMP) the
-	/// action's phase followed by a STRAIGHT. An action phase is switched on LeadDistance metres
-	/// before its node, once the vehicle is in START or a STRAIGHT; it ends itself by calling
-	/// SwitchToNextPhase. CRASH is entered only through ChangePhase. On every lap after the first
-	/// the same phases run again, shifted by the lap length.
+	/// Runs a vehicle's race as a sequence of phases read from its racing line: START and a
+	/// STRAIGHT, then for every action node (a turn's SLOWDOWN, JUMP_UP, STUNT_UP, MOGUL_START,
+	/// STEP_UP_JUMP) the action's phase followed by a STRAIGHT. START gives way to its STRAIGHT
+	/// when the vehicle starts; an action phase is switched on LeadDistance metres before its node,
+	/// once the vehicle is on a STRAIGHT; it ends itself by calling SwitchToNextPhase. CRASH is
+	/// entered only through ChangePhase. On every lap after the first the same phases run again,
+	/// shifted by the lap length.
 	/// </summary>
 	public class VehiclePhaser : MonoBehaviour
 	{
@@ -34,6 +35,7 @@ namespace Racing
 		private Phase _currentPhase = Phase.UNDEFINED;
 		private int _index = -1;
 		private bool _built;
+		private bool _started;
 
 		private Vehicle _vehicle;
 		private VehicleNavigator _navigator;
@@ -176,8 +178,14 @@ namespace Racing
 				return;
 			}
 
-			// Only a vehicle on a straight (or still at the start) is moved into its next action.
-			if (_currentPhase != Phase.START && _currentPhase != Phase.STRAIGHT)
+			if (_currentPhase == Phase.START && _started)
+			{
+				_started = false;
+				SwitchToNextPhase();
+			}
+
+			// Only a vehicle on a straight is moved into its next action.
+			if (_currentPhase != Phase.STRAIGHT)
 			{
 				return;
 			}
@@ -204,10 +212,26 @@ namespace Racing
 			for (int i = 1; i < _entries.Count; ++i)
 			{
 				_entries[i].activation += lap;
-				_entries[i].component.ShiftPhase(lap);
+				// A straight has no tap zones to move.
+				if (_entries[i].phase != Phase.STRAIGHT)
+				{
+					_entries[i].component.ShiftPhase(lap);
+				}
 			}
 
 			_index = 0;
+		}
+
+		/// <summary>
+		/// The vehicle has left the start line: START ends on the next update, once every
+		/// listener of the start has seen it still running.
+		/// </summary>
+		private void OnPilotPerformStart(OnPilotPerformStart msg)
+		{
+			if (msg.vehicle == _vehicle && _currentPhase == Phase.START)
+			{
+				_started = true;
+			}
 		}
 
 		/// <summary>
@@ -247,6 +271,7 @@ namespace Racing
 			_current = null;
 			_currentPhase = Phase.UNDEFINED;
 			_index = -1;
+			_started = false;
 		}
 
 		private void Build()
@@ -261,6 +286,7 @@ namespace Racing
 			}
 
 			Add(Phase.START, typeof(StartPhase), 0f, 0f);
+			Add(Phase.STRAIGHT, typeof(StraightPhase), 0f, 0f);
 
 			Type turnPhase = Env.play.config.useTapAndHoldTurns ? typeof(TurnPhase_TH) : typeof(TurnPhase_T);
 			float last = 0f;

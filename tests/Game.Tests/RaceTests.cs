@@ -4,18 +4,26 @@ using System.Reflection;
 using Analytics;
 using Game;
 using Racing;
+using Racing.Events;
 using UnityEngine;
 using Xunit;
 
 public class RaceTests
 {
 	[Fact]
-	public void A_motocross_race_started_from_its_event_runs_to_a_finish_with_a_winner_and_times()
+	public void A_motocross_race_started_from_its_event_by_the_players_tap_runs_to_a_finish_with_a_winner_and_times()
 	{
 		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+
+		// The player taps the gas as the countdown passes the start's perfect zone.
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == race.PlayerVehicle && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
+		RaceLevel.TapGas();
+		Assert.True(log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle && !m.automaticStart), "the tap did not start the player");
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
 
+		Assert.Equal(TapZone.PERFECT, Env.play.currentEventSummary.startTapZone);
 		EventResults results = Env.play.currentEventResults;
 		Assert.True(results.playerResult.finalValue > 0f);
 		Assert.True(results.opponentResult.finalValue > 0f);
@@ -204,6 +212,47 @@ static class RaceLevel
 		top.OpponentResulsInfoLabel = Widget<UILabel>(top.transform, "OpponentResult");
 		top.OpponentInfoLabels = new[] { Widget<UILabel>(top.transform, "Opponent1"), Widget<UILabel>(top.transform, "Opponent2"), Widget<UILabel>(top.transform, "Opponent3") };
 		hud.hudTopPlate = top;
+		hud.tutorialPanel = Widget<TutorialPanel>(root.transform, "TutorialPanel");
+		hud.tutorialPanel.OwnFader = hud.tutorialPanel.gameObject.AddComponent<TutorialPointFader>();
+		hud.tutorialPanel.OwnPanel = Widget<UIPanel>(hud.tutorialPanel.transform, "Panel");
+		hud.tutorialPanel.FullscreenBlocker = Widget<ButtonHelper>(hud.tutorialPanel.transform, "FullscreenBlocker");
 		root.AddComponent<UIManager>();
+		Hud = hud;
 	}
+
+	public static HUDManager2 Hud;
+
+	/// <summary>The player's tap on the HUD's gas button, pressed and released.</summary>
+	public static void TapGas()
+	{
+		Hud.GasButton.gameObject.SendMessage("OnPress", true);
+		Hud.GasButton.gameObject.SendMessage("OnPress", false);
+	}
+}
+
+/// <summary>The race's messages as they are broadcast, kept for the tests to look at.</summary>
+class RaceLog : MonoBehaviour
+{
+	public readonly List<object> messages = new List<object>();
+
+	public static RaceLog Create()
+	{
+		return new GameObject("RaceLog").AddComponent<RaceLog>();
+	}
+
+	public bool Has<T>(Predicate<T> match)
+	{
+		return messages.Exists(m => m is T && match((T)m));
+	}
+
+	void OnPilotPassingTapZone(OnPilotPassingTapZone msg) { messages.Add(msg); }
+	void OnPilotPerformStart(OnPilotPerformStart msg) { messages.Add(msg); }
+	void OnPilotChangesPhase(OnPilotChangesPhase msg) { messages.Add(msg); }
+	void OnVehicleNavPerformFinish(OnVehicleNavPerformFinish msg) { messages.Add(msg); }
+	void OnStuntScoreAcheived(OnStuntScoreAcheived msg) { messages.Add(msg); }
+	void OnPilotPerformStuntUp(OnPilotPerformStuntUp msg) { messages.Add(msg); }
+	void OnPilotPerformCrash(OnPilotPerformCrash msg) { messages.Add(msg); }
+	void OnVehicleDummyCrashBegins(OnVehicleDummyCrashBegins msg) { messages.Add(msg); }
+	void OnVehicleDummyLanded(OnVehicleDummyLanded msg) { messages.Add(msg); }
+	void OnPilotPerformStepUpLanding(OnPilotPerformStepUpLanding msg) { messages.Add(msg); }
 }
