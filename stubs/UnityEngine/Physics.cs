@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics (colliders, Rigidbody, CharacterJoint, Physics, Ray, RaycastHit, LayerMask): keeps values, simulates nothing;
-// Raycast finds the nearest enabled collider on an active object whose world box (Collider.bounds) the ray crosses, such as a level's ground.
+// Raycast finds the nearest enabled collider on an active object whose world box (Collider.bounds; a box collider's own box, turned with its object) the ray crosses, such as a level's ground or a ramp.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -95,7 +95,7 @@ namespace UnityEngine
 				{
 					float t;
 					Vector3 normal;
-					if (c.enabled && Enter(ray, c.bounds, out t, out normal) && t <= nearest)
+					if (c.enabled && (c is BoxCollider box ? EnterBox(ray, box, out t, out normal) : Enter(ray, c.bounds, out t, out normal)) && t <= nearest)
 					{
 						nearest = t;
 						hitInfo = new RaycastHit(ray.origin + ray.direction * t, normal, c);
@@ -104,6 +104,18 @@ namespace UnityEngine
 				}
 			}
 			return found;
+		}
+
+		// A box collider is turned with its object (a ramp): the slab test is made in the box's own space.
+		static bool EnterBox(Ray ray, BoxCollider box, out float enter, out Vector3 normal)
+		{
+			Transform t = box.transform;
+			Quaternion inverse = Quaternion.Inverse(t.rotation);
+			Vector3 scale = t.lossyScale;
+			Ray local = new Ray(inverse * (ray.origin - t.position), inverse * ray.direction);
+			bool entered = Enter(local, new Bounds(Vector3.Scale(box.center, scale), Vector3.Scale(box.size, scale)), out enter, out normal);
+			normal = t.rotation * normal;
+			return entered;
 		}
 
 		// Slab test: the distance along the ray where it enters the box, and the face's normal.

@@ -31,6 +31,51 @@ public class RaceTests
 		Assert.NotEqual(results.playerResult.won, results.opponentResult.won);
 		Assert.Same(results, Env.play.currentEventSummary.eventResults);
 	}
+
+	/// <summary>
+	/// A Freestyle run over a kicker: the player taps at the stunt's perfect zone and, when
+	/// released, lands the trick and is scored by the stunt calculator; held through the landing,
+	/// the same stunt crashes the rider and the player's result is a crash.
+	/// </summary>
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void A_stunt_released_in_the_air_is_scored_and_one_held_through_the_landing_crashes(bool release)
+	{
+		Race race = RaceLevel.Start("t1_ladder_m1", RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.STUNT_UP)));
+		RaceLevel.Ramp(101f, 3f, 10f);
+		RaceLog log = RaceLog.Create();
+		Vehicle player = race.PlayerVehicle;
+
+		// (The vehicles are compared by reference: once the post-race level is loaded they are destroyed.)
+		// The tricks line hands on the player's taps as PhaseInput, with their precision (0: perfect).
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.STUNT), 1500), "no stunt zone");
+		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+		Assert.True(FrameLoop.RunUntil(() => player.GetComponent<VehiclePh>().GetStuntProgress() > 0.75f, 300), "no stunt");
+		if (release)
+		{
+			UIManager.HUDManager.OnZoneTapped(PhaseInput.RELEASE_FOR_ENDLESS);
+		}
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+
+		OnStuntScoreAcheived score = (OnStuntScoreAcheived)log.messages.Find(m => m is OnStuntScoreAcheived s && ReferenceEquals(s.vehicle, player));
+		EventResults.PilotResult result = Env.play.currentEventResults.playerResult;
+		if (release)
+		{
+			Assert.Equal(TapZone.PERFECT, ((OnPilotPerformStuntUp)log.messages.Find(m => m is OnPilotPerformStuntUp s && ReferenceEquals(s.vehicle, player))).zone);
+			Assert.True(score.score > 0f);
+			Assert.Equal(score.score, result.finalValue);
+			Assert.False(result.crashed);
+		}
+		else
+		{
+			Assert.Null(score);
+			Assert.True(log.Has<OnVehicleDummyCrashBegins>(m => ReferenceEquals(m.vehicle, player) && m.crashReason == StuntCrashReason.LATE_INPUT));
+			Assert.True(result.crashed);
+			Assert.False(result.won);
+		}
+	}
 }
 
 /// <summary>
@@ -71,6 +116,17 @@ static class RaceLevel
 		nodes.Add(At(length, PathFlag.FINISH));
 		nodes.Add(At(length + 40f));
 		return nodes.ToArray();
+	}
+
+	/// <summary>A kicker of the level: a slope rising along x to its lip, as high as given, then a drop.</summary>
+	public static void Ramp(float lipX, float height, float length)
+	{
+		GameObject ramp = new GameObject("Ramp");
+		ramp.transform.position = new Vector3(lipX - length / 2f, height / 2f, 0f);
+		ramp.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(height, length) * Mathf.Rad2Deg);
+		BoxCollider box = ramp.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, -0.5f, 0f);
+		box.size = new Vector3(Mathf.Sqrt(length * length + height * height), 1f, 200f);
 	}
 
 	/// <summary>
