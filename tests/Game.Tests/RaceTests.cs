@@ -15,6 +15,7 @@ public class RaceTests
 	{
 		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
 		RaceLog log = RaceLog.Create();
+		int sc = Env.play.state.softCurrencyOwned;
 
 		// The player taps the gas as the countdown passes the start's perfect zone.
 		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == race.PlayerVehicle && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
@@ -30,19 +31,28 @@ public class RaceTests
 		Assert.Equal(results.playerResult.finalValue <= results.opponentResult.finalValue, results.playerResult.won);
 		Assert.NotEqual(results.playerResult.won, results.opponentResult.won);
 		Assert.Same(results, Env.play.currentEventSummary.eventResults);
+
+		// FinishEvent pays the event's reward for the outcome (the reference's 100 SC for a win, 10
+		// for a loss), the race's own rewards (clientRewardSC) on top.
+		EventSummary summary = Env.play.currentEventSummary;
+		Assert.Equal(results.playerResult.won ? WinLose.Win : WinLose.Lose, summary.winLose);
+		Assert.Equal(results.playerResult.won ? 100 : 10, Env.play.info.GetEventReward(Env.play.currentEvent.evt, summary.winLose).SC);
+		Assert.True(Env.play.state.softCurrencyOwned - sc >= (results.playerResult.won ? 100 : 10) + summary.clientRewardSC, "the reward was not paid");
 	}
 
 	/// <summary>
-	/// A Freestyle run over a kicker: the player taps at the stunt's perfect zone and, when
-	/// released, lands the trick and is scored by the stunt calculator; held through the landing,
-	/// the same stunt crashes the rider and the player's result is a crash.
+	/// A run over a kicker in the stunt modes (Freestyle, Speed and Style): the player taps at the
+	/// stunt's perfect zone and, when released, lands the trick and is scored by the stunt
+	/// calculator, the score being the result (with the leader's time bonus in Speed and Style);
+	/// held through the landing, the same stunt crashes the rider and the player's result is a crash.
 	/// </summary>
 	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void A_stunt_released_in_the_air_is_scored_and_one_held_through_the_landing_crashes(bool release)
+	[InlineData("t1_ladder_m1", true)]
+	[InlineData("t1ch1_e1", true)]
+	[InlineData("t1_ladder_m1", false)]
+	public void A_stunt_released_in_the_air_is_scored_and_one_held_through_the_landing_crashes(string eventId, bool release)
 	{
-		Race race = RaceLevel.Start("t1_ladder_m1", RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.STUNT_UP)));
+		Race race = RaceLevel.Start(eventId, RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.STUNT_UP)));
 		RaceLevel.Ramp(101f, 3f, 10f);
 		RaceLog log = RaceLog.Create();
 		Vehicle player = race.PlayerVehicle;
@@ -65,7 +75,7 @@ public class RaceTests
 		{
 			Assert.Equal(TapZone.PERFECT, ((OnPilotPerformStuntUp)log.messages.Find(m => m is OnPilotPerformStuntUp s && ReferenceEquals(s.vehicle, player))).zone);
 			Assert.True(score.score > 0f);
-			Assert.Equal(score.score, result.finalValue);
+			Assert.Equal(score.score + result.speedAndStyle_TimeBonus, result.finalValue);
 			Assert.False(result.crashed);
 		}
 		else
