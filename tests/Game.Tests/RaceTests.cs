@@ -4,24 +4,87 @@ using System.Reflection;
 using Analytics;
 using Game;
 using Racing;
+using Racing.Events;
 using UnityEngine;
 using Xunit;
 
 public class RaceTests
 {
 	[Fact]
-	public void A_motocross_race_started_from_its_event_runs_to_a_finish_with_a_winner_and_times()
+	public void A_motocross_race_started_from_its_event_by_the_players_tap_runs_to_a_finish_with_a_winner_and_times()
 	{
 		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+		int sc = Env.play.state.softCurrencyOwned;
+
+		// The player taps the gas as the countdown passes the start's perfect zone.
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == race.PlayerVehicle && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
+		RaceLevel.TapGas();
+		Assert.True(log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle && !m.automaticStart), "the tap did not start the player");
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
 
+		Assert.Equal(TapZone.PERFECT, Env.play.currentEventSummary.startTapZone);
 		EventResults results = Env.play.currentEventResults;
 		Assert.True(results.playerResult.finalValue > 0f);
 		Assert.True(results.opponentResult.finalValue > 0f);
 		Assert.Equal(results.playerResult.finalValue <= results.opponentResult.finalValue, results.playerResult.won);
 		Assert.NotEqual(results.playerResult.won, results.opponentResult.won);
 		Assert.Same(results, Env.play.currentEventSummary.eventResults);
+
+		// FinishEvent pays the event's reward for the outcome (the reference's 100 SC for a win, 10
+		// for a loss), the race's own rewards (clientRewardSC) on top.
+		EventSummary summary = Env.play.currentEventSummary;
+		Assert.Equal(results.playerResult.won ? WinLose.Win : WinLose.Lose, summary.winLose);
+		Assert.Equal(results.playerResult.won ? 100 : 10, Env.play.info.GetEventReward(Env.play.currentEvent.evt, summary.winLose).SC);
+		Assert.True(Env.play.state.softCurrencyOwned - sc >= (results.playerResult.won ? 100 : 10) + summary.clientRewardSC, "the reward was not paid");
+	}
+
+	/// <summary>
+	/// A run over a kicker in the stunt modes (Freestyle, Speed and Style): the player taps at the
+	/// stunt's perfect zone and, when released, lands the trick and is scored by the stunt
+	/// calculator, the score being the result (with the leader's time bonus in Speed and Style);
+	/// held through the landing, the same stunt crashes the rider and the player's result is a crash.
+	/// </summary>
+	[Theory]
+	[InlineData("t1_ladder_m1", true)]
+	[InlineData("t1ch1_e1", true)]
+	[InlineData("t1_ladder_m1", false)]
+	public void A_stunt_released_in_the_air_is_scored_and_one_held_through_the_landing_crashes(string eventId, bool release)
+	{
+		Race race = RaceLevel.Start(eventId, RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.STUNT_UP)));
+		RaceLevel.Ramp(101f, 3f, 10f);
+		RaceLog log = RaceLog.Create();
+		Vehicle player = race.PlayerVehicle;
+
+		// (The vehicles are compared by reference: once the post-race level is loaded they are destroyed.)
+		// The tricks line hands on the player's taps as PhaseInput, with their precision (0: perfect).
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.STUNT), 1500), "no stunt zone");
+		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+		Assert.True(FrameLoop.RunUntil(() => player.GetComponent<VehiclePh>().GetStuntProgress() > 0.75f, 300), "no stunt");
+		if (release)
+		{
+			UIManager.HUDManager.OnZoneTapped(PhaseInput.RELEASE_FOR_ENDLESS);
+		}
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+
+		OnStuntScoreAcheived score = (OnStuntScoreAcheived)log.messages.Find(m => m is OnStuntScoreAcheived s && ReferenceEquals(s.vehicle, player));
+		EventResults.PilotResult result = Env.play.currentEventResults.playerResult;
+		if (release)
+		{
+			Assert.Equal(TapZone.PERFECT, ((OnPilotPerformStuntUp)log.messages.Find(m => m is OnPilotPerformStuntUp s && ReferenceEquals(s.vehicle, player))).zone);
+			Assert.True(score.score > 0f);
+			Assert.Equal(score.score + result.speedAndStyle_TimeBonus, result.finalValue);
+			Assert.False(result.crashed);
+		}
+		else
+		{
+			Assert.Null(score);
+			Assert.True(log.Has<OnVehicleDummyCrashBegins>(m => ReferenceEquals(m.vehicle, player) && m.crashReason == StuntCrashReason.LATE_INPUT));
+			Assert.True(result.crashed);
+			Assert.False(result.won);
+		}
 	}
 }
 
@@ -63,6 +126,17 @@ static class RaceLevel
 		nodes.Add(At(length, PathFlag.FINISH));
 		nodes.Add(At(length + 40f));
 		return nodes.ToArray();
+	}
+
+	/// <summary>A kicker of the level: a slope rising along x to its lip, as high as given, then a drop.</summary>
+	public static void Ramp(float lipX, float height, float length)
+	{
+		GameObject ramp = new GameObject("Ramp");
+		ramp.transform.position = new Vector3(lipX - length / 2f, height / 2f, 0f);
+		ramp.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(height, length) * Mathf.Rad2Deg);
+		BoxCollider box = ramp.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, -0.5f, 0f);
+		box.size = new Vector3(Mathf.Sqrt(length * length + height * height), 1f, 200f);
 	}
 
 	/// <summary>
@@ -204,6 +278,47 @@ static class RaceLevel
 		top.OpponentResulsInfoLabel = Widget<UILabel>(top.transform, "OpponentResult");
 		top.OpponentInfoLabels = new[] { Widget<UILabel>(top.transform, "Opponent1"), Widget<UILabel>(top.transform, "Opponent2"), Widget<UILabel>(top.transform, "Opponent3") };
 		hud.hudTopPlate = top;
+		hud.tutorialPanel = Widget<TutorialPanel>(root.transform, "TutorialPanel");
+		hud.tutorialPanel.OwnFader = hud.tutorialPanel.gameObject.AddComponent<TutorialPointFader>();
+		hud.tutorialPanel.OwnPanel = Widget<UIPanel>(hud.tutorialPanel.transform, "Panel");
+		hud.tutorialPanel.FullscreenBlocker = Widget<ButtonHelper>(hud.tutorialPanel.transform, "FullscreenBlocker");
 		root.AddComponent<UIManager>();
+		Hud = hud;
 	}
+
+	public static HUDManager2 Hud;
+
+	/// <summary>The player's tap on the HUD's gas button, pressed and released.</summary>
+	public static void TapGas()
+	{
+		Hud.GasButton.gameObject.SendMessage("OnPress", true);
+		Hud.GasButton.gameObject.SendMessage("OnPress", false);
+	}
+}
+
+/// <summary>The race's messages as they are broadcast, kept for the tests to look at.</summary>
+class RaceLog : MonoBehaviour
+{
+	public readonly List<object> messages = new List<object>();
+
+	public static RaceLog Create()
+	{
+		return new GameObject("RaceLog").AddComponent<RaceLog>();
+	}
+
+	public bool Has<T>(Predicate<T> match)
+	{
+		return messages.Exists(m => m is T && match((T)m));
+	}
+
+	void OnPilotPassingTapZone(OnPilotPassingTapZone msg) { messages.Add(msg); }
+	void OnPilotPerformStart(OnPilotPerformStart msg) { messages.Add(msg); }
+	void OnPilotChangesPhase(OnPilotChangesPhase msg) { messages.Add(msg); }
+	void OnVehicleNavPerformFinish(OnVehicleNavPerformFinish msg) { messages.Add(msg); }
+	void OnStuntScoreAcheived(OnStuntScoreAcheived msg) { messages.Add(msg); }
+	void OnPilotPerformStuntUp(OnPilotPerformStuntUp msg) { messages.Add(msg); }
+	void OnPilotPerformCrash(OnPilotPerformCrash msg) { messages.Add(msg); }
+	void OnVehicleDummyCrashBegins(OnVehicleDummyCrashBegins msg) { messages.Add(msg); }
+	void OnVehicleDummyLanded(OnVehicleDummyLanded msg) { messages.Add(msg); }
+	void OnPilotPerformStepUpLanding(OnPilotPerformStepUpLanding msg) { messages.Add(msg); }
 }
