@@ -28,6 +28,9 @@ public static class ScreenBuilder
 		Child(Child(messages, "AnchorMessageBox"), "Panel", typeof(UIPanel));
 		Child(Child(Child(messages, "AnchorMessageBox"), "PanelGB"), "GrayBackground", typeof(UISprite));
 		foreach (Type t in plates) Fill(Child(root, t.Name), t, 0);
+		SkillParametersPlate skillPlate = Screen<SkillParametersPlate>(root);
+		skillPlate.ParameterPlate.transform.SetParent(skillPlate.OwnCamera.transform, false);
+		skillPlate.OwnCamera.gameObject.SetActive(false);
 		foreach (Type t in typeof(GUIScreen).Assembly.GetTypes())
 			if (typeof(GUIScreen).IsAssignableFrom(t) && t != typeof(GUIScreen) && !t.IsAbstract) Fill(Child(root, t.Name), t, 0);
 		BikeShopScreen shop = Screen<BikeShopScreen>(root);
@@ -36,6 +39,18 @@ public static class ScreenBuilder
 		EnergyScreen energy = Screen<EnergyScreen>(root);
 		energy.PrefabPVE = Prefab(typeof(EnergyScreenPVE));
 		energy.PrefabPVP = Prefab(typeof(EnergyScreenPVP));
+		UpgradesScreen upgrades = Screen<UpgradesScreen>(root);
+		upgrades.upgradeButtons = new UIBottomButton[6];
+		upgrades.scrollButtons.Dividors = new Transform[6];
+		for (int i = 0; i < 6; i++)
+		{
+			GameObject button = Child(upgrades.scrollButtons.gameObject, "Button" + i, typeof(UIEventListener), typeof(BoxCollider));
+			upgrades.upgradeButtons[i] = (UIBottomButton)Fill(button, typeof(UIBottomButton), 1);
+			Child(button, "LabelText", typeof(UILabel));
+			upgrades.scrollButtons.Dividors[i] = Child(upgrades.scrollButtons.gameObject, "Dividor" + i).transform;
+		}
+		upgrades.scrollButtons.Buttons = upgrades.upgradeButtons;
+		upgrades.ratingDelta.gameObject.AddComponent<UILabel>();
 		root.AddComponent<UIManager>();
 		root.SetActive(true);
 		FrameLoop.Run(2);

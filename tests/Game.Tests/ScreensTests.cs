@@ -69,4 +69,40 @@ public class ScreensTests
 		Assert.Equal("Rider42", Env.play.info.GetNickname());
 		Assert.True(content == null);
 	}
+
+	[Fact]
+	public void The_upgrades_screen_buys_and_fits_a_part_and_the_mechanic_sells_a_boost()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		VehicleRef alpha = Env.play.reference.Get<VehicleRef>("t1b1");
+		Env.play.PurchaseVehicle(alpha, Purchase.DurableBySC);
+		Env.play.SelectVehicle(Env.play.info.GetOwnedVehicleState(alpha));
+		GameObject menu = ScreenBuilder.Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		UpgradesScreen upgrades = ScreenBuilder.Screen<UpgradesScreen>(menu);
+		garage.Show();
+
+		ScreenBuilder.Click(garage.buttonUpgrades);
+		Assert.Same(upgrades, GUIManager.Instance.CurrentVisibleScreen);
+		ScreenBuilder.Tap(upgrades.upgradeButtons[1].gameObject);
+		ScreenBuilder.Click(upgrades.upgradeButtons[1]);
+		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		ScreenBuilder.Click(upgrades.buyDeliveryPlate.BuyBySoftCurrencyButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+
+		VehiclePartRef body = Env.play.reference.Get<VehiclePartRef>("part_body_2");
+		Assert.Equal(softCurrency - body.price_SC, Env.play.info.GetSoftCurrencyOwned());
+		Assert.True(Env.play.info.IsVehiclePartEquipped(Env.play.info.GetSelectedVehicle(), body));
+		Assert.EndsWith("Fitted", upgrades.UpgradeStageLabel.text);
+
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonMechanic);
+		MechanicScreen mechanic = ScreenBuilder.Screen<MechanicScreen>(UIManager.Instance.gameObject);
+		ScreenBuilder.Click(mechanic.Variant2Button);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		GameRun.Frames(1);
+
+		Assert.Equal("mech_pve_3races", Env.play.info.GetOngoingMechanicAssistance(PvMode.PvE).id);
+		Assert.False(mechanic.Variant2.activeSelf);
+		Assert.True(mechanic.BoostTimeLeftLabel.gameObject.activeSelf);
+	}
 }
