@@ -39,6 +39,7 @@ public static class ScreenBuilder
 		EnergyScreen energy = Screen<EnergyScreen>(root);
 		energy.PrefabPVE = Prefab(typeof(EnergyScreenPVE));
 		energy.PrefabPVP = Prefab(typeof(EnergyScreenPVP));
+		Screen<CustomizationCategoryScreen>(root).ElementPrefab = Prefab(typeof(CustomizationScreenElement), typeof(UIEventListener));
 		UpgradesScreen upgrades = Screen<UpgradesScreen>(root);
 		upgrades.upgradeButtons = new UIBottomButton[6];
 		upgrades.scrollButtons.Dividors = new Transform[6];

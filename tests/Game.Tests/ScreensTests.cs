@@ -105,4 +105,31 @@ public class ScreensTests
 		Assert.False(mechanic.Variant2.activeSelf);
 		Assert.True(mechanic.BoostTimeLeftLabel.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void The_customization_screens_buy_and_fit_a_jersey()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		GameObject menu = ScreenBuilder.Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		CustomizationScreen customization = ScreenBuilder.Screen<CustomizationScreen>(menu);
+		CustomizationCategoryScreen category = ScreenBuilder.Screen<CustomizationCategoryScreen>(menu);
+		garage.Show();
+
+		ScreenBuilder.Click(garage.buttonCustomize);
+		ScreenBuilder.Click(customization.ButtonJersey);
+		Assert.Same(category, GUIManager.Instance.CurrentVisibleScreen);
+		CustomizationRef jersey = Env.play.reference.Get<CustomizationRef>("cust_jersey_red");
+		foreach (CustomizationScreenElement element in category.ElementsList.GetComponentsInChildren<CustomizationScreenElement>())
+			if (element.GetCustomizationRef() == jersey) ScreenBuilder.Tap(element.gameObject);
+		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		ScreenBuilder.Click(category.CustomizationPurchasePlate.BuyBySoftCurrencyButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		ScreenBuilder.Click(category.CustomizationPurchasePlate.FitButton);
+		GameRun.Frames(1);
+
+		Assert.Equal(softCurrency - jersey.get_price_SC(), Env.play.info.GetSoftCurrencyOwned());
+		Assert.True(Env.play.info.IsCustomizationEquipped(Env.play.info.GetSelectedVehicle(), jersey));
+		Assert.True(category.CustomizationPurchasePlate.FittedObject.activeSelf);
+	}
 }
