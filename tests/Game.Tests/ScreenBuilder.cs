@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class ScreenBuilder
 {
-	static readonly Type[] plates = { typeof(Background2D), typeof(Background3D), typeof(GUIMainTopPlate), typeof(CarParametersPlate), typeof(SkillParametersPlate) };
+	static readonly Type[] plates = { typeof(Background2D), typeof(Background3D), typeof(GUIMainTopPlate), typeof(CarParametersPlate), typeof(SkillParametersPlate), typeof(TricksPreview) };
 
 	/// <summary>
 	/// The menu scene with every screen, woken as its load does, and the frames that start it run.
@@ -31,6 +31,14 @@ public static class ScreenBuilder
 		SkillParametersPlate skillPlate = Screen<SkillParametersPlate>(root);
 		skillPlate.ParameterPlate.transform.SetParent(skillPlate.OwnCamera.transform, false);
 		skillPlate.OwnCamera.gameObject.SetActive(false);
+		skillPlate.ParameterPlate.Steps = new Transform[5];
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject step = Child(skillPlate.ParameterPlate.gameObject, "Step" + i);
+			Child(step, "Green");
+			Child(step, "StepScore", typeof(UILabel));
+			skillPlate.ParameterPlate.Steps[i] = step.transform;
+		}
 		foreach (Type t in typeof(GUIScreen).Assembly.GetTypes())
 			if (typeof(GUIScreen).IsAssignableFrom(t) && t != typeof(GUIScreen) && !t.IsAbstract) Fill(Child(root, t.Name), t, 0);
 		BikeShopScreen shop = Screen<BikeShopScreen>(root);
@@ -40,6 +48,15 @@ public static class ScreenBuilder
 		energy.PrefabPVE = Prefab(typeof(EnergyScreenPVE));
 		energy.PrefabPVP = Prefab(typeof(EnergyScreenPVP));
 		Screen<CustomizationCategoryScreen>(root).ElementPrefab = Prefab(typeof(CustomizationScreenElement), typeof(UIEventListener));
+		SkillShopScreen skillShop = Screen<SkillShopScreen>(root);
+		skillShop.SkillShopElementPrefab = Prefab(typeof(SkillShopElement), typeof(UIEventListener));
+		skillShop.SkillShopElementPrefab.GetComponent<SkillShopElement>().TouchRect = skillShop.SkillShopElementPrefab.GetComponent<UIEventListener>();
+		skillShop.UpperTricksPanel.gameObject.AddComponent<UIPanel>();
+		skillShop.TopButtonSlot2.Slot = Game.TrickSlot.Slot2;
+		skillShop.TopButtonSlot3.Slot = Game.TrickSlot.Slot3;
+		SkillSelectScreen skillSelect = Screen<SkillSelectScreen>(root);
+		foreach (SkillShopEuipqPopupElement slot in new[] { skillSelect.equippedSlot1, skillSelect.equippedSlot2, skillSelect.equippedSlot3 })
+			slot.gameObject.AddComponent<ButtonHelper>();
 		UpgradesScreen upgrades = Screen<UpgradesScreen>(root);
 		upgrades.upgradeButtons = new UIBottomButton[6];
 		upgrades.scrollButtons.Dividors = new Transform[6];

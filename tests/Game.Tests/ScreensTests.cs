@@ -132,4 +132,38 @@ public class ScreensTests
 		Assert.True(Env.play.info.IsCustomizationEquipped(Env.play.info.GetSelectedVehicle(), jersey));
 		Assert.True(category.CustomizationPurchasePlate.FittedObject.activeSelf);
 	}
+
+	[Fact]
+	public void The_skill_shop_learns_and_equips_a_trick_and_skill_select_equips_a_judges_trick()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		GameObject menu = ScreenBuilder.Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		SkillShopScreen shop = ScreenBuilder.Screen<SkillShopScreen>(menu);
+		garage.Show();
+
+		ScreenBuilder.Click(garage.buttonTricks);
+		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
+		TrickRef nacNac = Env.play.reference.Get<TrickRef>("t1t1"), superman = Env.play.reference.Get<TrickRef>("t1t2");
+		foreach (SkillShopElement element in shop.ScrollList.GetComponentsInChildren<SkillShopElement>())
+			if (element.GetTrickRef() == superman) ScreenBuilder.Tap(element.gameObject);
+		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		ScreenBuilder.Click(shop.TrickInfoPlate.BuyBySCButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		ScreenBuilder.Click(shop.EquipButton);
+		ScreenBuilder.Click(shop.TopButtonSlot1.OwnButton);
+
+		Assert.Equal(softCurrency - superman.grades[0].get_price_SC(), Env.play.info.GetSoftCurrencyOwned());
+		Assert.Same(superman, Env.play.info.GetTrickAtSlot(TrickSlot.Slot1));
+
+		Env.play.currentEvent = new EventProfile { evt = Env.play.reference.Get<StaticEventRef>("t1_ladder_m1") };
+		SkillSelectScreen select = ScreenBuilder.Screen<SkillSelectScreen>(menu);
+		select.Show();
+		ScreenBuilder.Click(select.judgesSlot1.ButtonEquip);
+		ScreenBuilder.Click(select.equippedSlot1.GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(select.ButtonApply);
+
+		Assert.Same(nacNac, Env.play.info.GetTrickAtSlot(TrickSlot.Slot1));
+		Assert.Equal(nacNac.name, select.equippedSlot1.TrickName.text);
+	}
 }
