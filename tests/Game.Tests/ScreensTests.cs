@@ -166,4 +166,26 @@ public class ScreensTests
 		Assert.Same(nacNac, Env.play.info.GetTrickAtSlot(TrickSlot.Slot1));
 		Assert.Equal(nacNac.name, select.equippedSlot1.TrickName.text);
 	}
+
+	[Fact]
+	public void The_energy_screen_from_the_top_plate_refills_spent_energy_for_hard_currency()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		Env.play.StartEvent(Env.play.reference.Get<StaticEventRef>("t1_story_m2"));
+		int spent = Env.play.info.GetResources().pveEnergy, hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		GameObject menu = ScreenBuilder.Menu();
+		EnergyScreen energy = ScreenBuilder.Screen<EnergyScreen>(menu);
+
+		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.EnergyButton);
+		Assert.Same(energy, GUIManager.Instance.CurrentVisibleScreen);
+		EnergyScreenPVE plate = energy.GetComponentInChildren<EnergyScreenPVE>();
+		ScreenBuilder.Click(plate.BuyButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		GameRun.Frames(1);
+
+		Assert.True(spent < Env.play.info.GetResourcesCaps().pveEnergy);
+		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy, Env.play.info.GetResources().pveEnergy);
+		Assert.Equal(hardCurrency - Env.play.info.GetResourceRefillCost(ResourceType.PVEEnergy).HC, Env.play.info.GetHardCurrencyOwned());
+		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy.ToString(), plate.EnergyCount.text);
+	}
 }
