@@ -188,4 +188,28 @@ public class ScreensTests
 		Assert.Equal(hardCurrency - Env.play.info.GetResourceRefillCost(ResourceType.PVEEnergy).HC, Env.play.info.GetHardCurrencyOwned());
 		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy.ToString(), plate.EnergyCount.text);
 	}
+
+	[Fact]
+	public void The_bank_from_the_top_plate_sells_no_gold_when_the_store_answers_unpaid()
+	{
+		DialogBuilder.StartPastTutorial();
+		Env.play.exclusions.AddExclusion(new Game_FTBODisable());   // the bank's FTB offer plate is the offers' own test
+		GameObject menu = ScreenBuilder.Menu();
+		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
+
+		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.BuyHardCurrencyButton);
+		GameRun.Frames(1);
+		BankDialog bank = ScreenBuilder.Screen<BankDialog>(UIManager.Instance.gameObject);
+		BankPlate[] plates = bank.ScrollList.GetComponentsInChildren<BankPlate>();
+		Assert.Equal(Env.play.info.GetHardIAPs().Count, plates.Length);
+		ScreenBuilder.Tap(plates[0].gameObject);
+		Assert.True(bank.TimeBlock.activeSelf);
+		FrameLoop.RunUntil(() => !Env.netflow.HasOngoingOperation(), 1000);
+
+		Assert.Equal(hardCurrency, Env.play.info.GetHardCurrencyOwned());
+		Assert.False(Env.play.exclusions.Has<UI_SuspendPlacementBecauseIAP>());
+		Assert.False(bank.TimeBlock.activeSelf);
+		IAPResultContent result = ScreenBuilder.Screen<IAPResultContent>(UIManager.Instance.gameObject);
+		Assert.False(result.CaseOkObject.activeSelf);
+	}
 }
