@@ -337,6 +337,10 @@ public class PostRaceTests
 		screen.NextButton.OnClick();
 		Assert.Equal("GUI", Application.loadedLevelName);
 		Assert.Equal(StorylineDialogueWrapper.StoryType.PostRaceWin, StorylineScreen.TypeOfStory);
+		// The menus' level opens on the storyline.
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(StorylineScreen), typeof(Background2D), typeof(Background3D));
+		GameRun.Frames(2);
+		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
 		DialogBuilder.NoErrors();
 	}
 }
