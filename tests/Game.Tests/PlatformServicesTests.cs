@@ -34,18 +34,7 @@ public class PlatformServicesTests
 
 	static GameObject Child(GameObject parent, string path)
 	{
-		Transform t = parent.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = t.Find(name);
-			if (null == next)
-			{
-				next = new GameObject(name).transform;
-				next.parent = t;
-			}
-			t = next;
-		}
-		return t.gameObject;
+		return DialogBuilder.Child(parent, path);
 	}
 
 	/// <summary>
