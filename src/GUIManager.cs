@@ -247,6 +247,11 @@ public class GUIManager : MonoBehaviour
             previous.Hide();
         CurrentVisibleScreen = screen;
         screen.ShowFrom(previous, backward);
+
+        // The tutorial girl's tooltip for this screen shows over it until closed, which marks it done.
+        Game.UI_TutorialGirlTooltip tooltip = null == Env.play ? null : Env.play.exclusions.Get<Game.UI_TutorialGirlTooltip>();
+        if (null != tooltip && GetScreen(tooltip.screen) == screen)
+            UIMessages.CreateTutorialGirlMessage(tooltip, tooltip.textLocalized, tooltip.onClosed);
     }
 
     private void Register(GUIScreen screen)

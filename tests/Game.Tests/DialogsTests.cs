@@ -340,3 +340,64 @@ public class PostRaceTests
 		DialogBuilder.NoErrors();
 	}
 }
+
+public class TutorialPanelTests
+{
+	[Fact]
+	public void The_tutorial_race_start_shows_its_popup_on_the_hud_until_tapped_and_the_garage_shows_the_tutorial_girl_tooltip_once()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		// The second tutorial race, as the first one's finish hands on to it.
+		Env.play.SaveTutorialState(TutorialState.RACING_RACE_2_WITH_TRIVIAL_OPPONENT);
+		Env.play.tutorial.HandleState(TutorialState.RACING_RACE_2_WITH_TRIVIAL_OPPONENT);
+		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == Env.play.currentEvent.evt.track.trackPrefab, 100));
+		// The race's UI root holds the HUD in place of the menus' GUIManager.
+		GameObject hudRoot = DialogBuilder.Scene();
+		Object.DestroyImmediate(hudRoot.GetComponent<GUIManager>());
+		TutorialPanel panel = ((HUDManager2)DialogBuilder.Add(hudRoot, typeof(HUDManager2))).tutorialPanel;
+		DialogBuilder.Wake(hudRoot);
+		GameRun.Frames(2);
+		Assert.False(TutorialPanel.IsShown());
+
+		// What the start phase calls on the countdown.
+		Race_ExplainStart start = Env.play.exclusions.Get<Race_ExplainStart>();
+		start.onPlayerCountdown(3);
+		GameRun.Frames(2);
+		Assert.True(TutorialPanel.IsShown());
+		Assert.True(panel.PopUp2.activeSelf);
+		Assert.False(panel.PopUp1_1.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		panel.FullscreenBlocker.OnClick();
+		Assert.False(TutorialPanel.IsShown());
+		Assert.Equal(1f, Time.timeScale);
+
+		start.onPlayerCountdown(0);
+		Assert.Equal(TutorialPanel.Preset_Race2Start.text, panel.UpperMessageLabel.text);
+		Assert.True(panel.UpperMessageBackground.gameObject.activeSelf);
+		Assert.True(panel.FullscreenBlocker.gameObject.activeSelf);
+		GameRun.Frames(30);
+		Assert.False(panel.FullscreenBlocker.gameObject.activeSelf);
+		start.onPlayerGasStarted();
+		Assert.False(TutorialPanel.IsShown());
+		DialogBuilder.NoErrors();
+		Object.DestroyImmediate(hudRoot);
+
+		// After the stunts race the garage tells what comes next, once.
+		Env.play.SaveTutorialState(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
+		Env.play.tutorial.HandleState(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(Background2D), typeof(Background3D));
+		GameRun.Frames(2);
+		SafeHouseScreen home = DialogBuilder.Screen<SafeHouseScreen>();
+		Assert.Null(DialogBuilder.ShownBox());
+		home.ButtonNext.OnClick();
+		Assert.Same(GUIManager.Instance.GarageScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Transform girl = DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialGirlContent");
+		Assert.Contains("Keep practicing", girl.FindChild("Text").GetComponent<UILabel>().text);
+		Assert.False(Env.play.exclusions.IsEmphasized(UIElement.GARAGE_NEXT_BTN));
+		girl.FindChild("ButtonOk").GetComponent<ButtonHelper>().OnClick();
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.True(Env.play.exclusions.IsEmphasized(UIElement.GARAGE_NEXT_BTN));
+		Assert.False(Env.play.exclusions.Has<UI_TutorialGirlTooltip>());
+		DialogBuilder.NoErrors();
+	}
+}
