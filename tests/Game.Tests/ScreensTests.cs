@@ -69,4 +69,147 @@ public class ScreensTests
 		Assert.Equal("Rider42", Env.play.info.GetNickname());
 		Assert.True(content == null);
 	}
+
+	[Fact]
+	public void The_upgrades_screen_buys_and_fits_a_part_and_the_mechanic_sells_a_boost()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		VehicleRef alpha = Env.play.reference.Get<VehicleRef>("t1b1");
+		Env.play.PurchaseVehicle(alpha, Purchase.DurableBySC);
+		Env.play.SelectVehicle(Env.play.info.GetOwnedVehicleState(alpha));
+		GameObject menu = ScreenBuilder.Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		UpgradesScreen upgrades = ScreenBuilder.Screen<UpgradesScreen>(menu);
+		garage.Show();
+
+		ScreenBuilder.Click(garage.buttonUpgrades);
+		Assert.Same(upgrades, GUIManager.Instance.CurrentVisibleScreen);
+		ScreenBuilder.Tap(upgrades.upgradeButtons[1].gameObject);
+		ScreenBuilder.Click(upgrades.upgradeButtons[1]);
+		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		ScreenBuilder.Click(upgrades.buyDeliveryPlate.BuyBySoftCurrencyButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+
+		VehiclePartRef body = Env.play.reference.Get<VehiclePartRef>("part_body_2");
+		Assert.Equal(softCurrency - body.price_SC, Env.play.info.GetSoftCurrencyOwned());
+		Assert.True(Env.play.info.IsVehiclePartEquipped(Env.play.info.GetSelectedVehicle(), body));
+		Assert.EndsWith("Fitted", upgrades.UpgradeStageLabel.text);
+
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonMechanic);
+		MechanicScreen mechanic = ScreenBuilder.Screen<MechanicScreen>(UIManager.Instance.gameObject);
+		ScreenBuilder.Click(mechanic.Variant2Button);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		GameRun.Frames(1);
+
+		Assert.Equal("mech_pve_3races", Env.play.info.GetOngoingMechanicAssistance(PvMode.PvE).id);
+		Assert.False(mechanic.Variant2.activeSelf);
+		Assert.True(mechanic.BoostTimeLeftLabel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void The_customization_screens_buy_and_fit_a_jersey()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		GameObject menu = ScreenBuilder.Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		CustomizationScreen customization = ScreenBuilder.Screen<CustomizationScreen>(menu);
+		CustomizationCategoryScreen category = ScreenBuilder.Screen<CustomizationCategoryScreen>(menu);
+		garage.Show();
+
+		ScreenBuilder.Click(garage.buttonCustomize);
+		ScreenBuilder.Click(customization.ButtonJersey);
+		Assert.Same(category, GUIManager.Instance.CurrentVisibleScreen);
+		CustomizationRef jersey = Env.play.reference.Get<CustomizationRef>("cust_jersey_red");
+		foreach (CustomizationScreenElement element in category.ElementsList.GetComponentsInChildren<CustomizationScreenElement>())
+			if (element.GetCustomizationRef() == jersey) ScreenBuilder.Tap(element.gameObject);
+		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		ScreenBuilder.Click(category.CustomizationPurchasePlate.BuyBySoftCurrencyButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		ScreenBuilder.Click(category.CustomizationPurchasePlate.FitButton);
+		GameRun.Frames(1);
+
+		Assert.Equal(softCurrency - jersey.get_price_SC(), Env.play.info.GetSoftCurrencyOwned());
+		Assert.True(Env.play.info.IsCustomizationEquipped(Env.play.info.GetSelectedVehicle(), jersey));
+		Assert.True(category.CustomizationPurchasePlate.FittedObject.activeSelf);
+	}
+
+	[Fact]
+	public void The_skill_shop_learns_and_equips_a_trick_and_skill_select_equips_a_judges_trick()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		GameObject menu = ScreenBuilder.Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		SkillShopScreen shop = ScreenBuilder.Screen<SkillShopScreen>(menu);
+		garage.Show();
+
+		ScreenBuilder.Click(garage.buttonTricks);
+		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
+		TrickRef nacNac = Env.play.reference.Get<TrickRef>("t1t1"), superman = Env.play.reference.Get<TrickRef>("t1t2");
+		foreach (SkillShopElement element in shop.ScrollList.GetComponentsInChildren<SkillShopElement>())
+			if (element.GetTrickRef() == superman) ScreenBuilder.Tap(element.gameObject);
+		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		ScreenBuilder.Click(shop.TrickInfoPlate.BuyBySCButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		ScreenBuilder.Click(shop.EquipButton);
+		ScreenBuilder.Click(shop.TopButtonSlot1.OwnButton);
+
+		Assert.Equal(softCurrency - superman.grades[0].get_price_SC(), Env.play.info.GetSoftCurrencyOwned());
+		Assert.Same(superman, Env.play.info.GetTrickAtSlot(TrickSlot.Slot1));
+
+		Env.play.currentEvent = new EventProfile { evt = Env.play.reference.Get<StaticEventRef>("t1_ladder_m1") };
+		SkillSelectScreen select = ScreenBuilder.Screen<SkillSelectScreen>(menu);
+		select.Show();
+		ScreenBuilder.Click(select.judgesSlot1.ButtonEquip);
+		ScreenBuilder.Click(select.equippedSlot1.GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(select.ButtonApply);
+
+		Assert.Same(nacNac, Env.play.info.GetTrickAtSlot(TrickSlot.Slot1));
+		Assert.Equal(nacNac.name, select.equippedSlot1.TrickName.text);
+	}
+
+	[Fact]
+	public void The_energy_screen_from_the_top_plate_refills_spent_energy_for_hard_currency()
+	{
+		GameRun.Start(GameRun.NewDataFolder());
+		Env.play.StartEvent(Env.play.reference.Get<StaticEventRef>("t1_story_m2"));
+		int spent = Env.play.info.GetResources().pveEnergy, hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		GameObject menu = ScreenBuilder.Menu();
+		EnergyScreen energy = ScreenBuilder.Screen<EnergyScreen>(menu);
+
+		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.EnergyButton);
+		Assert.Same(energy, GUIManager.Instance.CurrentVisibleScreen);
+		EnergyScreenPVE plate = energy.GetComponentInChildren<EnergyScreenPVE>();
+		ScreenBuilder.Click(plate.BuyButton);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		GameRun.Frames(1);
+
+		Assert.True(spent < Env.play.info.GetResourcesCaps().pveEnergy);
+		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy, Env.play.info.GetResources().pveEnergy);
+		Assert.Equal(hardCurrency - Env.play.info.GetResourceRefillCost(ResourceType.PVEEnergy).HC, Env.play.info.GetHardCurrencyOwned());
+		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy.ToString(), plate.EnergyCount.text);
+	}
+
+	[Fact]
+	public void The_bank_from_the_top_plate_sells_no_gold_when_the_store_answers_unpaid()
+	{
+		DialogBuilder.StartPastTutorial();
+		Env.play.exclusions.AddExclusion(new Game_FTBODisable());   // the bank's FTB offer plate is the offers' own test
+		GameObject menu = ScreenBuilder.Menu();
+		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
+
+		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.BuyHardCurrencyButton);
+		GameRun.Frames(1);
+		BankDialog bank = ScreenBuilder.Screen<BankDialog>(UIManager.Instance.gameObject);
+		BankPlate[] plates = bank.ScrollList.GetComponentsInChildren<BankPlate>();
+		Assert.Equal(Env.play.info.GetHardIAPs().Count, plates.Length);
+		ScreenBuilder.Tap(plates[0].gameObject);
+		Assert.True(bank.TimeBlock.activeSelf);
+		FrameLoop.RunUntil(() => !Env.netflow.HasOngoingOperation(), 1000);
+
+		Assert.Equal(hardCurrency, Env.play.info.GetHardCurrencyOwned());
+		Assert.False(Env.play.exclusions.Has<UI_SuspendPlacementBecauseIAP>());
+		Assert.False(bank.TimeBlock.activeSelf);
+		IAPResultContent result = ScreenBuilder.Screen<IAPResultContent>(UIManager.Instance.gameObject);
+		Assert.False(result.CaseOkObject.activeSelf);
+	}
 }
