@@ -52,6 +52,7 @@ public class GarageScreen : GUIScreen
         UIManager.GUIManager.Background3D.OnBackgroundClick = SwitchToPreviewMode;
 
         CheckForRecommendedUpgrade();
+        UIUserOffers.CheckOffers();
     }
 
     public void Update3DBikeModel()

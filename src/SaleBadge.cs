@@ -162,7 +162,7 @@ public class SaleBadge : MonoBehaviour
         var state = State.Default;
         if ( null != _iRef )
         {
-            if ( _iRef.isOnSale )
+            if ( _iRef.get_isOnSale() )
             {
                 state = State.Sale;
             }
@@ -196,7 +196,7 @@ public class SaleBadge : MonoBehaviour
                 break;
             case State.Sale:
                 Background.color    = new Color( 0.855f, 0f, 0f, 1f );
-                Label.text          = Zenmetor.Localization.Strings.GetParticularString( "Reference", _iRef.saleTextId );
+                Label.text          = Zenmetor.Localization.Strings.GetParticularString( "Reference", _iRef.get_saleTextId() );
                 Label.color         = Color.white;
                 Background.gameObject.SetActive( true );
                 Label.gameObject.SetActive( true );

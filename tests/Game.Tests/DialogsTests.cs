@@ -401,3 +401,93 @@ public class TutorialPanelTests
 		DialogBuilder.NoErrors();
 	}
 }
+
+public class OffersTests
+{
+	static readonly List<string> exceptions = new List<string>();
+	static bool listening;
+
+	/// <summary>The whole menu scene, with exceptions its handlers log from now on collected.</summary>
+	static GameObject Menu()
+	{
+		if (!listening)
+		{
+			listening = true;
+			Debug.logMessageReceived += (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+		}
+		exceptions.Clear();
+		GameObject menu = ScreenBuilder.Menu();
+		// What the scene gives besides: the race map's PvP timer label, the bike shop's tokens panel.
+		ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		ScreenBuilder.Screen<TokensInBikeShop>(menu).gameObject.AddComponent<UIPanel>();
+		return menu;
+	}
+
+	static Transform Box()
+	{
+		return DialogBuilder.ShownBox().transform.FindChild("CenterPoint");
+	}
+
+	[Fact]
+	public void A_lost_boss_race_offers_its_bike_in_the_garage_until_left_the_shop_shows_its_patch_sale_and_the_first_time_buyer_offer_counts_down_until_withdrawn()
+	{
+		DialogBuilder.StartPastTutorial();
+		// The boss race lost, as the race ends it; its one-time offer comes up in the garage the story leads to.
+		StaticEventRef boss = Env.play.reference.Get<StaticEventRef>("t1_story_m2");
+		Env.play.currentEvent = new EventProfile { evt = boss };
+		Env.play.StartEvent(boss);
+		Env.play.FinishEvent(boss, new EventSummary { winLose = WinLose.Lose, eventResults = new Analytics.EventResults
+		{
+			playerResult = new Analytics.EventResults.PilotResult { attemptValues = new List<float>() },
+			opponentResult = new Analytics.EventResults.PilotResult { won = true, attemptValues = new List<float>() }
+		} });
+		VehicleRef bike = Env.play.reference.Get<VehicleRef>("t1b2");
+		GUIManager.SetDefaultScreen(GUIManager.GUIScreenType.Garage);
+		GameObject menu = Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		BikeShopScreen shop = ScreenBuilder.Screen<BikeShopScreen>(menu);
+
+		OneTimeOfferContent offer = Box().GetComponentInChildren<OneTimeOfferContent>();
+		Assert.Equal("33% OFF", offer.RedBadgeText.text);
+		Assert.Contains(bike.name, offer.OfferText.text);
+		ScreenBuilder.Click(offer.ButtonShowMe);
+		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
+		GameRun.Frames(10);
+		BikeShopScreenElement element = Assert.Single(shop.ScrollList.GetComponentsInChildren<BikeShopScreenElement>());
+		Assert.Same(bike, element.GetVehicle());
+		Assert.Equal("Bike Beta Sale", element.saleBadge.Label.text);
+		Assert.True(element.saleBadge.Label.gameObject.activeSelf);
+		Assert.True(shop.buyDeliveryPlate.saleTimerBadge.RootObj.activeSelf);
+		Assert.Equal("Bike Beta Sale", shop.buyDeliveryPlate.saleTimerBadge.SaleTextLabel.text);
+
+		// Back asks once more; leaving gives the offer up for good.
+		ScreenBuilder.Click(GUIManager.Instance.MainTopPlate.BackButton);
+		offer = Box().GetComponentInChildren<OneTimeOfferContent>();
+		Assert.False(offer.ButtonShowMe.gameObject.activeSelf);
+		ScreenBuilder.Click(offer.ButtonLeave);
+		Assert.Same(garage, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Null(Env.play.info.GetActiveOneTimeOffer());
+		Assert.Contains(Env.play.state.closedOffers, o => o.id == "offer_lost_t1_boss");
+
+		// The first-time buyer's offer: the garage's plate counts down and opens its message.
+		FTBOffer_Garage plate = ((GameObject)Object.Instantiate(ScreenBuilder.Prefab(typeof(FTBOffer_Garage)))).GetComponent<FTBOffer_Garage>();
+		plate.transform.parent = garage.offersPlatesController.transform;
+		garage.offersPlatesController.OffersPlates.Add(plate);
+		GameRun.Frames(10);
+		Assert.Equal(bike.icon, plate.BikeIcon.spriteName);
+		Assert.StartsWith("Beginner's sale ends in: ", plate.OfferText1Label.text);
+		ScreenBuilder.Click(plate.ownButton);
+		FTBMessageContent message = Box().GetComponentInChildren<FTBMessageContent>();
+		GameRun.Frames(1);
+		Assert.Contains(bike.name, message.DescriptionLabel.text);
+		Assert.StartsWith("ENDS IN: ", message.TimerLabel.text);
+		Assert.True(message.ButtonGoBank.gameObject.activeSelf);
+
+		// Once the offer is off, its message closes itself and the plate goes.
+		Env.play.exclusions.AddExclusion(new Game_FTBODisable());
+		GameRun.Frames(10);
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.False(plate.gameObject.activeSelf);
+		Assert.True(exceptions.Count == 0, string.Join("\n", new HashSet<string>(exceptions)));
+	}
+}
