@@ -181,7 +181,7 @@ public class BikeShopScreen : GUIScreen
 		List<VehicleRef> allVehicles = GetAllVehicles();
 		for (int i = 0; i < allVehicles.Count; i++)
 		{
-			if (Env.play.info.GetVehiclePurchaseState(allVehicles[i]) == PurchaseState.Available && allVehicles[i].isOnSale)
+			if (Env.play.info.GetVehiclePurchaseState(allVehicles[i]) == PurchaseState.Available && allVehicles[i].get_isOnSale())
 			{
 				return true;
 			}

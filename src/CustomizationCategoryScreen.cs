@@ -31,7 +31,7 @@ public class CustomizationCategoryScreen : GUIScreen
             PurchaseState ps = Env.play.info.GetCustomizationPurchaseState(vehState.vehicle, items[i]);
             if (ps == PurchaseState.Available)
             {
-                if (items[i].isOnSale)
+                if (items[i].get_isOnSale())
                 {
                     return true;
                 }

@@ -73,7 +73,7 @@ public class PricePlate : MonoBehaviour {
 	{
 		bool changed = false;
 
-		bool isOnSale = _iRef.isOnSale || Env.play.info.IsItemSoldAsOffer(_iRef);
+		bool isOnSale = _iRef.get_isOnSale() || Env.play.info.IsItemSoldAsOffer(_iRef);
 
 		if(!_prevIsOnSale.HasValue || (_prevIsOnSale.Value != isOnSale))
 		{
@@ -82,12 +82,12 @@ public class PricePlate : MonoBehaviour {
 		}
 
 		int defPrice = (ValueType.HC == ValType) ? _iRef.get_originalprice_HC() : _iRef.get_originalprice_SC();
-		int salePrice = (ValueType.HC == ValType) ? _iRef.saleprice_HC : _iRef.saleprice_SC;
+		int salePrice = (ValueType.HC == ValType) ? _iRef.get_saleprice_HC() : _iRef.get_saleprice_SC();
 
 		// An offer price replaces the sale price.
 		if(Env.play.info.IsItemSoldAsOffer(_iRef))
 		{
-			salePrice = (ValueType.HC == ValType) ? _iRef.offerprice_HC : _iRef.offerprice_SC; 
+			salePrice = (ValueType.HC == ValType) ? _iRef.get_offerprice_HC() : _iRef.get_offerprice_SC(); 
 		}
 
 		if(!_prevDefPrice.HasValue || (_prevDefPrice.Value != defPrice))

@@ -502,7 +502,7 @@ public class SkillShopScreen : GUIScreen
             if (trickGradeRef != null)
             {
                 PurchaseState purchaseState = Env.play.info.GetTrickGradePurchaseState(trickGradeRef);
-                if (purchaseState == PurchaseState.Available && trickGradeRef.isOnSale)
+                if (purchaseState == PurchaseState.Available && trickGradeRef.get_isOnSale())
                 {
                     return true;
                 }

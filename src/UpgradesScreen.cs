@@ -190,7 +190,7 @@ public class UpgradesScreen : GUIScreen
 
         if (state != PurchaseState.Available) return false;
 
-        return nextPart.isOnSale;
+        return nextPart.get_isOnSale();
     }
 
     public static bool CheckSales()

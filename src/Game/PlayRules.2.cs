@@ -20,11 +20,11 @@ namespace Game
             switch (purchase)
             {
                 case Purchase.InstantByHC:
-                    SinkCurrency(vehiclePart, ItemCategory.upgrade, CurrencyType.HC, vehiclePart.price_HC);
+                    SinkCurrency(vehiclePart, ItemCategory.upgrade, CurrencyType.HC, vehiclePart.get_price_HC());
                     InstallVehiclePart(vehicle, vehiclePart);
                     break;
                 case Purchase.DurableBySC:
-                    SinkCurrency(vehiclePart, ItemCategory.upgrade, CurrencyType.SC, vehiclePart.price_SC);
+                    SinkCurrency(vehiclePart, ItemCategory.upgrade, CurrencyType.SC, vehiclePart.get_price_SC());
                     // A delivery time of zero means the part is installed immediately, with no
                     // durable added.
                     if (vehiclePart.deliveryTime_Mins != 0)

@@ -300,14 +300,14 @@ namespace Game
 			{
 				case Purchase.InstantByHC:
 					{
-						SinkCurrency(customization, ItemCategory.customization, CurrencyType.HC, customization.price_HC);
+						SinkCurrency(customization, ItemCategory.customization, CurrencyType.HC, customization.get_price_HC());
 						InstallCustomization(vehicle, customization);
 						EquipCustomization(vehicle, customization);
 						break;
 					}
 				case Purchase.DurableBySC:
 					{
-						SinkCurrency(customization, ItemCategory.customization, CurrencyType.SC, customization.price_SC);
+						SinkCurrency(customization, ItemCategory.customization, CurrencyType.SC, customization.get_price_SC());
 						if (customization.deliveryTime_Mins != 0)
 						{
 							StartCustomizationDelivering(vehicle.vehicle, customization);

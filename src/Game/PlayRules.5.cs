@@ -155,7 +155,7 @@ public partial class PlayRules : IPlayInfo
 			if(nextWheels == null) return null;
 			// Both currencies must fall short to skip; enough of either one keeps the
 			// recommendation.
-			if(GetSoftCurrencyOwned() < nextWheels.price_SC && GetHardCurrencyOwned() < nextWheels.price_HC) return null;
+			if(GetSoftCurrencyOwned() < nextWheels.get_price_SC() && GetHardCurrencyOwned() < nextWheels.get_price_HC()) return null;
 			if(GetOngoingDurables<VehiclePartDelivery>().FirstOrDefault(i => i.vehicle == vState.vehicle.id && i.vehiclePart == nextWheels.id) != null) return null;
 			return new UpgradeRecommendation()
 			{

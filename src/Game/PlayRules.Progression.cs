@@ -480,7 +480,7 @@ namespace Game
 		public void PurchaseMechanicAssistance(MechanicAssistanceRef mechanic)
 		{
 			// Currency is taken before the assistance is assigned.
-			SinkCurrency(mechanic, ItemCategory.mechanic, CurrencyType.HC, mechanic.price_HC);
+			SinkCurrency(mechanic, ItemCategory.mechanic, CurrencyType.HC, mechanic.get_price_HC());
 			AssignMechanicAssistance(mechanic, mechanic.pvMode);			
 		}
 
@@ -773,12 +773,12 @@ namespace Game
 				case Purchase.InstantByHC:
 					// The price is multiplied by the count. For example, 3 items at 5 HC sink 15
 					// HC.
-					SinkCurrency(item, item.GetItemCategory(), CurrencyType.HC, item.price_HC * count);
+					SinkCurrency(item, item.GetItemCategory(), CurrencyType.HC, item.get_price_HC() * count);
 					PutItemsToInventory(item, count);
 					break;
 
 				case Purchase.DurableBySC:
-					SinkCurrency(item, item.GetItemCategory(), CurrencyType.SC, item.price_SC * count);
+					SinkCurrency(item, item.GetItemCategory(), CurrencyType.SC, item.get_price_SC() * count);
 					// SC purchases with a delivery time arrive later through a durable. A delivery
 					// time of zero puts the items in the inventory at once.
 					if( item.deliveryTime_Mins != 0 )
@@ -1042,12 +1042,12 @@ namespace Game
 				case Purchase.InstantByHC:
 					// Both purchase paths deliver the box at once. Only the currency and price
 					// differ.
-					SinkCurrency(mbox, ItemCategory.mbox, CurrencyType.HC, mbox.price_HC);
+					SinkCurrency(mbox, ItemCategory.mbox, CurrencyType.HC, mbox.get_price_HC());
 					PutItemToInventory(mbox);
 					break;
 
 				case Purchase.DurableBySC:
-					SinkCurrency(mbox, ItemCategory.mbox, CurrencyType.SC, mbox.price_SC);
+					SinkCurrency(mbox, ItemCategory.mbox, CurrencyType.SC, mbox.get_price_SC());
 					PutItemToInventory(mbox);
 					break;
 

@@ -582,12 +582,12 @@ namespace Game
                 case Purchase.InstantByHC:
                     return new Paycount
                     {
-                        HC = isOffer ? item.offerprice_HC : item.price_HC,
+                        HC = isOffer ? item.get_offerprice_HC() : item.get_price_HC(),
                     };
                 case Purchase.DurableBySC:
                     return new Paycount
                     {
-                        SC = isOffer ? item.offerprice_SC : item.price_SC,
+                        SC = isOffer ? item.get_offerprice_SC() : item.get_price_SC(),
                     };
                 case Purchase.FreeByRPLimit:
                     return new Paycount();
@@ -774,12 +774,12 @@ namespace Game
             switch (purchase)
             {
                 case Purchase.InstantByHC:
-                    SinkCurrency(vehicle, ItemCategory.vehicle, CurrencyType.HC, isOffer ? vehicle.offerprice_HC : vehicle.price_HC);
+                    SinkCurrency(vehicle, ItemCategory.vehicle, CurrencyType.HC, isOffer ? vehicle.get_offerprice_HC() : vehicle.get_price_HC());
                     InstallVehicle(vehicle);
                     HandleBikePurchased(vehicle);
                     break;
                 case Purchase.DurableBySC:
-                    SinkCurrency(vehicle, ItemCategory.vehicle, CurrencyType.SC, isOffer ? vehicle.offerprice_SC : vehicle.price_SC);
+                    SinkCurrency(vehicle, ItemCategory.vehicle, CurrencyType.SC, isOffer ? vehicle.get_offerprice_SC() : vehicle.get_price_SC());
                     if (vehicle.deliveryTime_Mins != 0)
                     {
                         StartVehicleDelivering(vehicle);    

@@ -758,7 +758,7 @@ namespace Game
 			{
 				case Purchase.InstantByHC:
 					// Sink HC
-					SinkCurrency(trickGrade, ItemCategory.trick, CurrencyType.HC, trickGrade.price_HC);
+					SinkCurrency(trickGrade, ItemCategory.trick, CurrencyType.HC, trickGrade.get_price_HC());
 
 					// Install new Trick
 					InstallTrickGrade(trickGrade);
@@ -766,7 +766,7 @@ namespace Game
 					break;
 				case Purchase.DurableBySC:
 					// Sink SC
-					SinkCurrency(trickGrade, ItemCategory.trick, CurrencyType.SC, trickGrade.price_SC);
+					SinkCurrency(trickGrade, ItemCategory.trick, CurrencyType.SC, trickGrade.get_price_SC());
 
 					// Install new Trick
 					if (trickGrade.deliveryTime_Mins == 0)

@@ -238,6 +238,9 @@ public class EventJobsTests
 		GameRun.Frames(1);
 		Assert.Equal(200, trick.get_price_SC());
 		Assert.Equal(1500, bike.get_price_SC());
+		int sc = Env.play.info.GetSoftCurrencyOwned();
+		Env.play.PurchaseTrickGrade(trick, Purchase.DurableBySC);
+		Assert.Equal(sc - 200, Env.play.info.GetSoftCurrencyOwned());
 
 		System.Threading.Thread.Sleep(2100);
 		GameRun.Frames(1);
