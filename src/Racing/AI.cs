@@ -91,7 +91,12 @@ namespace Racing
             _waitingToTap = true;
             if (msg.phase == Phase.START)
             {
+                _state = State.START;
                 RandomizeNextTapPrecission();
+            }
+            else if (_state == State.START)
+            {
+                _state = State.UNDEFINED;
             }
         }
 

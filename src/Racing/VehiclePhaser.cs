@@ -130,11 +130,6 @@ namespace Racing
 		{
 			if (phase == Phase.CRASH)
 			{
-				if (_crashPhase == null)
-				{
-					_crashPhase = gameObject.AddComponent<CrashPhase>();
-					_crashPhase.Init(_navigator.GetDistanceTraveled());
-				}
 				Enter(_crashPhase, Phase.CRASH);
 				return;
 			}
@@ -310,6 +305,11 @@ namespace Racing
 				Add(Phase.STRAIGHT, typeof(StraightPhase), distance, distance);
 				last = distance;
 			}
+
+			// Built with the others, after them: a crash entered while its vehicle's landing is being
+			// delivered (a stunt held through it) still gets that landing.
+			_crashPhase = gameObject.AddComponent<CrashPhase>();
+			_crashPhase.Init(0f);
 
 			_index = 0;
 			Enter(_entries[0].component, Phase.START);

@@ -1,4 +1,7 @@
 // Stand-in for Unity's Animation, AnimationClip and Animator with its state infos: keep the clips and parameters they are given and play nothing.
+// The one thing the Animator plays: a controller asset may list states ("states": name, tag, length, and the int parameter
+// and value whose setting enters the state, as an any-state transition would); the Animator enters such a state when the
+// parameter is set to that value, and the state's normalizedTime advances with time at the Animator's speed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -39,10 +42,30 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
+		internal List<AnimatorControllerState> states = new List<AnimatorControllerState>();
+	}
+
+	/// <summary>A state of a controller asset, entered when the int parameter is set to the value.</summary>
+	internal class AnimatorControllerState
+	{
+		public string name;
+		public string tag;
+		public float length = 1f;
+		public string parameter;
+		public int value;
 	}
 
 	public struct AnimatorStateInfo
 	{
+		internal AnimatorStateInfo(int nameHash, int tagHash, float normalizedTime, float length)
+		{
+			this.nameHash = nameHash;
+			this.tagHash = tagHash;
+			this.normalizedTime = normalizedTime;
+			this.length = length;
+			loop = false;
+		}
+
 		public int nameHash { get; }
 		public int tagHash { get; }
 		public float normalizedTime { get; }
@@ -60,9 +83,18 @@ namespace UnityEngine
 	{
 		// Replaced, never changed in place, so that a copy made by Instantiate keeps its own values.
 		Dictionary<int, object> parameters = new Dictionary<int, object>();
+		// The controller's state entered last, its normalized time when the speed last changed, and that time.
+		AnimatorControllerState state;
+		float stateTime;
+		float stateTimeAt;
+		float speedValue = 1f;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public float speed { get; set; } = 1f;
+		public float speed
+		{
+			get { return speedValue; }
+			set { stateTime = StateTime(); stateTimeAt = Time.time; speedValue = value; }
+		}
 		public int layerCount { get { return 1; } }
 
 		/// <summary>A stable hash of a state or parameter name.</summary>
@@ -81,6 +113,19 @@ namespace UnityEngine
 			Dictionary<int, object> copy = new Dictionary<int, object>(parameters);
 			copy[id] = value;
 			parameters = copy;
+			if (runtimeAnimatorController == null || !(value is int)) return;
+			AnimatorControllerState entered = runtimeAnimatorController.states.Find(s => StringToHash(s.parameter) == id && s.value == (int)value);
+			if (entered != null && entered != state)
+			{
+				state = entered;
+				stateTime = 0f;
+				stateTimeAt = Time.time;
+			}
+		}
+
+		float StateTime()
+		{
+			return state == null ? 0f : stateTime + (Time.time - stateTimeAt) * speedValue / state.length;
 		}
 
 		public void SetInteger(string name, int value) { Set(StringToHash(name), value); }
@@ -89,7 +134,10 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { Set(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { Set(id, value); }
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return state == null ? new AnimatorStateInfo() : new AnimatorStateInfo(StringToHash(state.name), StringToHash(state.tag), StateTime(), state.length);
+		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
 		public bool IsInTransition(int layerIndex) { return false; }

@@ -321,4 +321,11 @@ class RaceLog : MonoBehaviour
 	void OnVehicleDummyCrashBegins(OnVehicleDummyCrashBegins msg) { messages.Add(msg); }
 	void OnVehicleDummyLanded(OnVehicleDummyLanded msg) { messages.Add(msg); }
 	void OnPilotPerformStepUpLanding(OnPilotPerformStepUpLanding msg) { messages.Add(msg); }
+	void OnVehicleAnimCrashEnds(OnVehicleAnimCrashEnds msg) { messages.Add(msg); }
+	void OnVehicleAnimFinishAnimationEnded(OnVehicleAnimFinishAnimationEnded msg) { messages.Add(msg); }
+	void OnPilotDisqualified(OnPilotDisqualified msg) { messages.Add(msg); }
+	void OnRaceFinished(OnRaceFinished msg) { messages.Add(msg); }
+	void OnVehicleDummyCrashEnds(OnVehicleDummyCrashEnds msg) { messages.Add(msg); }
+	void OnPilotPerformJumpTakeoff(OnPilotPerformJumpTakeoff msg) { messages.Add(msg); }
+	void OnPilotPerformJumpLanding(OnPilotPerformJumpLanding msg) { messages.Add(msg); }
 }
