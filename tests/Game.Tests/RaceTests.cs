@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Analytics;
 using Game;
@@ -38,6 +39,89 @@ public class RaceTests
 		Assert.Equal(results.playerResult.won ? WinLose.Win : WinLose.Lose, summary.winLose);
 		Assert.Equal(results.playerResult.won ? 100 : 10, Env.play.info.GetEventReward(Env.play.currentEvent.evt, summary.winLose).SC);
 		Assert.True(Env.play.state.softCurrencyOwned - sc >= (results.playerResult.won ? 100 : 10) + summary.clientRewardSC, "the reward was not paid");
+	}
+
+	/// <summary>
+	/// The opponent taps its start (its precision set to perfect, as the game's cheat setting
+	/// does) while the player never taps and starts late; the opponent crosses the line first and
+	/// its result is its time, the player's coming as much later as the player crossed after it.
+	/// </summary>
+	[Fact]
+	public void The_AI_opponent_taps_its_start_and_crosses_the_line_first_with_its_time()
+	{
+		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+		Vehicle player = race.PlayerVehicle, opponent = race.OpponentVehicle;
+		opponent.GetComponent<ChallengerAI>().OverridePrecission = TapZone.PERFECT;
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+
+		Assert.True(log.Has<OnPilotPerformStart>(m => ReferenceEquals(m.vehicle, opponent) && !m.automaticStart && m.zone == TapZone.PERFECT), "the opponent did not tap its start");
+		Assert.True(log.Has<OnPilotPerformStart>(m => ReferenceEquals(m.vehicle, player) && m.automaticStart));
+		EventResults results = Env.play.currentEventResults;
+		Assert.True(results.opponentResult.won);
+		Assert.True(results.opponentResult.finalValue > 0f);
+		float opponentAt = log.TimeOf<OnVehicleNavPerformFinish>(m => ReferenceEquals(m.vehicle, opponent));
+		float playerAt = log.TimeOf<OnVehicleNavPerformFinish>(m => ReferenceEquals(m.vehicle, player));
+		Assert.True(opponentAt < playerAt, "the opponent did not cross the line first");
+		Assert.Equal(playerAt - opponentAt, results.playerResult.finalValue - results.opponentResult.finalValue, 3);
+	}
+
+	/// <summary>
+	/// A Motocross run over a kicker's jump: the player taps at the jump's perfect zone, takes off
+	/// over the ramp, lands the jump beyond it and rides on to the finish.
+	/// </summary>
+	[Fact]
+	public void A_motocross_jump_over_a_kicker_lands_and_rides_on_to_the_finish()
+	{
+		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.JUMP_UP)));
+		RaceLevel.Ramp(101f, 3f, 10f);
+		RaceLog log = RaceLog.Create();
+		Vehicle player = race.PlayerVehicle;
+
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.JUMP), 1500), "no jump zone");
+		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+		float highest = 0f;
+		Assert.True(FrameLoop.RunUntil(() => { highest = Mathf.Max(highest, player.transform.position.y); return log.Has<OnPilotPerformJumpLanding>(m => m.vehicle == player); }, 300), "the jump did not land");
+		Assert.True(highest > 3f, "the bike did not fly off the kicker's lip");
+		Assert.True(player.transform.position.x > 101f);
+		Assert.Equal(TapZone.PERFECT, ((OnPilotPerformJumpLanding)log.messages.Find(m => m is OnPilotPerformJumpLanding l && l.vehicle == player)).zone);
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+		Assert.True(log.Has<OnVehicleNavPerformFinish>(m => ReferenceEquals(m.vehicle, player)));
+		Assert.True(Env.play.currentEventResults.playerResult.finalValue > 0f);
+	}
+
+	/// <summary>
+	/// A Step Up run: each rider jumps the step-up on two attempts, the player tapping the first
+	/// at its perfect zone and leaving the second untapped; the race ends when the player's finish
+	/// animation of the last attempt has played, and each rider's result is its highest jump, the
+	/// higher one winning.
+	/// </summary>
+	[Fact]
+	public void A_step_up_race_is_decided_by_each_riders_highest_of_two_jumps()
+	{
+		Race race = RaceLevel.Start("t1_expo_m2", RaceLevel.Straight(120f, RaceLevel.At(60f, PathFlag.STEP_UP_JUMP)));
+		RaceLog log = RaceLog.Create();
+		Vehicle player = race.PlayerVehicle, opponent = race.OpponentVehicle;
+
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.STEP_UP), 1500), "no step-up zone");
+		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+
+		Assert.True(log.Has<OnVehicleAnimFinishAnimationEnded>(m => ReferenceEquals(m.vehicle, player)));
+		List<float> jumps = log.messages.OfType<OnPilotPerformStepUpLanding>().Where(m => ReferenceEquals(m.vehicle, player)).Select(m => m.jumpHeight).ToList();
+		List<float> opponentJumps = log.messages.OfType<OnPilotPerformStepUpLanding>().Where(m => ReferenceEquals(m.vehicle, opponent)).Select(m => m.jumpHeight).ToList();
+		Assert.Equal(2, jumps.Count);
+		Assert.Equal(2, opponentJumps.Count);
+		Assert.True(jumps[0] > jumps[1], "the perfect tap did not jump higher");
+
+		EventResults results = Env.play.currentEventResults;
+		Assert.Equal(jumps, results.playerResult.attemptValues);
+		Assert.Equal(jumps[0], results.playerResult.finalValue);
+		Assert.Equal(opponentJumps.Max(), results.opponentResult.finalValue);
+		Assert.Equal(results.playerResult.finalValue >= results.opponentResult.finalValue, results.playerResult.won);
 	}
 
 	/// <summary>
@@ -82,6 +166,8 @@ public class RaceTests
 		{
 			Assert.Null(score);
 			Assert.True(log.Has<OnVehicleDummyCrashBegins>(m => ReferenceEquals(m.vehicle, player) && m.crashReason == StuntCrashReason.LATE_INPUT));
+			// The crash ends once the rider's ragdoll has come to rest.
+			Assert.True(log.Has<OnPilotPerformCrash>(m => ReferenceEquals(m.vehicle, player)), "the crash did not end");
 			Assert.True(result.crashed);
 			Assert.False(result.won);
 		}
@@ -300,6 +386,7 @@ static class RaceLevel
 class RaceLog : MonoBehaviour
 {
 	public readonly List<object> messages = new List<object>();
+	readonly List<float> times = new List<float>();
 
 	public static RaceLog Create()
 	{
@@ -311,21 +398,33 @@ class RaceLog : MonoBehaviour
 		return messages.Exists(m => m is T && match((T)m));
 	}
 
-	void OnPilotPassingTapZone(OnPilotPassingTapZone msg) { messages.Add(msg); }
-	void OnPilotPerformStart(OnPilotPerformStart msg) { messages.Add(msg); }
-	void OnPilotChangesPhase(OnPilotChangesPhase msg) { messages.Add(msg); }
-	void OnVehicleNavPerformFinish(OnVehicleNavPerformFinish msg) { messages.Add(msg); }
-	void OnStuntScoreAcheived(OnStuntScoreAcheived msg) { messages.Add(msg); }
-	void OnPilotPerformStuntUp(OnPilotPerformStuntUp msg) { messages.Add(msg); }
-	void OnPilotPerformCrash(OnPilotPerformCrash msg) { messages.Add(msg); }
-	void OnVehicleDummyCrashBegins(OnVehicleDummyCrashBegins msg) { messages.Add(msg); }
-	void OnVehicleDummyLanded(OnVehicleDummyLanded msg) { messages.Add(msg); }
-	void OnPilotPerformStepUpLanding(OnPilotPerformStepUpLanding msg) { messages.Add(msg); }
-	void OnVehicleAnimCrashEnds(OnVehicleAnimCrashEnds msg) { messages.Add(msg); }
-	void OnVehicleAnimFinishAnimationEnded(OnVehicleAnimFinishAnimationEnded msg) { messages.Add(msg); }
-	void OnPilotDisqualified(OnPilotDisqualified msg) { messages.Add(msg); }
-	void OnRaceFinished(OnRaceFinished msg) { messages.Add(msg); }
-	void OnVehicleDummyCrashEnds(OnVehicleDummyCrashEnds msg) { messages.Add(msg); }
-	void OnPilotPerformJumpTakeoff(OnPilotPerformJumpTakeoff msg) { messages.Add(msg); }
-	void OnPilotPerformJumpLanding(OnPilotPerformJumpLanding msg) { messages.Add(msg); }
+	/// <summary>The time at which the first matching message was broadcast.</summary>
+	public float TimeOf<T>(Predicate<T> match)
+	{
+		return times[messages.FindIndex(m => m is T && match((T)m))];
+	}
+
+	void Add(object msg)
+	{
+		messages.Add(msg);
+		times.Add(Time.time);
+	}
+
+	void OnPilotPassingTapZone(OnPilotPassingTapZone msg) { Add(msg); }
+	void OnPilotPerformStart(OnPilotPerformStart msg) { Add(msg); }
+	void OnPilotChangesPhase(OnPilotChangesPhase msg) { Add(msg); }
+	void OnVehicleNavPerformFinish(OnVehicleNavPerformFinish msg) { Add(msg); }
+	void OnStuntScoreAcheived(OnStuntScoreAcheived msg) { Add(msg); }
+	void OnPilotPerformStuntUp(OnPilotPerformStuntUp msg) { Add(msg); }
+	void OnPilotPerformCrash(OnPilotPerformCrash msg) { Add(msg); }
+	void OnVehicleDummyCrashBegins(OnVehicleDummyCrashBegins msg) { Add(msg); }
+	void OnVehicleDummyLanded(OnVehicleDummyLanded msg) { Add(msg); }
+	void OnPilotPerformStepUpLanding(OnPilotPerformStepUpLanding msg) { Add(msg); }
+	void OnVehicleAnimCrashEnds(OnVehicleAnimCrashEnds msg) { Add(msg); }
+	void OnVehicleAnimFinishAnimationEnded(OnVehicleAnimFinishAnimationEnded msg) { Add(msg); }
+	void OnPilotDisqualified(OnPilotDisqualified msg) { Add(msg); }
+	void OnRaceFinished(OnRaceFinished msg) { Add(msg); }
+	void OnVehicleDummyCrashEnds(OnVehicleDummyCrashEnds msg) { Add(msg); }
+	void OnPilotPerformJumpTakeoff(OnPilotPerformJumpTakeoff msg) { Add(msg); }
+	void OnPilotPerformJumpLanding(OnPilotPerformJumpLanding msg) { Add(msg); }
 }
