@@ -6,9 +6,9 @@ using Zenmetor.Localization;
 
 /// <summary>
 /// Message box listing what a mystery box may hold, with the box's own actions: Open for a box the
-/// player has, or Buy for a box on sale (and for its discounted multi-box, when there is one). Once
-/// the box is opened or bought the message box closes and the caller's action runs; the dropped
-/// items arrive as notifications.
+/// player has, or Buy for a box on sale (and for its discounted multi-box, when there is one). A
+/// bought box is offered for opening; once the box is opened the message box closes and the caller's
+/// action runs; the dropped items arrive as notifications.
 /// </summary>
 public class MysteryBoxContent : MonoBehaviour
 {
@@ -177,11 +177,13 @@ public class MysteryBoxContent : MonoBehaviour
 			null);
 	}
 
+	/// <summary>
+	/// The bought box is the player's now, so the message box turns to its Open button.
+	/// </summary>
 	private void DoBuy(MysteryBoxRef box, Purchase purchase)
 	{
 		Env.play.PurchaseMysteryBox(box, purchase);
-		_ownMBox.Close();
-		_afterUse();
+		InitForOpen(box, _afterUse, _ownMBox);
 	}
 
 	private static void SetActive(GameObject go, bool active)

@@ -3,7 +3,9 @@ using UnityEngine;
 
 public class UISprite : UIWidget
 {
-	public UIAtlas atlas { get; set; }
+	// Serialized under NGUI's own field name, so a prefab can name its atlas.
+	[SerializeField] UIAtlas mAtlas;
+	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 	public string spriteName { get; set; }
 
 	/// <summary>The atlas's entry for the sprite name, or null.</summary>

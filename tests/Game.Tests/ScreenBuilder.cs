@@ -12,6 +12,8 @@ using UnityEngine;
 public static class ScreenBuilder
 {
 	static readonly Type[] plates = { typeof(Background2D), typeof(Background3D), typeof(GUIMainTopPlate), typeof(CarParametersPlate), typeof(SkillParametersPlate), typeof(TricksPreview) };
+	/// <summary>The scene's icon atlas, given to every sprite: it holds an entry for each item's icon.</summary>
+	static UIAtlas atlas;
 
 	/// <summary>
 	/// The menu scene with every screen, woken as its load does, and the frames that start it run.
@@ -22,6 +24,8 @@ public static class ScreenBuilder
 		root.SetActive(false);
 		root.AddComponent<UIRoot>();
 		root.AddComponent<GUIManager>();
+		atlas = Child(root, "Atlas", typeof(UIAtlas)).GetComponent<UIAtlas>();
+		foreach (Game.ItemRef icon in Env.play.reference.GetAll<Game.ItemRef>()) atlas.spriteList.Add(new UIAtlas.Sprite { name = icon.icon });
 		GameObject camera = Child(root, "Camera", typeof(Camera), typeof(UICamera));
 		Child(Child(Child(Child(camera, "BackgroundTouch"), "AnchorCenter"), "Panel"), "TouchableRect", typeof(UIEventListener), typeof(BoxCollider));
 		GameObject messages = Child(root, "MessagesCamera", typeof(Camera), typeof(UICamera));
@@ -69,6 +73,14 @@ public static class ScreenBuilder
 		}
 		upgrades.scrollButtons.Buttons = upgrades.upgradeButtons;
 		upgrades.ratingDelta.gameObject.AddComponent<UILabel>();
+		Screen<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		GameObject card = Prefab(typeof(PVPItemCard));
+		foreach (PVPItemCardBase variant in card.GetComponentsInChildren<PVPItemCardBase>(true)) variant.gameObject.AddComponent<UIEventListener>();
+		PVPItemCard_InventoryItem item = card.GetComponent<PVPItemCard>().CardInventoryItem;
+		item.Price.transform.SetParent(item.ButtonBuy.transform, false);
+		Screen<PVPConsumablesScreen>(root).ItemCardPrefab = card;
+		Screen<PVPMyPrizesScreen>(root).ElementPrefab = card;
+		Screen<PVPLeaderboardsScreen>(root).ElementPrefab = Prefab(typeof(PVPLeaderboardsElement));
 		root.AddComponent<UIManager>();
 		root.SetActive(true);
 		FrameLoop.Run(2);
@@ -118,13 +130,16 @@ public static class ScreenBuilder
 	/// <summary>
 	/// Adds the component and gives each of its unset widget fields (GameObject, Transform, or a
 	/// concrete component other than a screen) a child of that name, filled the same way, a few
-	/// levels deep; a renderer gets a material. Other serialized fields get what Unity's serializer gives
-	/// them when unset: "" for a string, an empty array or list, a new object of a serializable class.
+	/// levels deep; a renderer gets a material, a sprite the atlas, a countdown its label. Other
+	/// serialized fields get what Unity's serializer gives them when unset: "" for a string, an empty
+	/// array or list, a new object of a serializable class.
 	/// </summary>
 	static Component Fill(GameObject go, Type type, int depth)
 	{
 		Component component = go.GetComponent(type) ?? go.AddComponent(type);
 		if (component is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);
+		if (component is UISprite sprite) sprite.atlas = atlas;
+		if (component is SelfCountdownLabel && go.GetComponent<UILabel>() == null) go.AddComponent<UILabel>();
 		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -212,4 +212,103 @@ public class ScreensTests
 		IAPResultContent result = ScreenBuilder.Screen<IAPResultContent>(UIManager.Instance.gameObject);
 		Assert.False(result.CaseOkObject.activeSelf);
 	}
+
+	/// <summary>The list's card showing the item of that name, once the cards the list dropped are gone.</summary>
+	static PVPItemCard Card(Component list, string name)
+	{
+		GameRun.Frames(1);
+		foreach (PVPItemCard card in list.GetComponentsInChildren<PVPItemCard>())
+			if (card.CardInventoryItem.LabelCaption.text == name || card.CardMysteryBox.Caption.text == name) return card;
+		return null;
+	}
+
+	[Fact]
+	public void The_pvp_consumables_buy_a_boost_into_a_bike_slot_and_a_mystery_box_bought_there_is_opened()
+	{
+		DialogBuilder.StartPastTutorial();
+		GameObject menu = ScreenBuilder.Menu();
+		PVPMainScreen main = ScreenBuilder.Screen<PVPMainScreen>(menu);
+		PVPConsumablesScreen consumables = ScreenBuilder.Screen<PVPConsumablesScreen>(menu);
+		RaceMapScreen map = ScreenBuilder.Screen<RaceMapScreen>(menu);
+
+		ScreenBuilder.Click(map.ButtonPvP);
+		Assert.Same(main, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Equal(Env.play.info.GetPrizeContent(Env.play.info.GetRankedPVPNextWinStreakTier().prize)[0].item.name, main.NextWinStreakTierMainPrizeLabel.text);
+		ScreenBuilder.Click(main.ButtonMechanic);
+		Assert.Same(consumables, GUIManager.Instance.CurrentVisibleScreen);
+		ScreenBuilder.Click(consumables.ButtonGetMore);
+		ScreenBuilder.Click(consumables.InventoryShopPlate.TabBikes);
+		VehicleSocketItemRef torque = Env.play.reference.Get<VehicleSocketItemRef>("vs_torque_s");
+		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		ScreenBuilder.Click(Card(consumables.InventoryShopPlate.ElementsList, torque.name).CardInventoryItem.ButtonBuy);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		Assert.Equal(hardCurrency - torque.price_HC, Env.play.info.GetHardCurrencyOwned());
+
+		ScreenBuilder.Click(consumables.ButtonBoostBike);
+		PVPItemCard[] slots = consumables.BoostBikePlate.GetComponentsInChildren<PVPItemCard>();
+		ScreenBuilder.Tap(slots[0].CardBike.gameObject);
+		ScreenBuilder.Click(slots[0].CardBike);
+		ScreenBuilder.Click(Card(consumables.InventoryPlate.ElementsList, torque.name).CardInventoryItem.ButtonUse);
+		GameRun.Frames(1);
+
+		Assert.Same(torque, Env.play.info.GetVehicleSocketedItemsBySockets(Env.play.info.GetSelectedVehicle().vehicle)[Socket.Slot1]);
+		slots = consumables.BoostBikePlate.GetComponentsInChildren<PVPItemCard>();
+		Assert.Equal(torque.name, slots[0].CardBike.Caption.text);
+
+		MysteryBoxRef box = Env.play.reference.Get<MysteryBoxRef>("mb_b_sc");
+		ScreenBuilder.Click(consumables.ButtonGetMore);
+		ScreenBuilder.Click(Card(consumables.InventoryShopPlate.ElementsList, box.name).CardMysteryBox.ButtonContents);
+		MysteryBoxContent content = ScreenBuilder.Screen<MysteryBoxContent>(UIManager.Instance.gameObject);
+		Assert.Equal(Env.play.info.GetPrizeContent(box).Count, content.ElementsList.GetComponentsInChildren<PVPItemCard>().Length);
+		hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		ScreenBuilder.Click(content.ButtonBuy);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		Assert.Equal(hardCurrency - box.price_HC, Env.play.info.GetHardCurrencyOwned());
+		Assert.Contains(box, Env.play.info.GetInventory());
+		Assert.True(content.OpenObject.activeSelf && !content.BuyObject.activeSelf);
+		ScreenBuilder.Click(content.ButtonOpen);
+		Assert.True(FrameLoop.RunUntil(() => content == null, 1000));
+
+		Assert.DoesNotContain(box, Env.play.info.GetInventory());
+		Assert.Single(Env.play.info.GetPendingNotifications<MysteryBoxDropNotification>());
+	}
+
+	[Fact]
+	public void The_pvp_standings_say_the_offline_board_failed_and_my_prizes_use_an_energy_refill()
+	{
+		DialogBuilder.StartPastTutorial();
+		ResourceItemRef refill = Env.play.reference.Get<ResourceItemRef>("res_pve_energy");
+		Env.play.PurchaseItemToInventory(refill, 1, Purchase.InstantByHC);
+		Env.play.StartEvent(Env.play.reference.Get<StaticEventRef>("t1_story_m2"));
+		GameObject menu = ScreenBuilder.Menu();
+		PVPMainScreen main = ScreenBuilder.Screen<PVPMainScreen>(menu);
+		PVPLeaderboardsScreen standings = ScreenBuilder.Screen<PVPLeaderboardsScreen>(menu);
+		PVPMyPrizesScreen prizes = ScreenBuilder.Screen<PVPMyPrizesScreen>(menu);
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
+
+		ScreenBuilder.Click(main.ButtonPVPStandings);
+		Assert.Same(standings, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.NotNull(ScreenBuilder.Screen<TimeBlockContent>(UIManager.Instance.gameObject));
+		GameRun.Frames(100);
+		zenmetor.Telbeto.Telbeto.Instance.Think();   // the online client answers from its Think, which the offline one never calls
+		zenmetor.Telbeto.Telbeto.Instance.Think();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.Content<TimeBlockContent>());
+		MessageBox failed = DialogBuilder.ShownBox();
+		Assert.Equal("Error to leaderboards loading", failed._text.text);
+		Assert.Empty(standings.ScrollList.GetComponentsInChildren<PVPLeaderboardsElement>());
+		ScreenBuilder.Click(failed.GetCloseButton());
+
+		ScreenBuilder.Click(standings.ButtonPrizes);
+		Assert.Same(prizes, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.True(Env.play.info.GetResources().pveEnergy < Env.play.info.GetResourcesCaps().pveEnergy);
+		ScreenBuilder.Click(Card(prizes.ElementsList, refill.name).CardInventoryItem.ButtonUse);
+		GameRun.Frames(1);
+
+		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy, Env.play.info.GetResources().pveEnergy);
+		Assert.DoesNotContain(refill, Env.play.info.GetInventory());
+		Assert.Empty(prizes.ElementsList.GetComponentsInChildren<PVPItemCard>());
+		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.BackButton);
+		Assert.Same(main, GUIManager.Instance.CurrentVisibleScreen);
+	}
 }
