@@ -112,6 +112,13 @@ public class UINotificationManager
             if( UIMessages.GetMessageBoxesStackLength() != 0 )
                 return;
 
+            // A mystery box drop stays pending until its box's button marks it read.
+            if (notification is MysteryBoxDropNotification)
+            {
+                CheckMysteryBoxNotification(notification as MysteryBoxDropNotification);
+                return;
+            }
+
             if (notification is Game.TimedBonusStartNotification)
             {
                 Game.UI_ForceDailyBonusPlacement exclusion = Env.play.GetExclusion<Game.UI_ForceDailyBonusPlacement>();

@@ -105,6 +105,47 @@ public class NotificationDialogsTests
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.Empty(DialogBuilder.Errors);
 	}
+
+	[Fact]
+	public void A_mystery_box_drop_shows_its_card_until_use_collects_it_then_a_leaderboard_prize_shows_each_item_until_collected_and_leads_to_the_inventory()
+	{
+		DialogBuilder.StartPastTutorial();
+		List<string> errors = new List<string>();
+		System.Action<string, LogType> log = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Debug.logMessageReceived += log;
+		GameObject menu = ScreenBuilder.Menu();
+		VehicleSocketItemRef torque = Env.play.reference.Get<VehicleSocketItemRef>("vs_torque_s");
+		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		Env.play.state.pendingNotifications.Add(new MysteryBoxDropNotification { mysteryBox = "mb_b_sc", droppedItem = "pi_mb_bike_socket" });
+		Env.play.state.pendingNotifications.Add(new LeaderboardCompleteNotification { leaderboard = "lb_weekly", leaderboardRank = 1 });
+
+		GameRun.Frames(10);
+		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
+		PrizeContent drop = DialogBuilder.Content<PrizeContent>();
+		Assert.Equal(torque.name, drop.ItemCardOffset.GetComponentInChildren<PVPItemCard>().CardInventoryItem.LabelCaption.text);
+		Assert.DoesNotContain(torque, Env.play.info.GetInventory());
+		ScreenBuilder.Click(drop.ButtonUse);
+		Assert.Contains(torque, Env.play.info.GetInventory());
+		Assert.Empty(Env.play.info.GetPendingNotifications<MysteryBoxDropNotification>());
+
+		GameRun.Frames(10);
+		PrizesContent prizes = DialogBuilder.Content<PrizesContent>();
+		Assert.Equal(hardCurrency + 50, Env.play.info.GetHardCurrencyOwned());
+		Assert.Equal("LEADERBOARDS IS OVER", prizes.Caption.text);
+		List<string> shown = new List<string>();
+		for (int i = 0; i < 2; i++)
+		{
+			GameRun.Frames(10);
+			shown.Add(prizes.ItemName.text);
+			ScreenBuilder.Click(prizes.CollectButton);
+		}
+		GameRun.Frames(10);
+		Assert.Equal(new[] { "50 Gold", "10 Token" }, shown);
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Same(ScreenBuilder.Screen<PVPConsumablesScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
+		Debug.logMessageReceived -= log;
+		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+	}
 }
 
 public class RateMeTests

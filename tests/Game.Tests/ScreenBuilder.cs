@@ -43,6 +43,9 @@ public static class ScreenBuilder
 			Child(step, "StepScore", typeof(UILabel));
 			skillPlate.ParameterPlate.Steps[i] = step.transform;
 		}
+		// The home screen's leaderboards button is one of the bottom bar's (the screen casts it so).
+		GameObject home = Child(root, "SafeHouseScreen", typeof(SafeHouseScreen));
+		home.GetComponent<SafeHouseScreen>().ButtonLeaderboards = (UIBottomButton)Fill(Child(home, "ButtonLeaderboards"), typeof(UIBottomButton), 1);
 		foreach (Type t in typeof(GUIScreen).Assembly.GetTypes())
 			if (typeof(GUIScreen).IsAssignableFrom(t) && t != typeof(GUIScreen) && !t.IsAbstract) Fill(Child(root, t.Name), t, 0);
 		BikeShopScreen shop = Screen<BikeShopScreen>(root);

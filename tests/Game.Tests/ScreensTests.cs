@@ -190,16 +190,19 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void The_bank_from_the_top_plate_sells_no_gold_when_the_store_answers_unpaid()
+	public void The_bank_from_the_top_plate_shows_a_new_players_first_time_buyer_offer_first_until_withdrawn_and_sells_no_gold_when_the_store_answers_unpaid()
 	{
 		DialogBuilder.StartPastTutorial();
-		Env.play.exclusions.AddExclusion(new Game_FTBODisable());   // the bank's FTB offer plate is the offers' own test
 		GameObject menu = ScreenBuilder.Menu();
 		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
 
 		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.BuyHardCurrencyButton);
 		GameRun.Frames(1);
 		BankDialog bank = ScreenBuilder.Screen<BankDialog>(UIManager.Instance.gameObject);
+		FTBBankPlate ftb = bank.ScrollList.GetComponentInChildren<FTBBankPlate>();
+		Assert.Equal(0, ftb.transform.GetSiblingIndex());
+		Assert.Equal(Env.play.info.GetFTBOffer().Vehicle(Env.play.reference).icon, ftb.BikeIcon.spriteName);
+		Assert.StartsWith("Offer end's in:\n", ftb.TimerLabel.text);
 		BankPlate[] plates = bank.ScrollList.GetComponentsInChildren<BankPlate>();
 		Assert.Equal(Env.play.info.GetHardIAPs().Count, plates.Length);
 		ScreenBuilder.Tap(plates[0].gameObject);
@@ -211,6 +214,14 @@ public class ScreensTests
 		Assert.False(bank.TimeBlock.activeSelf);
 		IAPResultContent result = ScreenBuilder.Screen<IAPResultContent>(UIManager.Instance.gameObject);
 		Assert.False(result.CaseOkObject.activeSelf);
+
+		ScreenBuilder.Click(result.ButtonOk);
+
+		// Once the offer is off, the bank's list is made again without its plate.
+		Env.play.exclusions.AddExclusion(new Game_FTBODisable());
+		GameRun.Frames(2);
+		Assert.True(ftb == null);
+		Assert.Equal(plates.Length, bank.ScrollList.GetComponentsInChildren<BankPlate>().Length);
 	}
 
 	/// <summary>The list's card showing the item of that name, once the cards the list dropped are gone.</summary>
