@@ -77,7 +77,8 @@ public class PVPOpponentScreen : GUIScreen
 	{
 		int count = 0;
 		foreach (TrickRef trick in info.GetEquippedTricks())
-			count += info.GetTrickSocketedItems(trick).Count;
+			if (info.GetTrickSocketedItems(trick) != null)
+				count += info.GetTrickSocketedItems(trick).Count;
 		return count;
 	}
 

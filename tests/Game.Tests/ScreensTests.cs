@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Game;
 using UnityEngine;
 using Xunit;
@@ -282,6 +283,30 @@ public class ScreensTests
 
 		Assert.DoesNotContain(box, Env.play.info.GetInventory());
 		Assert.Single(Env.play.info.GetPendingNotifications<MysteryBoxDropNotification>());
+	}
+
+	[Fact]
+	public void The_pvp_screens_motocross_button_finds_the_offline_opponent_for_a_player_with_nothing_socketed_and_its_go_button_starts_the_ranked_race()
+	{
+		DialogBuilder.StartPastTutorial();
+		List<string> errors = new List<string>();
+		System.Action<string, LogType> log = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Debug.logMessageReceived += log;
+		GameObject menu = ScreenBuilder.Menu();
+		PVPOpponentScreen opponent = ScreenBuilder.Screen<PVPOpponentScreen>(menu);
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
+
+		ScreenBuilder.Click(ScreenBuilder.Screen<PVPMainScreen>(menu).ButtonMMMotocross);
+		Assert.Same(opponent, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.True(FrameLoop.RunUntil(() => opponent.OpponentPlate.NameLabel.text == "Happy Jim", 1000), "no opponent found");
+		Assert.True(opponent.ButtonGoNormalRace.gameObject.activeSelf);
+		ScreenBuilder.Click(opponent.ButtonGoNormalRace);
+
+		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == Env.play.currentEvent.evt.track.trackPrefab, 1000), "the race's track did not load");
+		Assert.Same(Env.play.state.rankedPVPEvent.staticEvent, Env.play.currentEvent.evt);
+		Assert.Equal(RaceMode.Motocross, Env.play.currentEvent.evt.rules.raceMode);
+		Debug.logMessageReceived -= log;
+		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
 	}
 
 	[Fact]
