@@ -465,6 +465,7 @@ namespace Racing
 			{
 				_disqualified.Add(msg.vehicle);
 			}
+			UpdateLeader();
 
 			if (msg.vehicle.IsPlayer() && _rules.raceFinishConditions.Has(ArbiterRules.RaceFinishConditions.OnPlayerVehicleDisqualified))
 			{

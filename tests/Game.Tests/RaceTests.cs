@@ -128,18 +128,27 @@ public class RaceTests
 	/// A run over a kicker in the stunt modes (Freestyle, Speed and Style): the player taps at the
 	/// stunt's perfect zone and, when released, lands the trick and is scored by the stunt
 	/// calculator, the score being the result (with the leader's time bonus in Speed and Style);
-	/// held through the landing, the same stunt crashes the rider and the player's result is a crash.
+	/// held through the landing, the same stunt crashes the rider and the player's result is a crash,
+	/// with no leader's time bonus: the leader is the furthest rider still in the race.
 	/// </summary>
 	[Theory]
 	[InlineData("t1_ladder_m1", true)]
 	[InlineData("t1ch1_e1", true)]
 	[InlineData("t1_ladder_m1", false)]
+	[InlineData("t1ch1_e1", false)]
 	public void A_stunt_released_in_the_air_is_scored_and_one_held_through_the_landing_crashes(string eventId, bool release)
 	{
 		Race race = RaceLevel.Start(eventId, RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.STUNT_UP)));
 		RaceLevel.Ramp(101f, 3f, 10f);
 		RaceLog log = RaceLog.Create();
 		Vehicle player = race.PlayerVehicle;
+		List<string> errors = new List<string>();
+		Action<string, LogType> exceptions = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Debug.logMessageReceived += exceptions;
+		// The player taps a perfect start, the opponent a plain one: the player leads into the stunt.
+		race.OpponentVehicle.GetComponent<ChallengerAI>().OverridePrecission = TapZone.NORMAL2;
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
+		RaceLevel.TapGas();
 
 		// (The vehicles are compared by reference: once the post-race level is loaded they are destroyed.)
 		// The tricks line hands on the player's taps as PhaseInput, with their precision (0: perfect).
@@ -170,7 +179,10 @@ public class RaceTests
 			Assert.True(log.Has<OnPilotPerformCrash>(m => ReferenceEquals(m.vehicle, player)), "the crash did not end");
 			Assert.True(result.crashed);
 			Assert.False(result.won);
+			Assert.Equal(0f, result.speedAndStyle_TimeBonus);
 		}
+		Debug.logMessageReceived -= exceptions;
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 }
 
