@@ -42,6 +42,9 @@ namespace Services
 			
 			try{
 				offlineProgress = JSONCodec.Decode<PlayStateTransferable>(Encoding.UTF8.GetString(StorageManager.Read("offline_progress.json")));
+				// Deployed once here, so that an empty or null save, or a value of the wrong type,
+				// fails inside the try too.
+				offlineProgress.Deploy(Env.play.reference);
 			}
 			catch(Exception)
 			{

@@ -17,11 +17,15 @@ public class StartTests
 		Assert.Contains("t1b0", Program.Summary());
 	}
 
-	[Fact]
-	public void A_missing_or_malformed_save_starts_a_fresh_profile()
+	[Theory]
+	[InlineData("{ not json")]
+	[InlineData("")]
+	[InlineData("null")]
+	[InlineData("{\"attributes\":{\"SoftCurrencyOwned\":\"lots\"}}")]
+	public void A_missing_or_malformed_save_starts_a_fresh_profile(string save)
 	{
 		string folder = GameRun.NewDataFolder();
-		File.WriteAllText(Path.Combine(folder, "offline_progress.json"), "{ not json");
+		File.WriteAllText(Path.Combine(folder, "offline_progress.json"), save);
 		GameRun.Start(folder);
 
 		Assert.Equal(Env.play.config.newGame_SC, Env.play.info.GetSoftCurrencyOwned());
