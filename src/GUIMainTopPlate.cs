@@ -155,8 +155,8 @@ public class GUIMainTopPlate : MonoBehaviour
 			{
 				MonoSingleton<GUISounds>.Instance.Play( 
 					( _prevSCValue > Env.play.info.GetSoftCurrencyOwned() ) ?
-					GUISounds.Sounds.SpendHC : 
-					GUISounds.Sounds.RecieveHC
+					GUISounds.Sounds.SpendSC : 
+					GUISounds.Sounds.RecieveSC
 					);
 			}
 			
@@ -170,8 +170,8 @@ public class GUIMainTopPlate : MonoBehaviour
 			{
 				MonoSingleton<GUISounds>.Instance.Play( 
 					( _prevHCValue > Env.play.info.GetHardCurrencyOwned() ) ?
-					GUISounds.Sounds.SpendSC : 
-					GUISounds.Sounds.RecieveSC
+					GUISounds.Sounds.SpendHC : 
+					GUISounds.Sounds.RecieveHC
 					);
 			}
 			

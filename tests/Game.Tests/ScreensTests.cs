@@ -21,10 +21,13 @@ public class ScreensTests
 			if (element.GetVehicle() == bike) ScreenBuilder.Tap(element.gameObject);
 		Assert.Same(bike, shop.GetSelectedVehicle());
 		int softCurrency = Env.play.info.GetSoftCurrencyOwned();
+		SRSoundManager.smInstance.ClearPlayRequests();
 		ScreenBuilder.Click(shop.buyDeliveryPlate.BuyBySoftCurrencyButton);
 		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+		GameRun.Frames(1);
 
 		Assert.Equal(softCurrency - bike.get_price_SC(), Env.play.info.GetSoftCurrencyOwned());
+		Assert.Contains(SRSoundManager.smInstance.PlayRequests, r => r.EffectName == "menu_spend_sc");
 		Assert.Same(bike, Env.play.info.GetSelectedVehicle().vehicle);
 		Assert.Same(garage, GUIManager.Instance.CurrentVisibleScreen);
 	}
@@ -180,6 +183,7 @@ public class ScreensTests
 		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.EnergyButton);
 		Assert.Same(energy, GUIManager.Instance.CurrentVisibleScreen);
 		EnergyScreenPVE plate = energy.GetComponentInChildren<EnergyScreenPVE>();
+		SRSoundManager.smInstance.ClearPlayRequests();
 		ScreenBuilder.Click(plate.BuyButton);
 		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
 		GameRun.Frames(1);
@@ -188,6 +192,7 @@ public class ScreensTests
 		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy, Env.play.info.GetResources().pveEnergy);
 		Assert.Equal(hardCurrency - Env.play.info.GetResourceRefillCost(ResourceType.PVEEnergy).HC, Env.play.info.GetHardCurrencyOwned());
 		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy.ToString(), plate.EnergyCount.text);
+		Assert.Contains(SRSoundManager.smInstance.PlayRequests, r => r.EffectName == "menu_spend_hc");
 	}
 
 	[Fact]
