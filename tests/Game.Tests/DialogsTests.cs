@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Game;
 using UnityEngine;
 using Xunit;
@@ -26,6 +27,26 @@ public class DialogsTests
 		Assert.Equal(0, UIMessages.GetMessageBoxesStackLength());
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.Empty(DialogBuilder.Errors);
+	}
+
+	[Fact]
+	public void A_purchase_sold_by_an_ad_networks_offer_shows_its_result_until_ok()
+	{
+		DialogBuilder.StartPastTutorial();
+		DialogBuilder.Root();
+		IAPRef gold = Env.play.reference.Get<IAPRef>("iap_gold_big");
+
+		// What the PlayHaven service's purchase outcome calls (its offers, which start such purchases, never show here).
+		VGPResultContent.CreateVGPResultMessage(VGPResultContent.VGPResult.Success, gold);
+		GameRun.Frames(1);
+		VGPResultContent result = DialogBuilder.Content<VGPResultContent>();
+		Assert.Equal("You have successfully purchased " + gold.name + ".", result.ItemNameLabel.text);
+		Assert.Equal(gold.icon, result.ItemMoneysImage.spriteName);
+		Assert.True(result.ItemMoneysImage.gameObject.activeSelf && !result.CaseErrorObject.activeSelf);
+		result.CaseSuccessObject.transform.FindChild("ButtonOk").GetComponent<ButtonHelper>().OnClick();
+
+		Assert.Null(DialogBuilder.ShownBox());
+		DialogBuilder.NoErrors();
 	}
 }
 
@@ -80,16 +101,26 @@ public class RaceMapTests
 public class NotificationDialogsTests
 {
 	[Fact]
-	public void Pending_level_up_and_tier_unlocked_notifications_show_one_dialog_at_a_time_each_closed_by_its_button()
+	public void Pending_tapjoy_bonus_level_up_tier_unlocked_and_free_trick_notifications_show_one_dialog_at_a_time_each_closed_by_its_button()
 	{
 		DialogBuilder.StartPastTutorial();
 		DialogBuilder.Root(typeof(RaceMapScreen), typeof(RaceMapController), typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D))
 			.GetComponentsInChildren<RaceMapScreen>(true)[0].ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		Env.play.state.pendingNotifications.Add(new TapjoyConsumeNotification { gain_HC = 15 });
 		Env.play.state.pendingNotifications.Add(new LevelUpNotification { newLevel = 12, reward_HC = 5 });
 		Env.play.state.pendingNotifications.Add(new UnlockEventGroupNotification { unlockedEventGroup = "t2_group" });
+		Env.play.state.pendingNotifications.Add(new TrickUnlockedByRPNotification { unlockedTrickId = "t2t1" });
 
 		GameRun.Frames(10);
 		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
+		TJConsumeContent tapjoy = DialogBuilder.Content<TJConsumeContent>();
+		Assert.Equal("You have received TJ bonus 15.", tapjoy.ItemNameLabel.text);
+		Assert.True(tapjoy.ItemMoneysImage.gameObject.activeSelf);
+		Assert.Equal(hardCurrency + 15, Env.play.info.GetHardCurrencyOwned());
+		tapjoy.transform.FindChild("ButtonOk").GetComponent<ButtonHelper>().OnClick();
+
+		GameRun.Frames(10);
 		LevelUpContent levelUp = DialogBuilder.Content<LevelUpContent>();
 		Assert.Equal("5", levelUp.RewardedHCLabel.text);
 		Assert.Equal(new[] { "1", "2" }, new[] { levelUp.LULevel.Sprite1.spriteName, levelUp.LULevel.Sprite2.spriteName });
@@ -102,6 +133,11 @@ public class NotificationDialogsTests
 		tier.CloseButton.OnClick();
 		Assert.Same(GUIManager.Instance.RaceMapScreen, GUIManager.Instance.CurrentVisibleScreen);
 
+		GameRun.Frames(10);
+		UnlockedByRPContent trick = DialogBuilder.Content<UnlockedByRPContent>();
+		TrickRef backflip = Env.play.reference.Get<TrickRef>("t2t1");
+		Assert.Equal(new[] { backflip.name, backflip.icon }, new[] { trick.ItemName.text, trick.ItemIcon.spriteName });
+		trick.CollectButton.OnClick();
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.Empty(DialogBuilder.Errors);
 	}
@@ -389,7 +425,7 @@ public class PostRaceTests
 public class TutorialPanelTests
 {
 	[Fact]
-	public void The_tutorial_race_start_shows_its_popup_on_the_hud_until_tapped_and_the_garage_shows_the_tutorial_girl_tooltip_once()
+	public void The_tutorial_race_start_shows_its_popup_on_the_hud_until_tapped_the_garage_the_tutorial_girl_tooltip_once_and_the_race_map_the_days_gift()
 	{
 		GameRun.Start(GameRun.NewDataFolder());
 		// The second tutorial race, as the first one's finish hands on to it.
@@ -430,7 +466,8 @@ public class TutorialPanelTests
 		// After the stunts race the garage tells what comes next, once.
 		Env.play.SaveTutorialState(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
 		Env.play.tutorial.HandleState(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
-		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(Background2D), typeof(Background3D));
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(RaceMapScreen), typeof(BikeShopScreen), typeof(UpgradesScreen), typeof(SkillShopScreen), typeof(RaceMapController), typeof(RaceTypePanelController), typeof(GUIMainTopPlate), typeof(Background2D), typeof(Background3D))
+			.GetComponentsInChildren<RaceMapScreen>(true)[0].ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
 		GameRun.Frames(2);
 		SafeHouseScreen home = DialogBuilder.Screen<SafeHouseScreen>();
 		Assert.Null(DialogBuilder.ShownBox());
@@ -443,6 +480,24 @@ public class TutorialPanelTests
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.True(Env.play.exclusions.IsEmphasized(UIElement.GARAGE_NEXT_BTN));
 		Assert.False(Env.play.exclusions.Has<UI_TutorialGirlTooltip>());
+
+		// The day's gift, started by the stunts race, is told on the race map that the garage leads to, and given a day later.
+		DialogBuilder.Screen<GarageScreen>().buttonNext.OnClick();
+		GameRun.Frames(10);
+		Day1PrizeContent gift = DialogBuilder.Content<Day1PrizeContent>();
+		Assert.Equal("Come back tomorrow for a gift", gift.Text.text);
+		gift.ButtonOK.OnClick();
+		Assert.Null(DialogBuilder.ShownBox());
+		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
+		Env.play.state.durables.OfType<TimedBonus>().Single().durableToBeFinished = System.DateTime.UtcNow;
+		GameRun.Frames(10);
+		Day1PrizeCompleteContent given = DialogBuilder.Content<Day1PrizeCompleteContent>();
+		ItemRef item = Env.play.reference.Get<ItemRef>("cur_hc_10");
+		Assert.Equal(new[] { "Here is your gift", item.name, item.icon }, new[] { given.Text.text, given.NameLabel.text, given.PrizeIcon.spriteName });
+		Assert.Equal(hardCurrency + 10, Env.play.info.GetHardCurrencyOwned());
+		given.ButtonOpen.OnClick();
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Same(GUIManager.Instance.RaceMapScreen, GUIManager.Instance.CurrentVisibleScreen);
 		DialogBuilder.NoErrors();
 	}
 }
@@ -533,6 +588,32 @@ public class OffersTests
 		GameRun.Frames(10);
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.False(plate.gameObject.activeSelf);
+		Assert.True(exceptions.Count == 0, string.Join("\n", new HashSet<string>(exceptions)));
+	}
+
+	[Fact]
+	public void The_garages_season_plate_opens_the_seasons_prizes_by_their_keys_whose_play_leads_to_pvp()
+	{
+		DialogBuilder.StartPastTutorial();
+		GUIManager.SetDefaultScreen(GUIManager.GUIScreenType.Garage);
+		GameObject menu = Menu();
+		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
+		TokensInGarage plate = ((GameObject)Object.Instantiate(ScreenBuilder.Prefab(typeof(TokensInGarage)))).GetComponent<TokensInGarage>();
+		plate.transform.parent = garage.offersPlatesController.transform;
+		garage.offersPlatesController.OffersPlates.Add(plate);
+		GameRun.Frames(10);
+		Assert.Equal("Collect 60 Keys", plate.OfferText1Label.text);
+
+		ScreenBuilder.Click(plate.ownButton);
+		TokenMessageContent prizes = Box().GetComponentInChildren<TokenMessageContent>();
+		VehicleRef bike = Env.play.reference.Get<VehicleRef>("t2b2");
+		Assert.Equal(new[] { bike.name, bike.icon, "100+", "+5 RP" }, new[] { prizes.MainPrize.MainPrizeName.text, prizes.MainPrize.BikeIcon.spriteName, prizes.MainPrize.TokensPriceLabel.text, prizes.BonusRPLabel.text });
+		Assert.Equal(new[] { "29-10", "59-30", "99-60" }, new[] { prizes.SecondPrize1.TokensPriceLabel.text, prizes.SecondPrize2.TokensPriceLabel.text, prizes.SecondPrize3.TokensPriceLabel.text });
+		Assert.Equal(new[] { "500", "20", "50" }, new[] { prizes.SecondPrize1.MoneysCount.text, prizes.SecondPrize2.MoneysCount.text, prizes.SecondPrize3.MoneysCount.text });
+		ScreenBuilder.Click(prizes.ButtonPlayPVP);
+
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Same(ScreenBuilder.Screen<PVPMainScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
 		Assert.True(exceptions.Count == 0, string.Join("\n", new HashSet<string>(exceptions)));
 	}
 }

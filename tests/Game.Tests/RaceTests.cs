@@ -12,18 +12,31 @@ using Xunit;
 public class RaceTests
 {
 	[Fact]
-	public void A_motocross_race_started_from_its_event_by_the_players_tap_runs_to_a_finish_with_a_winner_and_times()
+	public void A_motocross_race_started_from_its_event_by_the_players_tap_and_paused_runs_to_a_finish_with_a_winner_and_times()
 	{
 		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
 		RaceLog log = RaceLog.Create();
 		int sc = Env.play.state.softCurrencyOwned;
+		List<string> errors = new List<string>();
+		Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Debug.logMessageReceived += onLog;
 
 		// The player taps the gas as the countdown passes the start's perfect zone.
 		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == race.PlayerVehicle && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
 		RaceLevel.TapGas();
 		Assert.True(log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle && !m.automaticStart), "the tap did not start the player");
 
+		// The HUD's pause opens the pause menu, which offers a restart at the event's energy cost; resume closes it.
+		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
+		GameplayPauseContent pause = DialogBuilder.Content<GameplayPauseContent>();
+		Assert.Equal(Env.play.info.GetResourcesRequiredToStartEvent(Env.play.currentEvent.evt).pveEnergy.ToString(), pause.RestartCostLabel.text);
+		Assert.True(pause.ButtonRestart.gameObject.activeSelf && pause.ButtonQuit.gameObject.activeSelf);
+		ScreenBuilder.Click(pause.ButtonResume);
+		Assert.Null(DialogBuilder.ShownBox());
+
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+		Debug.logMessageReceived -= onLog;
+		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
 
 		Assert.Equal(TapZone.PERFECT, Env.play.currentEventSummary.startTapZone);
 		EventResults results = Env.play.currentEventResults;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Game;
 using UnityEngine;
 using Xunit;
@@ -321,5 +322,33 @@ public class ScreensTests
 		Assert.Empty(prizes.ElementsList.GetComponentsInChildren<PVPItemCard>());
 		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.BackButton);
 		Assert.Same(main, GUIManager.Instance.CurrentVisibleScreen);
+	}
+}
+
+public class PvpTutorialTests
+{
+	[Fact]
+	public void The_pvp_screen_first_opened_explains_pvp_in_the_mechanics_message_whose_ok_leads_on_to_the_random_race()
+	{
+		// A player past the tutorial, new to PvP.
+		DialogBuilder.StartPastTutorial();
+		Env.play.SavePvpTutorialState(PvpTutorialState.WELCOME_MESSAGE);
+		Env.play.pvpTutorial.HandleState(PvpTutorialState.WELCOME_MESSAGE);
+		List<string> errors = new List<string>();
+		System.Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Debug.logMessageReceived += onLog;
+		GameObject menu = ScreenBuilder.Menu();
+
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
+		Assert.Same(ScreenBuilder.Screen<PVPMainScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
+		Transform message = DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialMechanicContent");
+		Assert.Contains("Competing against other players costs energy", message.FindChild("Text").GetComponent<UILabel>().text);
+		ScreenBuilder.Click(message.FindChild("ButtonOk").GetComponent<ButtonHelper>());
+		GameRun.Frames(1);
+
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.True(Env.play.pvpExclusions.IsEmphasized(UIElement.PVP_ButtonGoRandomRace));
+		Debug.logMessageReceived -= onLog;
+		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
 	}
 }
