@@ -77,7 +77,12 @@ public class PVPOpponentScreen : GUIScreen
 	{
 		int count = 0;
 		foreach (TrickRef trick in info.GetEquippedTricks())
-			count += info.GetTrickSocketedItems(trick).Count;
+		{
+			// A trick with no item in its socket gives null.
+			System.Collections.Generic.List<TrickSocketItemRef> items = info.GetTrickSocketedItems(trick);
+			if (null != items)
+				count += items.Count;
+		}
 		return count;
 	}
 

@@ -11,7 +11,7 @@ using UnityEngine;
 public static class DialogBuilder
 {
 	/// <summary>
-	/// Exceptions logged (by handlers the frame loop ran) since the last Root.
+	/// Exceptions logged (by handlers the frame loop ran) since the last Root, Scene or Listen.
 	/// </summary>
 	public static readonly List<string> Errors = new List<string>();
 	static bool listening;
@@ -19,6 +19,19 @@ public static class DialogBuilder
 	public static void NoErrors()
 	{
 		Xunit.Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+	}
+
+	/// <summary>
+	/// Collects the exceptions logged from now on in Errors.
+	/// </summary>
+	public static void Listen()
+	{
+		if (!listening)
+		{
+			listening = true;
+			Debug.logMessageReceived += (text, type) => { if (type == LogType.Exception) Errors.Add(text); };
+		}
+		Errors.Clear();
 	}
 
 	/// <summary>
@@ -39,12 +52,7 @@ public static class DialogBuilder
 	/// </summary>
 	public static GameObject Scene(params Type[] parts)
 	{
-		if (!listening)
-		{
-			listening = true;
-			Debug.logMessageReceived += (text, type) => { if (type == LogType.Exception) Errors.Add(text); };
-		}
-		Errors.Clear();
+		Listen();
 		GameObject root = new GameObject("UIRoot");
 		root.SetActive(false);
 		root.AddComponent<UIRoot>();

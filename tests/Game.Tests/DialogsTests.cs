@@ -37,11 +37,13 @@ public class RaceMapTests
 	}
 
 	[Fact]
-	public void On_the_race_map_a_tier_then_a_chain_opens_its_event_and_go_starts_it_through_the_storyline()
+	public void On_the_race_map_a_tier_then_a_chain_opens_its_event_and_go_starts_it_through_the_storyline_after_a_refill_when_energy_is_short()
 	{
 		DialogBuilder.StartPastTutorial();
-		GameObject root = DialogBuilder.Scene(typeof(RaceMapScreen), typeof(StorylineScreen), typeof(RaceMapController),
+		GameObject root = DialogBuilder.Scene(typeof(RaceMapScreen), typeof(StorylineScreen), typeof(EnergyScreen), typeof(RaceMapController),
 			typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D));
+		Part<EnergyScreen>(root).PrefabPVE = (GameObject)Resources.Load("Prefabs/Screens/EnergyScreen/EnergyScreenPVE");
+		Part<EnergyScreen>(root).PrefabPVP = (GameObject)Resources.Load("Prefabs/Screens/EnergyScreen/EnergyScreenPVP");
 		RaceMapGameEvent tierMarker = DialogBuilder.Add<RaceMapGameEvent>(Part<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_t1");
 		GameObject chains = Part<RaceTypePanelController>(root).EventsParentTransform.gameObject;
 		foreach (string chain in new[] { "tutorial", "story", "expo", "ladder", "daily" })
@@ -72,6 +74,22 @@ public class RaceMapTests
 
 		screen.mapEventInfoPanel.ButtonGO.OnClick();
 		Assert.Same(opened, Env.play.currentEvent.evt);
+		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
+
+		// Back on the map with the energy spent, GO opens the refill; a refill bought starts the event.
+		while (Env.play.info.IsEnoughResourcesToStartEvent(opened)) Env.play.StartEvent(opened);
+		screen.Show();
+		screen.mapEventInfoPanel.ButtonGO.OnClick();
+		GameRun.Frames(1);
+		EnergyScreenPVE refill = DialogBuilder.Content<EnergyScreenPVE>();
+		Assert.Same(screen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Equal("0", refill.EnergyCount.text);
+		Assert.True(refill.NotEnoughLabel.gameObject.activeSelf && !refill.GoRaceButton.gameObject.activeSelf);
+		refill.BuyButton.OnClick();
+		DialogBuilder.Content<ConfirmationContent>().YesButton.OnClick();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy, Env.play.info.GetResources().pveEnergy);
 		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
 		Assert.Empty(DialogBuilder.Errors);
 	}
@@ -145,6 +163,37 @@ public class NotificationDialogsTests
 		Assert.Same(ScreenBuilder.Screen<PVPConsumablesScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
 		Debug.logMessageReceived -= log;
 		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+	}
+
+	[Fact]
+	public void Six_races_lost_in_a_row_bring_the_mechanics_advice_whose_yes_opens_the_mechanic()
+	{
+		DialogBuilder.StartPastTutorial();
+		StaticEventRef evt = Env.play.reference.Get<StaticEventRef>("t1_story_m1");
+		for (int i = 0; i < 6; i++)
+		{
+			Env.play.StartEvent(evt);
+			Env.play.FinishEvent(evt, new EventSummary { winLose = WinLose.Lose, eventResults = new Analytics.EventResults
+			{
+				playerResult = new Analytics.EventResults.PilotResult { attemptValues = new List<float>() },
+				opponentResult = new Analytics.EventResults.PilotResult { won = true, attemptValues = new List<float>() }
+			} });
+		}
+		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(Background2D), typeof(Background3D));
+
+		GameRun.Frames(10);
+		MechanicQuestionDialog question = DialogBuilder.Content<MechanicQuestionDialog>();
+		Assert.True(Env.play.exclusions.Has<UI_HandleRecommendationAccept>());
+		question.YesButton.OnClick();
+		GameRun.Frames(1);
+		MechanicScreen mechanic = DialogBuilder.Content<MechanicScreen>();
+		Assert.NotNull(mechanic);
+		Assert.False(Env.play.exclusions.Has<UI_HandleRecommendationAccept>());
+		DialogBuilder.ShownBox().GetCloseButton().OnClick();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.True(mechanic == null);
+		DialogBuilder.NoErrors();
 	}
 }
 
@@ -315,7 +364,7 @@ public class StorylineTests
 public class PostRaceTests
 {
 	/// <summary>
-	/// The current event as the race sets it up (RaceSupervisor): both bikes, the AI's rules.
+	/// The current event as the race sets it up (RaceSupervisor): both bikes and their build profiles, the AI's rules.
 	/// </summary>
 	static StaticEventRef RaceRun(string eventId)
 	{
@@ -326,6 +375,9 @@ public class PostRaceTests
 		Env.play.currentEvent.usedPlayerVehicle = Env.play.info.GetSelectedVehicle();
 		Env.play.currentEvent.usedOpponentVehicle = opponent.GetDefaultVehicleState(evt.aiVehicle);
 		Env.play.currentEvent.pve_opponentState = opponent;
+		Env.play.currentEvent.playerVBP = new VehicleBuildProfile { context = VehicleBuildProfile.Context.Race,
+			vehicleType = Env.play.currentEvent.usedPlayerVehicle.vehicle.vehType, vehicleModelId = Env.play.currentEvent.usedPlayerVehicle.vehicle.model };
+		Env.play.currentEvent.opponentVBP = new VehicleBuildProfile { context = VehicleBuildProfile.Context.Race, vehicleType = evt.aiVehicle.vehType, vehicleModelId = evt.aiVehicle.model };
 		Env.play.currentEventResults = new Analytics.EventResults()
 		{
 			playerResult = new Analytics.EventResults.PilotResult() { won = true, attemptValues = new List<float>() },
@@ -351,7 +403,6 @@ public class PostRaceTests
 		GameObject root = DialogBuilder.Scene();
 		Object.DestroyImmediate(root.GetComponent<GUIManager>());
 		PostGameplayManager manager = (PostGameplayManager)DialogBuilder.Add(root, typeof(PostGameplayManager));
-		manager.BikesAnimation = null;
 		PostGameplayScreen screen = manager.PGScreen;
 		screen.FullScreenCollider.gameObject.AddComponent<ButtonHelper>();
 		ResultLine line = DialogBuilder.Add<ResultLine>(screen.InfoPanel.gameObject, "Line1");
@@ -368,6 +419,21 @@ public class PostRaceTests
 		Assert.Equal(Env.play.info.GetNickname(), screen.VSInfoPanel.PlayerNameLabel.text);
 		Assert.Equal(Env.play.reference.Get<OpponentRef>(evt.aiOpponentId).opponent_name_Localized, screen.VSInfoPanel.OpponentNameLabel.text);
 		Assert.Equal(evt.aiVehicle.name, screen.VSInfoPanel.OpponentCarLabel.text);
+		// Both bikes stand at their places, the player's playing its win (WinLeftA, 3), the opponent's its loss (Lose, 5).
+		int winLose = Animator.StringToHash("win_lose");
+		Assert.Equal(3, manager.BikesAnimation.playerBikeSpawnPos.GetComponentInChildren<Animator>().GetInteger(winLose));
+		Assert.Equal(5, manager.BikesAnimation.opponentBikeSpawnPos.GetComponentInChildren<Animator>().GetInteger(winLose));
+		Assert.True(manager.BikesAnimation.playerWinParticles.activeSelf);
+		// The top plate over the results shows the player's money and energy; its energy button opens both refills.
+		GUIMainTopPlate top = UIManager.Camera.GetComponentInChildren<GUIMainTopPlate>();
+		Assert.Equal(UIUtils.AddCommasToCountStr(Env.play.info.GetSoftCurrencyOwned().ToString()), top.SoftCurrencyMoneyCounter.CountLabel.text);
+		Assert.Equal(Env.play.info.GetResources().pveEnergy.ToString(), top.EnergyBarLabelPVE.text);
+		top.EnergyButton.OnClick();
+		GameRun.Frames(1);
+		Assert.Equal(Env.play.info.GetResources().pveEnergy.ToString(), DialogBuilder.Content<EnergyScreenPVE>().EnergyCount.text);
+		Assert.NotNull(DialogBuilder.Content<EnergyScreenPVP>());
+		DialogBuilder.ShownBox().GetCloseButton().OnClick();
+		Assert.Null(DialogBuilder.ShownBox());
 		screen.FullScreenCollider.gameObject.SendMessage("OnPress", true);
 		GameRun.Frames(5);
 		Assert.Equal(new[] { "RACE:", "250" }, new[] { line.NameLabels[0].text, line.ValueLabels[0].text });
@@ -461,11 +527,7 @@ public class OffersTests
 			Debug.logMessageReceived += (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
 		}
 		exceptions.Clear();
-		GameObject menu = ScreenBuilder.Menu();
-		// What the scene gives besides: the race map's PvP timer label, the bike shop's tokens panel.
-		ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
-		ScreenBuilder.Screen<TokensInBikeShop>(menu).gameObject.AddComponent<UIPanel>();
-		return menu;
+		return ScreenBuilder.Menu();
 	}
 
 	static Transform Box()

@@ -16,10 +16,12 @@ public static class ScreenBuilder
 	static UIAtlas atlas;
 
 	/// <summary>
-	/// The menu scene with every screen, woken as its load does, and the frames that start it run.
+	/// The menu scene with every screen, woken as its load does, and the frames that start it run;
+	/// exceptions logged from then on are collected in DialogBuilder.Errors.
 	/// </summary>
 	public static GameObject Menu()
 	{
+		DialogBuilder.Listen();
 		GameObject root = new GameObject("UIRoot");
 		root.SetActive(false);
 		root.AddComponent<UIRoot>();
@@ -52,8 +54,8 @@ public static class ScreenBuilder
 		shop.BikeShopElementPrefab = Prefab(typeof(BikeShopScreenElement), typeof(UIEventListener));
 		shop.BikeShopElementsDividorPrefab = Prefab(typeof(BikeShopScreenElementDividor));
 		EnergyScreen energy = Screen<EnergyScreen>(root);
-		energy.PrefabPVE = Prefab(typeof(EnergyScreenPVE));
-		energy.PrefabPVP = Prefab(typeof(EnergyScreenPVP));
+		energy.PrefabPVE = (GameObject)Resources.Load("Prefabs/Screens/EnergyScreen/EnergyScreenPVE");
+		energy.PrefabPVP = (GameObject)Resources.Load("Prefabs/Screens/EnergyScreen/EnergyScreenPVP");
 		Screen<CustomizationCategoryScreen>(root).ElementPrefab = Prefab(typeof(CustomizationScreenElement), typeof(UIEventListener));
 		SkillShopScreen skillShop = Screen<SkillShopScreen>(root);
 		skillShop.SkillShopElementPrefab = Prefab(typeof(SkillShopElement), typeof(UIEventListener));
@@ -77,6 +79,7 @@ public static class ScreenBuilder
 		upgrades.scrollButtons.Buttons = upgrades.upgradeButtons;
 		upgrades.ratingDelta.gameObject.AddComponent<UILabel>();
 		Screen<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		Screen<TokensInBikeShop>(root).gameObject.AddComponent<UIPanel>();
 		GameObject card = Prefab(typeof(PVPItemCard));
 		foreach (PVPItemCardBase variant in card.GetComponentsInChildren<PVPItemCardBase>(true)) variant.gameObject.AddComponent<UIEventListener>();
 		PVPItemCard_InventoryItem item = card.GetComponent<PVPItemCard>().CardInventoryItem;
@@ -84,6 +87,18 @@ public static class ScreenBuilder
 		Screen<PVPConsumablesScreen>(root).ItemCardPrefab = card;
 		Screen<PVPMyPrizesScreen>(root).ElementPrefab = card;
 		Screen<PVPLeaderboardsScreen>(root).ElementPrefab = Prefab(typeof(PVPLeaderboardsElement));
+		// The price plates sit under the objects that show them, so they run only when shown.
+		foreach (BuyDeliveryPlate plate in new[] { shop.buyDeliveryPlate, upgrades.buyDeliveryPlate })
+		{
+			Nest(plate.BuyObject, plate.SoftCurrencyPriceItem, plate.HardCurrencyPriceItem);
+			Nest(plate.BuyHCOnlyObject, plate.HardCurrencyOnlyPriceItem);
+		}
+		Nest(skillShop.TrickInfoPlate.BuyObject, skillShop.TrickInfoPlate.SoftCurrencyPriceItem, skillShop.TrickInfoPlate.HardCurrencyPriceItem);
+		Nest(skillShop.TrickInfoPlate.BuyHCOnlyObject, skillShop.TrickInfoPlate.HardCurrencyOnlyPriceItem);
+		CustomizationPurchasePlate customization = Screen<CustomizationCategoryScreen>(root).CustomizationPurchasePlate;
+		Nest(customization.BuyObject, customization.SoftCurrencyPrice, customization.HardCurrencyPrice);
+		Nest(customization.BuyHCOnlyObject, customization.HardCurrencyOnlyPrice);
+		Nest(shop.FTBObject, shop.FTBPrice);
 		root.AddComponent<UIManager>();
 		root.SetActive(true);
 		FrameLoop.Run(2);
@@ -118,6 +133,11 @@ public static class ScreenBuilder
 	{
 		FrameLoop.Run(1);
 		button.gameObject.SendMessage("OnClick");
+	}
+
+	static void Nest(GameObject holder, params Component[] parts)
+	{
+		foreach (Component part in parts) part.transform.SetParent(holder.transform, false);
 	}
 
 	static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -5,9 +5,9 @@ using Xunit;
 public class ScreensTests
 {
 	[Fact]
-	public void The_bike_shop_opened_from_the_garage_buys_and_selects_a_bike()
+	public void The_bike_shop_opened_from_the_garage_shows_the_seasons_prize_quad_and_buys_and_selects_a_bike()
 	{
-		GameRun.Start(GameRun.NewDataFolder());
+		DialogBuilder.StartPastTutorial();
 		GameObject menu = ScreenBuilder.Menu();
 		BikeShopScreen shop = ScreenBuilder.Screen<BikeShopScreen>(menu);
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
@@ -15,7 +15,13 @@ public class ScreensTests
 
 		ScreenBuilder.Click(garage.buttonShop);
 		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
-		VehicleRef bike = Env.play.reference.Get<VehicleRef>("t1b1");
+		VehicleRef quad = Env.play.reference.Get<VehicleRef>("t2b2"), bike = Env.play.reference.Get<VehicleRef>("t1b1");
+		foreach (BikeShopScreenElement element in shop.ScrollList.GetComponentsInChildren<BikeShopScreenElement>())
+			if (element.GetVehicle() == quad) ScreenBuilder.Tap(element.gameObject);
+		GameRun.Frames(1);
+		Assert.Equal("QuadBikePhysAndAnimBase(Clone)", GUIManager.Instance.Background3D.ModelsParent.GetChild(0).name);
+		Assert.Equal(Env.play.info.GetOngoingSeasonMainPrize().tokensRequired.ToString(), shop.buyDeliveryPlate.TokenPrizePriceLabel.text);
+		DialogBuilder.NoErrors();
 		foreach (BikeShopScreenElement element in shop.ScrollList.GetComponentsInChildren<BikeShopScreenElement>())
 			if (element.GetVehicle() == bike) ScreenBuilder.Tap(element.gameObject);
 		Assert.Same(bike, shop.GetSelectedVehicle());
@@ -94,6 +100,7 @@ public class ScreensTests
 		Assert.Equal(softCurrency - body.price_SC, Env.play.info.GetSoftCurrencyOwned());
 		Assert.True(Env.play.info.IsVehiclePartEquipped(Env.play.info.GetSelectedVehicle(), body));
 		Assert.EndsWith("Fitted", upgrades.UpgradeStageLabel.text);
+		Assert.Equal("UpgradeIcon_Body", Assert.Single(upgrades.upgradeIconsOffset.GetComponentsInChildren<Transform>(), t => t != upgrades.upgradeIconsOffset).name);
 
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonMechanic);
 		MechanicScreen mechanic = ScreenBuilder.Screen<MechanicScreen>(UIManager.Instance.gameObject);
@@ -168,9 +175,9 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void The_energy_screen_from_the_top_plate_refills_spent_energy_for_hard_currency()
+	public void The_energy_screen_from_the_top_plate_refills_spent_energy_for_hard_currency_and_a_pvp_race_without_tickets_waits_in_the_ticket_refill()
 	{
-		GameRun.Start(GameRun.NewDataFolder());
+		DialogBuilder.StartPastTutorial();
 		Env.play.StartEvent(Env.play.reference.Get<StaticEventRef>("t1_story_m2"));
 		int spent = Env.play.info.GetResources().pveEnergy, hardCurrency = Env.play.info.GetHardCurrencyOwned();
 		GameObject menu = ScreenBuilder.Menu();
@@ -187,6 +194,28 @@ public class ScreensTests
 		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy, Env.play.info.GetResources().pveEnergy);
 		Assert.Equal(hardCurrency - Env.play.info.GetResourceRefillCost(ResourceType.PVEEnergy).HC, Env.play.info.GetHardCurrencyOwned());
 		Assert.Equal(Env.play.info.GetResourcesCaps().pveEnergy.ToString(), plate.EnergyCount.text);
+
+		// With every ticket spent, a PvP race opens the ticket refill, which closes into the
+		// opponent search once the next ticket comes.
+		while (Env.play.info.GetResources().pvpEnergy > 0) Env.play.StartRankedPVPEvent(false);
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
+		ScreenBuilder.Click(ScreenBuilder.Screen<PVPMainScreen>(menu).ButtonMMMotocross);
+		GameRun.Frames(1);
+		EnergyScreenPVP tickets = DialogBuilder.Content<EnergyScreenPVP>();
+		Assert.True(tickets.NotEnoughLabel.gameObject.activeSelf && !tickets.BuyButton.gameObject.activeSelf);
+		Assert.Equal(0f, tickets.Bar1Sprite.color.a);
+		Assert.StartsWith("NEXT IN: ", tickets.Description.text);
+		// The time until the next ticket passes.
+		System.TimeSpan wait = Env.play.info.GetPVPEnergyDelivery().durableToBeFinished - System.DateTime.UtcNow;
+		foreach (ResourceDelivery delivery in System.Linq.Enumerable.OfType<ResourceDelivery>(Env.play.state.durables))
+		{
+			delivery.durableStarted -= wait;
+			delivery.durableToBeFinished -= wait;
+		}
+		GameRun.Frames(2);
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Same(ScreenBuilder.Screen<PVPOpponentScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
