@@ -217,16 +217,6 @@ public class SafeHouseTests
 
 public class LeaderboardsScreenTests
 {
-	/// <summary>
-	/// The board's entries come from the online client, which answers from its Think; the offline
-	/// client never calls it, so the test does, as the online client's Update does with no network.
-	/// </summary>
-	static void OnlineClientAnswers()
-	{
-		zenmetor.Telbeto.Telbeto.Instance.Think();
-		zenmetor.Telbeto.Telbeto.Instance.Think();
-	}
-
 	[Fact]
 	public void The_leaderboards_screen_syncs_the_weekly_board_and_says_when_its_entries_cannot_be_loaded()
 	{
@@ -239,8 +229,6 @@ public class LeaderboardsScreenTests
 		Assert.NotNull(DialogBuilder.Content<TimeBlockContent>());
 		GameRun.Frames(100);
 		Assert.NotNull(Env.leaderboards.GetLeaderboardByTimeScope(TimeScope.Week));
-		OnlineClientAnswers();
-		GameRun.Frames(1);
 		Assert.Null(DialogBuilder.Content<TimeBlockContent>());
 		Assert.Contains("Unable to Load Leaderboards", DialogBuilder.ShownBox()._text.text);
 		Assert.False(screen.ScrollPointSprite.gameObject.activeSelf);

@@ -301,9 +301,6 @@ public class ScreensTests
 		Assert.Same(standings, GUIManager.Instance.CurrentVisibleScreen);
 		Assert.NotNull(ScreenBuilder.Screen<TimeBlockContent>(UIManager.Instance.gameObject));
 		GameRun.Frames(100);
-		zenmetor.Telbeto.Telbeto.Instance.Think();   // the online client answers from its Think, which the offline one never calls
-		zenmetor.Telbeto.Telbeto.Instance.Think();
-		GameRun.Frames(1);
 		Assert.Null(DialogBuilder.Content<TimeBlockContent>());
 		MessageBox failed = DialogBuilder.ShownBox();
 		Assert.Equal("Error to leaderboards loading", failed._text.text);

@@ -9,7 +9,8 @@ namespace zenmetor.Telbeto
 	/// The game's connection to its backend. This stand-in is not a client: it opens no connection,
 	/// so AuthenticatePlayer answers ERROR (after an error line to the log handler) and every request
 	/// ends unsucceeded with ErrorType.NOT_CONNECTED. As with a real client, a request's outcome and
-	/// its callback arrive from Think, which the game calls every frame. The disconnect and exception
+	/// its callback arrive from Think, which the game calls every frame; a client never initialized
+	/// (InitTelbeto) can't send, so its request fails at once. The disconnect and exception
 	/// handlers are never called: nothing is ever connected, so nothing drops.
 	/// </summary>
 	public class Telbeto
@@ -20,6 +21,7 @@ namespace zenmetor.Telbeto
 		static Telbeto instance;
 
 		Action<string, LogLevel, int> onLogMessage;
+		bool initialized;
 		readonly List<Action> pending = new List<Action>();
 
 		protected Telbeto()
@@ -43,6 +45,7 @@ namespace zenmetor.Telbeto
 		public void InitTelbeto(string gameCode, FacebookWrapper facebook, Action<string, LogLevel, int> onLogMessage, Action<DisconnectReason> onDisconnect, Action<Exception, List<StackFrame>> onException, Endpoint endpoint)
 		{
 			this.onLogMessage = onLogMessage;
+			initialized = true;
 		}
 
 		/// <summary>
@@ -110,12 +113,14 @@ namespace zenmetor.Telbeto
 
 		internal void FailLater(TelbetoMessage message, Action deliver)
 		{
-			pending.Add(() =>
+			Action fail = () =>
 			{
 				if (message.cancelled) return;
 				message.Fail();
 				deliver();
-			});
+			};
+			if (initialized) pending.Add(fail);
+			else fail();
 		}
 
 		internal void Log(LogLevel level, string text)
