@@ -14,6 +14,13 @@ public class Loading : MonoBehaviour
 	/// </summary>
 	public UITexture LoadingScr;
 
+	/// <summary>
+	/// The tutorial's hint on the loading screen, while the tutorial overrides it.
+	/// </summary>
+	public UILabel TutorialHintLabel;
+
+	private Game.UI_OverrideLoadingScreen _tutorialScreen;
+
 	private static string _fromLevelName = "";
 	private static bool _gameplayLoading;
 
@@ -42,19 +49,22 @@ public class Loading : MonoBehaviour
 	}
 
 	/// <summary>
-	/// isGameplay marks a race track, for IsGameplayLoadingProgress.
+	/// isGameplay marks a race track, for IsGameplayLoadingProgress. A loading screen that the
+	/// tutorial overrides shows its hint and tells the tutorial that it shows, and that it closes.
 	/// </summary>
 	public static void Load(string levelName, bool showLoadingScreen, bool isGameplay)
 	{
 		if (null == CurrentInstance)
-		{
-			GameObject go = new GameObject("Loading");
-			CurrentInstance = go.AddComponent<Loading>();
-		}
+			Instantiate(Resources.Load("Prefabs/Loading"));   // its Awake makes it the current one
 		_fromLevelName = Application.loadedLevelName;
 		_gameplayLoading = isGameplay;
 		if (null != CurrentInstance.LoadingScr)
 			CurrentInstance.LoadingScr.enabled = showLoadingScreen;
+		Game.UI_OverrideLoadingScreen tutorialScreen = showLoadingScreen ? Env.play.exclusions.Get<Game.UI_OverrideLoadingScreen>() : null;
+		CurrentInstance._tutorialScreen = tutorialScreen;
+		CurrentInstance.TutorialHintLabel.text = null != tutorialScreen ? tutorialScreen.TutorialHintText : string.Empty;
+		if (null != tutorialScreen)
+			LangUtils.InvokeEvent(tutorialScreen.OnShow);
 		Application.LoadLevel(levelName);
 	}
 
@@ -79,6 +89,8 @@ public class Loading : MonoBehaviour
 		if (null != LoadingScr && LoadingScr.enabled && UIManager.IsLoaded())
 		{
 			LoadingScr.enabled = false;
+			if (null != _tutorialScreen)
+				LangUtils.InvokeEvent(_tutorialScreen.OnClose);
 			UIManager.OnLoadingFinished();
 		}
 		if (_gameplayLoading && UIManager.IsOnHUD())

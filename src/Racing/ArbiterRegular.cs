@@ -300,6 +300,10 @@ namespace Racing
 			_countdown = 3;
 			_countdownTimer = GetCountdownPeriod();
 			ClaimCountdown();
+			if (Env.play.exclusions.Has<Race_SkipGasControl>())
+			{
+				Env.play.exclusions.Get<Race_SkipGasControl>().onCountDownStarted();
+			}
 		}
 
 		private float GetCountdownPeriod()

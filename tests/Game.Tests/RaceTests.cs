@@ -42,6 +42,41 @@ public class RaceTests
 	}
 
 	/// <summary>
+	/// A new player's start loads the tutorial's first race behind the tutorial's loading screen,
+	/// which shows its hint and reports its step; as the countdown starts, the first popup holds the
+	/// race until tapped, and the race goes on to the player's start.
+	/// </summary>
+	[Fact]
+	public void The_first_tutorial_race_loads_behind_the_tutorials_hint_and_its_countdown_waits_on_the_first_popup_until_tapped()
+	{
+		List<string> errors = new List<string>();
+		Action<string, LogType> listen = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Debug.logMessageReceived += listen;
+		AStats.ClearEvents();
+		GameRun.Start(GameRun.NewDataFolder());
+		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == Env.play.currentEvent.evt.track.trackPrefab, 100), "the tutorial race did not load");
+		Assert.Equal("t1_tutorial_m1", Env.play.currentEvent.evt.id);
+		Loading loading = Loading.CurrentInstance;
+		Assert.True(loading.LoadingScr.enabled);
+		Assert.StartsWith("Welcome to Motocross Meltdown!", loading.TutorialHintLabel.text);
+		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._01_TUTORIAL_STARTED.ToString());
+
+		Race race = RaceLevel.Build(RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+		TutorialPanel panel = RaceLevel.Hud.tutorialPanel;
+		Assert.False(loading.LoadingScr.enabled);
+		Assert.True(FrameLoop.RunUntil(TutorialPanel.IsShown, 300), "no popup as the countdown started");
+		Assert.True(panel.PopUp1_1.activeSelf);
+		GameRun.Frames(200);
+		Assert.False(log.Has<OnPilotPerformStart>(m => true), "the race went on under the popup");
+		ScreenBuilder.Click(panel.FullscreenBlocker);
+		Assert.False(TutorialPanel.IsShown());
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle), 300), "the race did not go on");
+		Debug.logMessageReceived -= listen;
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
 	/// The opponent taps its start (its precision set to perfect, as the game's cheat setting
 	/// does) while the player never taps and starts late; the opponent crosses the line first and
 	/// its result is its time, the player's coming as much later as the player crossed after it.
@@ -241,7 +276,12 @@ static class RaceLevel
 		Env.play.currentEvent = new EventProfile { evt = evt };
 		Env.play.StartEvent(evt);
 		TrackLoader.LoadTrack(evt.track.trackPrefab);
+		return Build(nodes);
+	}
 
+	/// <summary>Builds the loaded track's level; the race starts once the HUD is up.</summary>
+	public static Race Build(Node[] nodes)
+	{
 		Race race = BuildTrack(nodes);
 		BuildHud();
 		Assert.True(FrameLoop.RunUntil(() => race.PlayerVehicle != null, 10), "the race did not start");
@@ -364,10 +404,7 @@ static class RaceLevel
 		top.OpponentResulsInfoLabel = Widget<UILabel>(top.transform, "OpponentResult");
 		top.OpponentInfoLabels = new[] { Widget<UILabel>(top.transform, "Opponent1"), Widget<UILabel>(top.transform, "Opponent2"), Widget<UILabel>(top.transform, "Opponent3") };
 		hud.hudTopPlate = top;
-		hud.tutorialPanel = Widget<TutorialPanel>(root.transform, "TutorialPanel");
-		hud.tutorialPanel.OwnFader = hud.tutorialPanel.gameObject.AddComponent<TutorialPointFader>();
-		hud.tutorialPanel.OwnPanel = Widget<UIPanel>(hud.tutorialPanel.transform, "Panel");
-		hud.tutorialPanel.FullscreenBlocker = Widget<ButtonHelper>(hud.tutorialPanel.transform, "FullscreenBlocker");
+		hud.tutorialPanel = DialogBuilder.Add<TutorialPanel>(root, "TutorialPanel");
 		root.AddComponent<UIManager>();
 		Hud = hud;
 	}
