@@ -203,6 +203,12 @@ public class GUIManager : MonoBehaviour
             first = SafeHouseScreen;
         if (null != first)
             first.Show();
+
+        // The menus are up: the launch placement is asked (once after the start), and back from a
+        // race, the placements and the rate-me that its end wanted.
+        Env.playhaven.Handle_GameLaunchPlacement();
+        Env.playhaven.FlushQueue();
+        RateMeContent.TryToShowAfterGameplay();
     }
 
     /// <summary>

@@ -323,10 +323,21 @@ public class PostRaceTests
 	}
 
 	[Fact]
-	public void The_post_race_scene_reports_a_won_race_shows_both_riders_and_the_rewards_and_next_goes_to_the_menus_storyline()
+	public void The_post_race_scene_reports_a_won_race_shows_both_riders_and_the_rewards_and_next_goes_to_the_menus_storyline_where_its_ad_placements_and_the_rate_me_come_up()
 	{
 		DialogBuilder.StartPastTutorial();
-		StaticEventRef evt = RaceRun("t1_story_m1");
+		AAds.PlayHaven.ClearRequests();
+		// The menus, which the boot loads after the start, ask the launch placement; the race's level replaces them.
+		Loading.Load("GUI", true);
+		GameObject menus = DialogBuilder.Root(typeof(SafeHouseScreen), typeof(Background2D), typeof(Background3D));
+		GameRun.Frames(90);
+		Object.DestroyImmediate(menus);
+		Assert.Equal(new[] { "game_launch" }, AAds.PlayHaven.Requests);
+		DialogBuilder.NoErrors();
+		// The story's fourth race, the first three won before.
+		foreach (string id in new[] { "t1_story_m1", "t1_story_m2", "t1_story_m3" })
+			Env.play.FinishEvent(RaceRun(id), new EventSummary { winLose = WinLose.Win, eventResults = Env.play.currentEventResults });
+		StaticEventRef evt = RaceRun("t1_story_m4");
 		int sc = Env.play.info.GetSoftCurrencyOwned();
 		PostGameplayManager.ResultData = GameplayResultData.CreateClear();
 		PostGameplayManager.ResultData.playerWin = true;
@@ -351,8 +362,8 @@ public class PostRaceTests
 		GameRun.Frames(2);
 
 		DialogBuilder.NoErrors();
-		Assert.Equal("t1_story_m2", Env.play.info.GetCurrentEventInChain(evt.parentEvtChain).id);
-		Assert.Equal(sc + evt.reward_winSC, Env.play.info.GetSoftCurrencyOwned());
+		Assert.True(Env.play.info.IsEventChainComplete(evt.parentEvtChain));
+		Assert.Equal(sc + evt.reward_winSC + evt.parentEvtChain.reward_baseSC, Env.play.info.GetSoftCurrencyOwned());
 		Assert.Equal(Env.play.info.GetNickname(), screen.VSInfoPanel.PlayerNameLabel.text);
 		Assert.Equal(Env.play.reference.Get<OpponentRef>(evt.aiOpponentId).opponent_name_Localized, screen.VSInfoPanel.OpponentNameLabel.text);
 		Assert.Equal(evt.aiVehicle.name, screen.VSInfoPanel.OpponentCarLabel.text);
@@ -370,6 +381,11 @@ public class PostRaceTests
 		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(StorylineScreen), typeof(Background2D), typeof(Background3D));
 		GameRun.Frames(2);
 		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
+		// Back in the menus, the rate-me asks and the placements that the races' ends wanted are asked, the launch placement not again.
+		DialogBuilder.ShownBox().transform.FindChild("CenterPoint/RateMeContent/ButtonLater").GetComponent<ButtonHelper>().OnClick();
+		GameRun.Frames(3);
+		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Equal(new[] { "game_launch", "story_win_1", "story_win_2", "story_win_3", "story_win_4", "tier_2" }, AAds.PlayHaven.Requests);
 		DialogBuilder.NoErrors();
 	}
 }

@@ -60,12 +60,14 @@ public class EventJobsTests
 		Assert.Equal(energy - 1, info.GetResources().pveEnergy);
 		Assert.Equal(sc + 120, info.GetSoftCurrencyOwned());
 		Race("t1_story_m2", WinLose.Win);
+		Race("t1_story_m3", WinLose.Win);
+		Race("t1_story_m4", WinLose.Win);
 
-		// 30 (the story's first race, won by the tutorial) + 25 + 50 xp pass level 2 at 100 (+5 HC);
-		// the story chain pays its base 300 and opens tier 2.
+		// 30 (the story's first race, won by the tutorial) + 25 + 50 + 30 + 30 xp pass level 2 at 100
+		// (+5 HC); the story chain pays its base 300 and opens tier 2.
 		Assert.Equal(2, info.GetCurrentLevel());
-		Assert.Equal(sc + 120 + 250 + 300, info.GetSoftCurrencyOwned());
-		Assert.Equal(hc + 2 + 5, info.GetHardCurrencyOwned());
+		Assert.Equal(sc + 120 + 250 + 180 + 200 + 300, info.GetSoftCurrencyOwned());
+		Assert.Equal(hc + 2 + 1 + 1 + 5, info.GetHardCurrencyOwned());
 		Assert.Equal(2, info.GetCurrentTier());
 		Assert.Single(Pending<LevelUpNotification>());
 		Assert.Single(Pending<UnlockEventGroupNotification>());
@@ -73,7 +75,7 @@ public class EventJobsTests
 
 		GameRun.Start(folder);
 		Assert.Equal(2, Env.play.info.GetCurrentTier());
-		Assert.Equal(sc + 670, Env.play.info.GetSoftCurrencyOwned());
+		Assert.Equal(sc + 1050, Env.play.info.GetSoftCurrencyOwned());
 		Assert.True(Env.play.info.IsEventChainComplete(Ref<StaticEventChainRef>("t1_story")));
 	}
 

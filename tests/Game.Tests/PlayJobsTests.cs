@@ -252,7 +252,7 @@ public class PlayJobsTests
 	{
 		StartWith(1000, 100);
 		Env.play.StartEvent(Ref<StaticEventRef>("t1_tutorial_m1"));
-		Env.play.StartEvent(Ref<StaticEventRef>("t1_story_m2"));
+		Env.play.StartEvent(Ref<StaticEventRef>("t1_story_m4"));
 		Assert.Equal(10 - 1 - 2, Info.GetResources().pveEnergy);
 		Assert.True(Info.IsPVEEnergyDelivering());
 
