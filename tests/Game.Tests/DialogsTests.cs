@@ -185,7 +185,7 @@ public class RateMeTests
 public class SafeHouseTests
 {
 	[Fact]
-	public void The_safe_house_opens_first_and_its_buttons_lead_to_the_garage_settings_and_pvp_leaderboards_unless_pvp_is_throttled()
+	public void The_safe_house_opens_first_and_its_buttons_lead_to_the_garage_settings_and_its_credits_and_pvp_leaderboards_unless_pvp_is_throttled_and_signed_out_achievements_ask_to_sign_in()
 	{
 		DialogBuilder.StartPastTutorial();
 		DialogBuilder.Root(typeof(SafeHouseScreen), typeof(GarageScreen), typeof(SettingsScreen), typeof(PVPLeaderboardsScreen),
@@ -194,6 +194,15 @@ public class SafeHouseTests
 		GameRun.Frames(2);
 		Assert.Same(screen, GUIManager.Instance.CurrentVisibleScreen);
 		Assert.False(((UIBottomButton)screen.ButtonLeaderboards).Locked);
+
+		// Signed out, achievements ask to sign in, in a box whose button closes it.
+		screen.ButtonAchievements.OnClick();
+		MessageBox box = DialogBuilder.ShownBox();
+		Assert.Equal("Please login to Game Center to access Achievements", box._text.text);
+		GameRun.Frames(2);
+		box.transform.FindChild("ButtonsOffset/OneButton/Button1").GetComponent<Button>().OnClick();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
 
 		Env.pvpLockedByThrottle = true;
 		screen.ButtonLeaderboards.OnClick();
@@ -208,6 +217,13 @@ public class SafeHouseTests
 
 		screen.ButtonOptions.OnClick();
 		Assert.Same(GUIManager.Instance.SettingsScreen, GUIManager.Instance.CurrentVisibleScreen);
+		DialogBuilder.Screen<SettingsScreen>().settingsPlate.ButtonCredits.OnClick();
+		GameRun.Frames(2);
+		MemoContent credits = DialogBuilder.Content<MemoContent>();
+		Assert.Equal(new[] { "CreditsCaption", "CreditsText", "Ok" }, new[] { credits.CaptionLabel.text, credits.TextLabel.text, credits.ButtonCaptionLabel.text });
+		credits.ButtonOk.OnClick();
+		GameRun.Frames(1);
+		Assert.True(credits == null);
 		GUIManager.Instance.GoToBackwardScreen();
 		screen.ButtonNext.OnClick();
 		Assert.Same(GUIManager.Instance.GarageScreen, GUIManager.Instance.CurrentVisibleScreen);
