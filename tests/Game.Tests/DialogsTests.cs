@@ -36,19 +36,41 @@ public class RaceMapTests
 		return root.GetComponentsInChildren<T>(true)[0];
 	}
 
+	/// <summary>
+	/// The menu scene with the race map, its tiers' markers and their chains' markers, and the given screens besides.
+	/// </summary>
+	static RaceMapScreen Map(params System.Type[] screens)
+	{
+		GameObject root = DialogBuilder.Scene(new List<System.Type>(screens) { typeof(RaceMapScreen), typeof(StorylineScreen), typeof(RaceMapController),
+			typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D) }.ToArray());
+		foreach (string tier in new[] { "t1", "t2" })
+			DialogBuilder.Add<RaceMapGameEvent>(Part<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_" + tier);
+		GameObject chains = Part<RaceTypePanelController>(root).EventsParentTransform.gameObject;
+		foreach (string chain in new[] { "t1_tutorial", "t1_story", "t1_expo", "t1_ladder", "t1_daily", "t2_story", "t2_expo" })
+			DialogBuilder.Add(DialogBuilder.Add<RaceTypeGameEvent>(chains, "event_map_" + chain).gameObject, typeof(RaceTypeSelectIndicator));
+		Part<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		if (System.Array.IndexOf(screens, typeof(BikeShopScreen)) >= 0)
+		{
+			Part<BikeShopScreen>(root).BikeShopElementPrefab = ScreenBuilder.Prefab(typeof(BikeShopScreenElement), typeof(UIEventListener));
+			Part<BikeShopScreen>(root).BikeShopElementsDividorPrefab = ScreenBuilder.Prefab(typeof(BikeShopScreenElementDividor));
+		}
+		DialogBuilder.Wake(root);
+		return DialogBuilder.Screen<RaceMapScreen>();
+	}
+
+	static T Marker<T>(string name) where T : Component
+	{
+		foreach (T marker in UIManager.Instance.gameObject.GetComponentsInChildren<T>(true))
+			if (marker.name == name) return marker;
+		return null;
+	}
+
 	[Fact]
 	public void On_the_race_map_a_tier_then_a_chain_opens_its_event_and_go_starts_it_through_the_storyline()
 	{
 		DialogBuilder.StartPastTutorial();
-		GameObject root = DialogBuilder.Scene(typeof(RaceMapScreen), typeof(StorylineScreen), typeof(RaceMapController),
-			typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D));
-		RaceMapGameEvent tierMarker = DialogBuilder.Add<RaceMapGameEvent>(Part<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_t1");
-		GameObject chains = Part<RaceTypePanelController>(root).EventsParentTransform.gameObject;
-		foreach (string chain in new[] { "tutorial", "story", "expo", "ladder", "daily" })
-			DialogBuilder.Add(DialogBuilder.Add<RaceTypeGameEvent>(chains, "event_map_t1_" + chain).gameObject, typeof(RaceTypeSelectIndicator));
-		Part<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
-		DialogBuilder.Wake(root);
-		RaceMapScreen screen = DialogBuilder.Screen<RaceMapScreen>();
+		RaceMapScreen screen = Map();
+		RaceMapGameEvent tierMarker = Marker<RaceMapGameEvent>("event_map_t1");
 
 		screen.Show();
 		Assert.True(screen.IsOnLocalMap());
@@ -62,7 +84,7 @@ public class RaceMapTests
 		Assert.True(screen.IsOnLocalMap());
 		GameRun.Frames(60);
 
-		RaceTypeGameEvent story = chains.transform.Find("event_map_t1_story").GetComponent<RaceTypeGameEvent>();
+		RaceTypeGameEvent story = Marker<RaceTypeGameEvent>("event_map_t1_story");
 		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, true);
 		StaticEventRef opened = screen.GetSelectedEvent();
 		Assert.Equal("t1_story_m1", opened.id);
@@ -75,18 +97,88 @@ public class RaceMapTests
 		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
 		Assert.Empty(DialogBuilder.Errors);
 	}
+
+	[Fact]
+	public void On_the_race_map_go_asks_one_short_of_tricks_to_equip_them_warns_of_an_extreme_race_and_leads_a_rider_of_a_lower_tier_bike_to_the_bike_shop()
+	{
+		DialogBuilder.StartPastTutorial();
+		// Tier two unlocked, a bike of each tier bought (the first earns its achievement), the tier two bike ridden.
+		Env.play.state.hardCurrencyOwned = 100;
+		Env.play.cgsRules.UnlockEventGroup(Env.play.info.GetEventGroupForTier(2));
+		VehicleRef alpha = Env.play.reference.Get<VehicleRef>("t1b1"), gamma = Env.play.reference.Get<VehicleRef>("t2b1");
+		Env.play.PurchaseVehicle(alpha, Purchase.DurableBySC);
+		Env.play.PurchaseVehicle(gamma, Purchase.InstantByHC);
+		Env.play.SelectVehicle(Env.play.info.GetOwnedVehicleState(gamma));
+		RaceMapScreen screen = Map(typeof(BikeShopScreen), typeof(CarParametersPlate));
+		System.Action<string> tap = name =>
+		{
+			UIEventListener labels = name.StartsWith("event_map_t2_") ? Marker<RaceTypeGameEvent>(name).LabelsEventListener : Marker<RaceMapGameEvent>(name).LabelsEventListener;
+			labels.onPress(labels.gameObject, true);
+			labels.onPress(labels.gameObject, false);
+		};
+		GameRun.Frames(10);
+		AchieveContent achievement = DialogBuilder.Content<AchieveContent>();
+		Assert.Equal(new[] { "ach_buy_bike", "Collector", "Buy a bike" }, new[] { achievement.Icon.spriteName, achievement.Caption.text, achievement.Text.text });
+		GameRun.Frames(90);
+		Assert.Null(DialogBuilder.ShownBox());
+
+		screen.Show();
+		Env.play.exclusions.RemoveExclusions<UI_ShortcutToLocalMap>();
+		screen.ButtonBackToMap.OnClick();
+		GameRun.Frames(60);
+		tap("event_map_t2");
+		GameRun.Frames(60);
+		tap("event_map_t2_expo");
+		screen.mapEventInfoPanel.ButtonGO.OnClick();
+		Transform equip = DialogBuilder.ShownBox().transform.FindChild("CenterPoint/EquipTrickContent");
+		Assert.True(equip.FindChild("Text2").gameObject.activeSelf);
+		Assert.False(equip.FindChild("Text3").gameObject.activeSelf);
+		GameRun.Frames(2);
+		equip.FindChild("ButtonCancel").GetComponent<ButtonHelper>().OnClick();
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
+
+		Env.play.PurchaseTrickGrade(Env.play.reference.Get<TrickGradeRef>("t1t2_s1"), Purchase.InstantByHC);
+		Env.play.EquipTrick(Env.play.reference.Get<TrickRef>("t1t2"), TrickSlot.Slot2);
+		screen.mapEventInfoPanel.ButtonGO.OnClick();
+		Transform warning = DialogBuilder.ShownBox().transform.FindChild("CenterPoint/DifficultyRaceContent");
+		Assert.Equal("THIS MISSION WILL BE CHALLENGING", warning.FindChild("Caption").GetComponent<UILabel>().text);
+		Assert.Equal("You should upgrade your trick first.", warning.FindChild("Text").GetComponent<UILabel>().text);
+		GameRun.Frames(2);
+		warning.FindChild("ButtonContinue").GetComponent<ButtonHelper>().OnClick();
+		Assert.Same(GUIManager.Instance.StorylineScreen, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Null(DialogBuilder.ShownBox());
+
+		Env.play.SelectVehicle(Env.play.info.GetOwnedVehicleState(alpha));
+		screen.Show();
+		GameRun.Frames(60);
+		tap("event_map_t2_story");
+		screen.mapEventInfoPanel.ButtonGO.OnClick();
+		InvalideVehicleContent refusal = DialogBuilder.Content<InvalideVehicleContent>();
+		Assert.Equal("You need to be riding an T2 bike to race this event. Please buy or equip an T2 bike to continue", refusal.TextLabel.text);
+		GameRun.Frames(2);
+		refusal.ButtonOk.OnClick();
+		BikeShopScreen shop = DialogBuilder.Screen<BikeShopScreen>();
+		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
+		Assert.Same(gamma, shop.GetSelectedVehicle());
+		Assert.Null(DialogBuilder.ShownBox());
+		DialogBuilder.NoErrors();
+	}
 }
 
 public class NotificationDialogsTests
 {
 	[Fact]
-	public void Pending_level_up_and_tier_unlocked_notifications_show_one_dialog_at_a_time_each_closed_by_its_button()
+	public void Pending_level_up_tier_unlocked_trick_advice_and_trick_delivered_notifications_show_one_dialog_at_a_time_each_closed_by_its_button()
 	{
 		DialogBuilder.StartPastTutorial();
-		DialogBuilder.Root(typeof(RaceMapScreen), typeof(RaceMapController), typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D))
+		DialogBuilder.Root(typeof(RaceMapScreen), typeof(SkillShopScreen), typeof(RaceMapController), typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D))
 			.GetComponentsInChildren<RaceMapScreen>(true)[0].ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
 		Env.play.state.pendingNotifications.Add(new LevelUpNotification { newLevel = 12, reward_HC = 5 });
+		// A new tier comes with the advice to equip as many tricks.
 		Env.play.state.pendingNotifications.Add(new UnlockEventGroupNotification { unlockedEventGroup = "t2_group" });
+		Env.play.state.pendingNotifications.Add(new AdviceNotification { advice = Advice.EquipTrick_After_New_Tier_Unlocked });
+		Env.play.state.pendingNotifications.Add(new TrickGradeDeliveryNotification { deliveredTrickGrade = "t1t2_s2" });
 
 		GameRun.Frames(10);
 		Assert.Equal(1, UIMessages.GetMessageBoxesStackLength());
@@ -102,6 +194,17 @@ public class NotificationDialogsTests
 		tier.CloseButton.OnClick();
 		Assert.Same(GUIManager.Instance.RaceMapScreen, GUIManager.Instance.CurrentVisibleScreen);
 
+		GameRun.Frames(10);
+		NeedToUpgradeTricksContent advice = DialogBuilder.Content<NeedToUpgradeTricksContent>();
+		Assert.Equal("EquipTrick_After_New_Tier_Unlocked_TEXT", advice.TextLabel.text);
+		advice.ButtonCancel.OnClick();
+
+		GameRun.Frames(10);
+		NotificationContent delivered = DialogBuilder.Content<NotificationContent>();
+		Assert.Equal(new[] { "TRICK DELIVERED!", "YOUR TRICK Trick Superman DELIVERED!", "SHOW!", "CLOSE" },
+			new[] { delivered.Caption.text, delivered.Text.text, delivered.Button1Text.text, delivered.Button2Text.text });
+		delivered.Button2.OnClick();
+		GameRun.Frames(1);
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.Empty(DialogBuilder.Errors);
 	}

@@ -73,13 +73,15 @@ public class ScreensTests
 	[Fact]
 	public void The_upgrades_screen_buys_and_fits_a_part_and_the_mechanic_sells_a_boost()
 	{
-		GameRun.Start(GameRun.NewDataFolder());
+		DialogBuilder.StartPastTutorial();
 		VehicleRef alpha = Env.play.reference.Get<VehicleRef>("t1b1");
 		Env.play.PurchaseVehicle(alpha, Purchase.DurableBySC);
 		Env.play.SelectVehicle(Env.play.info.GetOwnedVehicleState(alpha));
 		GameObject menu = ScreenBuilder.Menu();
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
 		UpgradesScreen upgrades = ScreenBuilder.Screen<UpgradesScreen>(menu);
+		// The first bike bought earns its achievement, which pops up and goes by itself.
+		GameRun.Frames(100);
 		garage.Show();
 
 		ScreenBuilder.Click(garage.buttonUpgrades);
