@@ -101,7 +101,8 @@ public class Env : MonoBehaviour
 	/// <summary>
 	/// The boot flow, one operation after another through Netflow: the connection and the
 	/// environment (TelbeToInit), the reference data (DCPUpdate), then the player's state, loaded
-	/// and the session started.
+	/// and the session started, and the menus loaded, unless the tutorial's first race loads its
+	/// track itself.
 	/// </summary>
 	public static void Boot()
 	{
@@ -122,6 +123,7 @@ public class Env : MonoBehaviour
 			playTime.SyncClientTimeWithServer(null);
 			play.StartSession();
 			flags.Set(EnvFlags.SessionStarted);
+			if (!play.exclusions.Has<Game.System_DontLoadGUIOnStartup>()) Loading.Load("GUI", true);
 		});
 	}
 

@@ -416,7 +416,7 @@ public class PostRaceTests
 		DialogBuilder.StartPastTutorial();
 		AAds.PlayHaven.ClearRequests();
 		// The menus, which the boot loads after the start, ask the launch placement; the race's level replaces them.
-		Loading.Load("GUI", true);
+		Assert.Equal("GUI", Application.loadedLevelName);
 		GameObject menus = DialogBuilder.Root(typeof(SafeHouseScreen), typeof(Background2D), typeof(Background3D));
 		GameRun.Frames(90);
 		Object.DestroyImmediate(menus);
