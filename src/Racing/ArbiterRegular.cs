@@ -10,7 +10,8 @@ namespace Racing
 	/// Referee of the one-run modes (Motocross, Speed and Style, Freestyle): a ready check when the
 	/// race is set up, a countdown of three periods after the intro camera, then both vehicles go.
 	/// It times the laps and the race, follows the leader by track progress and records the
-	/// finishers in order; the race ends when the player finishes or is disqualified.
+	/// finishers in order; the race ends when the player finishes or is disqualified. The
+	/// tutorials' hooks hear of the countdown, the start and the player's crossing of the line.
 	/// </summary>
 	public class ArbiterRegular : ArbiterBase
 	{
@@ -337,6 +338,20 @@ namespace Racing
 			{
 				Messager.BroadcastGlobalMessage(new OnArbiterClaimStartForVehicle { vehicle = _player });
 			}
+
+			Race_HandleStart handleStart = Env.play.GetExclusion<Race_HandleStart>();
+			if (handleStart != null)
+			{
+				handleStart.onRaceStarted();
+			}
+			if (Env.play.exclusions.Has<Race_ExplainStart>())
+			{
+				Env.play.exclusions.Get<Race_ExplainStart>().onRaceStarted();
+			}
+			if (Env.play.exclusions.Has<Race_SkipGasControl>())
+			{
+				Env.play.exclusions.Get<Race_SkipGasControl>().onRaceStart();
+			}
 		}
 
 		private void FinishRace()
@@ -448,6 +463,12 @@ namespace Racing
 			_finished.Add(msg.vehicle);
 			_raceTimes[msg.vehicle] = Time.time - _startTime;
 			Messager.BroadcastGlobalMessage(new OnPilotPerformFinishing { vehicle = msg.vehicle });
+
+			Race_HandleCrossFinishLine crossFinishLine = Env.play.GetExclusion<Race_HandleCrossFinishLine>();
+			if (msg.vehicle.IsPlayer() && crossFinishLine != null)
+			{
+				crossFinishLine.onCrossFinishLine();
+			}
 
 			if (msg.vehicle.IsPlayer() && _rules.raceFinishConditions.Has(ArbiterRules.RaceFinishConditions.OnPlayerVehicleFinished))
 			{

@@ -57,10 +57,12 @@ public class RaceTests
 	/// <summary>
 	/// A new player's start loads the tutorial's first race behind the tutorial's loading screen,
 	/// which shows its hint and reports its step; as the countdown starts, the first popup holds the
-	/// race until tapped, and the race goes on to the player's start.
+	/// race until tapped, and the race goes on to the player's start, reported as the race's
+	/// beginning, and to the finish line, whose crossing is reported; the tutorial then loads its
+	/// second race.
 	/// </summary>
 	[Fact]
-	public void The_first_tutorial_race_loads_behind_the_tutorials_hint_and_its_countdown_waits_on_the_first_popup_until_tapped()
+	public void The_first_tutorial_race_loads_behind_the_tutorials_hint_its_countdown_waits_on_the_first_popup_until_tapped_and_its_start_and_finish_are_reported()
 	{
 		List<string> errors = new List<string>();
 		Action<string, LogType> listen = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
@@ -85,6 +87,10 @@ public class RaceTests
 		ScreenBuilder.Click(panel.FullscreenBlocker);
 		Assert.False(TutorialPanel.IsShown());
 		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle), 300), "the race did not go on");
+		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._02_M1_BEGIN.ToString());
+		Assert.DoesNotContain(AStats.Events, e => e.Name == TutorialStep._08_M1_FINISH.ToString());
+		Assert.True(FrameLoop.RunUntil(() => Env.play.currentEvent.evt.id == "t1_tutorial_m2" && Loading.IsGameplayLoadingProgress(), 3000), "the tutorial's second race did not load");
+		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._08_M1_FINISH.ToString());
 		Debug.logMessageReceived -= listen;
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
