@@ -9,7 +9,9 @@ namespace Racing
 	/// names, the player's countdown brings in the start button, the player's start switches it to
 	/// racing (DRAG in Motocross, STUNT in the other modes); while racing the top plate shows the
 	/// stunt scores in the stunt modes, the race time in Motocross, the higher or better one in
-	/// green. StepUp's referee shows its own standing.
+	/// green. StepUp's referee shows its own standing. The HUD's pause box stops the race's time
+	/// until resumed; its restart charges the event again and loads the track anew, its quit goes
+	/// back to the menus.
 	/// </summary>
 	public class ArbiterHUD : MonoBehaviour
 	{
@@ -18,6 +20,45 @@ namespace Racing
 		private void Awake()
 		{
 			_raceSvr = GetComponent<RaceSupervisor>();
+		}
+
+		private void Start()
+		{
+			UIManager.HUDManager.OnPauseGameEvent.AddDelegate(OnPauseGame);
+			UIManager.HUDManager.OnResumeGameEvent.AddDelegate(OnResumeGame);
+			UIManager.HUDManager.OnRestartGameEvent.AddDelegate(OnRestartGame);
+			UIManager.HUDManager.OnQuitGameEvent.AddDelegate(OnQuitGame);
+		}
+
+		private void OnPauseGame()
+		{
+			MonoSingleton<SlowMotionManager>.Instance.SetForceTimeScale(0f);
+		}
+
+		private void OnResumeGame()
+		{
+			MonoSingleton<SlowMotionManager>.Instance.StopForceTimeScale();
+		}
+
+		/// <summary>
+		/// The track loads once the queued operations have reached the server, as a restart after
+		/// the race does.
+		/// </summary>
+		private void OnRestartGame()
+		{
+			OnResumeGame();
+			Env.play.RestartEventInRace(Env.play.currentEvent.evt);
+			Env.netflow.FlushOperationsQueue(() =>
+			{
+				Env.netflow.DisableExceptionsHandling();
+				TrackLoader.LoadTrack(Env.play.currentEvent.evt.track.trackPrefab);
+			}, Services.Netflow.FlushOptions.CheckMaintenanceStatus);
+		}
+
+		private void OnQuitGame()
+		{
+			OnResumeGame();
+			Loading.Load("GUI", true);
 		}
 
 		private void OnArbiterClaimReadyCheck(OnArbiterClaimReadyCheck msg)

@@ -26,13 +26,19 @@ public class RaceTests
 		RaceLevel.TapGas();
 		Assert.True(log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle && !m.automaticStart), "the tap did not start the player");
 
-		// The HUD's pause opens the pause menu, which offers a restart at the event's energy cost; resume closes it.
+		// The HUD's pause opens the pause menu, which offers a restart at the event's energy cost and
+		// holds the race still; resume closes it and the race goes on.
 		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
 		GameplayPauseContent pause = DialogBuilder.Content<GameplayPauseContent>();
 		Assert.Equal(Env.play.info.GetResourcesRequiredToStartEvent(Env.play.currentEvent.evt).pveEnergy.ToString(), pause.RestartCostLabel.text);
 		Assert.True(pause.ButtonRestart.gameObject.activeSelf && pause.ButtonQuit.gameObject.activeSelf);
+		GameRun.Frames(2);
+		Vector3 at = race.PlayerVehicle.transform.position;
+		GameRun.Frames(60);
+		Assert.Equal(at, race.PlayerVehicle.transform.position);
 		ScreenBuilder.Click(pause.ButtonResume);
 		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Equal(1f, Time.timeScale);
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
 		Debug.logMessageReceived -= onLog;
@@ -52,6 +58,31 @@ public class RaceTests
 		Assert.Equal(results.playerResult.won ? WinLose.Win : WinLose.Lose, summary.winLose);
 		Assert.Equal(results.playerResult.won ? 100 : 10, Env.play.info.GetEventReward(Env.play.currentEvent.evt, summary.winLose).SC);
 		Assert.True(Env.play.state.softCurrencyOwned - sc >= (results.playerResult.won ? 100 : 10) + summary.clientRewardSC, "the reward was not paid");
+	}
+
+	/// <summary>
+	/// The pause menu's restart charges the event's energy again and loads its track anew, where
+	/// the race runs; its quit goes back to the menus, time running again.
+	/// </summary>
+	[Fact]
+	public void The_pause_menus_restart_charges_the_event_and_runs_its_race_again_and_its_quit_goes_back_to_the_menus()
+	{
+		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
+		DialogBuilder.Listen();
+		int energy = Env.play.info.GetResources().pveEnergy;
+		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
+		ScreenBuilder.Click(DialogBuilder.Content<GameplayPauseContent>().ButtonRestart);
+		Assert.Equal(energy - Env.play.info.GetResourcesRequiredToStartEvent(Env.play.currentEvent.evt).pveEnergy, Env.play.info.GetResources().pveEnergy);
+		Assert.True(FrameLoop.RunUntil(() => race == null && Loading.IsGameplayLoadingProgress(), 300), "the track did not load again");
+
+		race = RaceLevel.Build(RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle), 500), "the race did not run");
+		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
+		ScreenBuilder.Click(DialogBuilder.Content<GameplayPauseContent>().ButtonQuit);
+		Assert.Equal("GUI", Application.loadedLevelName);
+		Assert.Equal(1f, Time.timeScale);
+		DialogBuilder.NoErrors();
 	}
 
 	/// <summary>
