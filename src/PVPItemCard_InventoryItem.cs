@@ -151,8 +151,14 @@ public class PVPItemCard_InventoryItem : PVPItemCardBase
 
 	private void DoBuy()
 	{ 
-		// Buys one unit, picking the currency by the same HC-first rule as the price plate.
+		// Buys one unit, picking the currency by the same HC-first rule as the price plate; a bike
+		// boost bought is told to the PvP tutorial's hook.
 		Env.play.PurchaseItemToInventory(_item, 1, _item.price_HC != 0 ? Purchase.InstantByHC : Purchase.DurableBySC); 
+		UI_HandleBikeBoostPurchase handler = Env.play.GetExclusion<UI_HandleBikeBoostPurchase>();
+		if (_item is VehicleSocketItemRef && null != handler)
+		{
+			handler.onPurchase(_item);
+		}
 	}
 
 	/// <summary>

@@ -260,7 +260,7 @@ public class ScreensTests
 	}
 
 	/// <summary>The list's card showing the item of that name, once the cards the list dropped are gone.</summary>
-	static PVPItemCard Card(Component list, string name)
+	internal static PVPItemCard Card(Component list, string name)
 	{
 		GameRun.Frames(1);
 		foreach (PVPItemCard card in list.GetComponentsInChildren<PVPItemCard>())
@@ -405,5 +405,37 @@ public class PvpTutorialTests
 		Assert.True(Env.play.pvpExclusions.IsEmphasized(UIElement.PVP_ButtonGoRandomRace));
 		Debug.logMessageReceived -= onLog;
 		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+	}
+
+	/// <summary>
+	/// The boost step: the PvP screen's mechanic, then the consumables' inventory, bring the step
+	/// that waits for a bike boost; one bought in the consumables' shop moves the tutorial on to
+	/// fitting it.
+	/// </summary>
+	[Fact]
+	public void In_the_pvp_tutorials_boost_step_a_bike_boost_bought_in_the_consumables_shop_moves_it_on_to_fitting_the_boost()
+	{
+		DialogBuilder.StartPastTutorial();
+		Env.play.SavePvpTutorialState(PvpTutorialState.BOOST_MESSAGE);
+		Env.play.pvpTutorial.HandleState(PvpTutorialState.BOOST_MESSAGE);
+		GameObject menu = ScreenBuilder.Menu();
+		PVPConsumablesScreen consumables = ScreenBuilder.Screen<PVPConsumablesScreen>(menu);
+		System.Action mechanicsOk = () => ScreenBuilder.Click(DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialMechanicContent/ButtonOk").GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
+		mechanicsOk();
+		ScreenBuilder.Click(ScreenBuilder.Screen<PVPMainScreen>(menu).ButtonMechanic);
+		mechanicsOk();
+		ScreenBuilder.Click(consumables.ButtonInventory);
+		Assert.Equal(PvpTutorialState.BOOST_MESSAGE, Env.play.state.pvpTutorialState);
+
+		// The step leaves only its box's buttons usable, the shop's Get More too: the shop is shown as that button shows it.
+		consumables.SwitchPanels(PVPConsumablesScreen.States.Shop, true);
+		ScreenBuilder.Click(consumables.InventoryShopPlate.TabBikes);
+		ScreenBuilder.Click(ScreensTests.Card(consumables.InventoryShopPlate.ElementsList, Env.play.reference.Get<VehicleSocketItemRef>("vs_torque_s").name).CardInventoryItem.ButtonBuy);
+		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
+
+		Assert.Equal(PvpTutorialState.EQUIP_BOOST, Env.play.state.pvpTutorialState);
+		Assert.NotNull(Env.play.GetExclusion<UI_HandleBoostEquip>());
+		DialogBuilder.NoErrors();
 	}
 }
