@@ -26,13 +26,19 @@ public class RaceTests
 		RaceLevel.TapGas();
 		Assert.True(log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle && !m.automaticStart), "the tap did not start the player");
 
-		// The HUD's pause opens the pause menu, which offers a restart at the event's energy cost; resume closes it.
+		// The HUD's pause opens the pause menu, which offers a restart at the event's energy cost and
+		// holds the race still; resume closes it and the race goes on.
 		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
 		GameplayPauseContent pause = DialogBuilder.Content<GameplayPauseContent>();
 		Assert.Equal(Env.play.info.GetResourcesRequiredToStartEvent(Env.play.currentEvent.evt).pveEnergy.ToString(), pause.RestartCostLabel.text);
 		Assert.True(pause.ButtonRestart.gameObject.activeSelf && pause.ButtonQuit.gameObject.activeSelf);
+		GameRun.Frames(2);
+		Vector3 at = race.PlayerVehicle.transform.position;
+		GameRun.Frames(60);
+		Assert.Equal(at, race.PlayerVehicle.transform.position);
 		ScreenBuilder.Click(pause.ButtonResume);
 		Assert.Null(DialogBuilder.ShownBox());
+		Assert.Equal(1f, Time.timeScale);
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
 		Debug.logMessageReceived -= onLog;
@@ -55,12 +61,39 @@ public class RaceTests
 	}
 
 	/// <summary>
-	/// A new player's start loads the tutorial's first race behind the tutorial's loading screen,
-	/// which shows its hint and reports its step; as the countdown starts, the first popup holds the
-	/// race until tapped, and the race goes on to the player's start.
+	/// The pause menu's restart charges the event's energy again and loads its track anew, where
+	/// the race runs; its quit goes back to the menus, time running again.
 	/// </summary>
 	[Fact]
-	public void The_first_tutorial_race_loads_behind_the_tutorials_hint_and_its_countdown_waits_on_the_first_popup_until_tapped()
+	public void The_pause_menus_restart_charges_the_event_and_runs_its_race_again_and_its_quit_goes_back_to_the_menus()
+	{
+		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
+		DialogBuilder.Listen();
+		int energy = Env.play.info.GetResources().pveEnergy;
+		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
+		ScreenBuilder.Click(DialogBuilder.Content<GameplayPauseContent>().ButtonRestart);
+		Assert.Equal(energy - Env.play.info.GetResourcesRequiredToStartEvent(Env.play.currentEvent.evt).pveEnergy, Env.play.info.GetResources().pveEnergy);
+		Assert.True(FrameLoop.RunUntil(() => race == null && Loading.IsGameplayLoadingProgress(), 300), "the track did not load again");
+
+		race = RaceLevel.Build(RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle), 500), "the race did not run");
+		ScreenBuilder.Click(RaceLevel.Hud.PauseButton);
+		ScreenBuilder.Click(DialogBuilder.Content<GameplayPauseContent>().ButtonQuit);
+		Assert.Equal("GUI", Application.loadedLevelName);
+		Assert.Equal(1f, Time.timeScale);
+		DialogBuilder.NoErrors();
+	}
+
+	/// <summary>
+	/// A new player's start loads the tutorial's first race behind the tutorial's loading screen,
+	/// which shows its hint and reports its step; as the countdown starts, the first popup holds the
+	/// race until tapped, and the race goes on to the player's start, reported as the race's
+	/// beginning, and to the finish line, whose crossing is reported; the tutorial then loads its
+	/// second race.
+	/// </summary>
+	[Fact]
+	public void The_first_tutorial_race_loads_behind_the_tutorials_hint_its_countdown_waits_on_the_first_popup_until_tapped_and_its_start_and_finish_are_reported()
 	{
 		List<string> errors = new List<string>();
 		Action<string, LogType> listen = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
@@ -85,6 +118,10 @@ public class RaceTests
 		ScreenBuilder.Click(panel.FullscreenBlocker);
 		Assert.False(TutorialPanel.IsShown());
 		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPerformStart>(m => m.vehicle == race.PlayerVehicle), 300), "the race did not go on");
+		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._02_M1_BEGIN.ToString());
+		Assert.DoesNotContain(AStats.Events, e => e.Name == TutorialStep._08_M1_FINISH.ToString());
+		Assert.True(FrameLoop.RunUntil(() => Env.play.currentEvent.evt.id == "t1_tutorial_m2" && Loading.IsGameplayLoadingProgress(), 3000), "the tutorial's second race did not load");
+		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._08_M1_FINISH.ToString());
 		Debug.logMessageReceived -= listen;
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
