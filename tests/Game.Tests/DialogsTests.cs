@@ -271,9 +271,6 @@ public class NotificationDialogsTests
 	public void A_mystery_box_drop_shows_its_card_until_use_collects_it_then_a_leaderboard_prize_shows_each_item_until_collected_and_leads_to_the_inventory()
 	{
 		DialogBuilder.StartPastTutorial();
-		List<string> errors = new List<string>();
-		System.Action<string, LogType> log = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
-		Debug.logMessageReceived += log;
 		GameObject menu = ScreenBuilder.Menu();
 		VehicleSocketItemRef torque = Env.play.reference.Get<VehicleSocketItemRef>("vs_torque_s");
 		int hardCurrency = Env.play.info.GetHardCurrencyOwned();
@@ -304,8 +301,7 @@ public class NotificationDialogsTests
 		Assert.Equal(new[] { "50 Gold", "10 Token" }, shown);
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.Same(ScreenBuilder.Screen<PVPConsumablesScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
-		Debug.logMessageReceived -= log;
-		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -697,21 +693,6 @@ public class TutorialPanelTests
 
 public class OffersTests
 {
-	static readonly List<string> exceptions = new List<string>();
-	static bool listening;
-
-	/// <summary>The whole menu scene, with exceptions its handlers log from now on collected.</summary>
-	static GameObject Menu()
-	{
-		if (!listening)
-		{
-			listening = true;
-			Debug.logMessageReceived += (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-		}
-		exceptions.Clear();
-		return ScreenBuilder.Menu();
-	}
-
 	static Transform Box()
 	{
 		return DialogBuilder.ShownBox().transform.FindChild("CenterPoint");
@@ -732,7 +713,7 @@ public class OffersTests
 		} });
 		VehicleRef bike = Env.play.reference.Get<VehicleRef>("t1b2");
 		GUIManager.SetDefaultScreen(GUIManager.GUIScreenType.Garage);
-		GameObject menu = Menu();
+		GameObject menu = ScreenBuilder.Menu();
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
 		BikeShopScreen shop = ScreenBuilder.Screen<BikeShopScreen>(menu);
 
@@ -777,7 +758,7 @@ public class OffersTests
 		GameRun.Frames(10);
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.False(plate.gameObject.activeSelf);
-		Assert.True(exceptions.Count == 0, string.Join("\n", new HashSet<string>(exceptions)));
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -785,7 +766,7 @@ public class OffersTests
 	{
 		DialogBuilder.StartPastTutorial();
 		GUIManager.SetDefaultScreen(GUIManager.GUIScreenType.Garage);
-		GameObject menu = Menu();
+		GameObject menu = ScreenBuilder.Menu();
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
 		TokensInGarage plate = ((GameObject)Object.Instantiate(ScreenBuilder.Prefab(typeof(TokensInGarage)))).GetComponent<TokensInGarage>();
 		plate.transform.parent = garage.offersPlatesController.transform;
@@ -803,6 +784,6 @@ public class OffersTests
 
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.Same(ScreenBuilder.Screen<PVPMainScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
-		Assert.True(exceptions.Count == 0, string.Join("\n", new HashSet<string>(exceptions)));
+		DialogBuilder.NoErrors();
 	}
 }

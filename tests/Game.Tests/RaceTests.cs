@@ -17,9 +17,7 @@ public class RaceTests
 		Race race = RaceLevel.Start("t1_tutorial_m2", RaceLevel.Straight(120f));
 		RaceLog log = RaceLog.Create();
 		int sc = Env.play.state.softCurrencyOwned;
-		List<string> errors = new List<string>();
-		Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
-		Debug.logMessageReceived += onLog;
+		DialogBuilder.Listen();
 
 		// The player taps the gas as the countdown passes the start's perfect zone.
 		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == race.PlayerVehicle && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
@@ -41,8 +39,7 @@ public class RaceTests
 		Assert.Equal(1f, Time.timeScale);
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
-		Debug.logMessageReceived -= onLog;
-		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+		DialogBuilder.NoErrors();
 
 		Assert.Equal(TapZone.PERFECT, Env.play.currentEventSummary.startTapZone);
 		EventResults results = Env.play.currentEventResults;
@@ -95,9 +92,7 @@ public class RaceTests
 	[Fact]
 	public void The_first_tutorial_race_loads_behind_the_tutorials_hint_its_countdown_waits_on_the_first_popup_until_tapped_and_its_start_and_finish_are_reported()
 	{
-		List<string> errors = new List<string>();
-		Action<string, LogType> listen = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
-		Debug.logMessageReceived += listen;
+		DialogBuilder.Listen();
 		AStats.ClearEvents();
 		GameRun.Start(GameRun.NewDataFolder());
 		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == Env.play.currentEvent.evt.track.trackPrefab, 100), "the tutorial race did not load");
@@ -122,8 +117,7 @@ public class RaceTests
 		Assert.DoesNotContain(AStats.Events, e => e.Name == TutorialStep._08_M1_FINISH.ToString());
 		Assert.True(FrameLoop.RunUntil(() => Env.play.currentEvent.evt.id == "t1_tutorial_m2" && Loading.IsGameplayLoadingProgress(), 3000), "the tutorial's second race did not load");
 		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._08_M1_FINISH.ToString());
-		Debug.logMessageReceived -= listen;
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		DialogBuilder.NoErrors();
 	}
 
 	/// <summary>
@@ -227,9 +221,7 @@ public class RaceTests
 		RaceLevel.Ramp(101f, 3f, 10f);
 		RaceLog log = RaceLog.Create();
 		Vehicle player = race.PlayerVehicle;
-		List<string> errors = new List<string>();
-		Action<string, LogType> exceptions = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
-		Debug.logMessageReceived += exceptions;
+		DialogBuilder.Listen();
 		// The player taps a perfect start, the opponent a plain one: the player leads into the stunt.
 		race.OpponentVehicle.GetComponent<ChallengerAI>().OverridePrecission = TapZone.NORMAL2;
 		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
@@ -266,8 +258,7 @@ public class RaceTests
 			Assert.False(result.won);
 			Assert.Equal(0f, result.speedAndStyle_TimeBonus);
 		}
-		Debug.logMessageReceived -= exceptions;
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		DialogBuilder.NoErrors();
 	}
 }
 

@@ -325,9 +325,6 @@ public class ScreensTests
 	public void The_pvp_screens_motocross_button_finds_the_offline_opponent_for_a_player_with_nothing_socketed_and_its_go_button_starts_the_ranked_race()
 	{
 		DialogBuilder.StartPastTutorial();
-		List<string> errors = new List<string>();
-		System.Action<string, LogType> log = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
-		Debug.logMessageReceived += log;
 		GameObject menu = ScreenBuilder.Menu();
 		PVPOpponentScreen opponent = ScreenBuilder.Screen<PVPOpponentScreen>(menu);
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
@@ -341,8 +338,7 @@ public class ScreensTests
 		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == Env.play.currentEvent.evt.track.trackPrefab, 1000), "the race's track did not load");
 		Assert.Same(Env.play.state.rankedPVPEvent.staticEvent, Env.play.currentEvent.evt);
 		Assert.Equal(RaceMode.Motocross, Env.play.currentEvent.evt.rules.raceMode);
-		Debug.logMessageReceived -= log;
-		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -391,9 +387,6 @@ public class PvpTutorialTests
 		DialogBuilder.StartPastTutorial();
 		Env.play.SavePvpTutorialState(PvpTutorialState.WELCOME_MESSAGE);
 		Env.play.pvpTutorial.HandleState(PvpTutorialState.WELCOME_MESSAGE);
-		List<string> errors = new List<string>();
-		System.Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) errors.Add(text); };
-		Debug.logMessageReceived += onLog;
 		GameObject menu = ScreenBuilder.Menu();
 
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
@@ -405,8 +398,7 @@ public class PvpTutorialTests
 
 		Assert.Null(DialogBuilder.ShownBox());
 		Assert.True(Env.play.pvpExclusions.IsEmphasized(UIElement.PVP_ButtonGoRandomRace));
-		Debug.logMessageReceived -= onLog;
-		Assert.True(errors.Count == 0, string.Join("\n", new HashSet<string>(errors)));
+		DialogBuilder.NoErrors();
 	}
 
 	/// <summary>
