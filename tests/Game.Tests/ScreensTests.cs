@@ -56,6 +56,7 @@ public class ScreensTests
 		Assert.Equal(0f, SRSoundManager.smInstance.VolumeMusic);
 		Assert.Equal(UIBoolSwitcher.SwitcherState.Left, settings.settingsPlate.MusicSwitcher.CurrentState);
 		Assert.Equal(UIBoolSwitcher.SwitcherState.Right, settings.settingsPlate.SoundSwitcher.CurrentState);
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -78,6 +79,7 @@ public class ScreensTests
 		GameRun.Frames(10);
 		Assert.Equal("Rider42", Env.play.info.GetNickname());
 		Assert.True(content == null);
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -117,6 +119,7 @@ public class ScreensTests
 		Assert.Equal("mech_pve_3races", Env.play.info.GetOngoingMechanicAssistance(PvMode.PvE).id);
 		Assert.False(mechanic.Variant2.activeSelf);
 		Assert.True(mechanic.BoostTimeLeftLabel.gameObject.activeSelf);
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -144,6 +147,7 @@ public class ScreensTests
 		Assert.Equal(softCurrency - jersey.get_price_SC(), Env.play.info.GetSoftCurrencyOwned());
 		Assert.True(Env.play.info.IsCustomizationEquipped(Env.play.info.GetSelectedVehicle(), jersey));
 		Assert.True(category.CustomizationPurchasePlate.FittedObject.activeSelf);
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -178,6 +182,7 @@ public class ScreensTests
 
 		Assert.Same(nacNac, Env.play.info.GetTrickAtSlot(TrickSlot.Slot1));
 		Assert.Equal(nacNac.name, select.equippedSlot1.TrickName.text);
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -259,6 +264,7 @@ public class ScreensTests
 		GameRun.Frames(2);
 		Assert.True(ftb == null);
 		Assert.Equal(plates.Length, bank.ScrollList.GetComponentsInChildren<BankPlate>().Length);
+		DialogBuilder.NoErrors();
 	}
 
 	/// <summary>The list's card showing the item of that name, once the cards the list dropped are gone.</summary>
@@ -319,6 +325,7 @@ public class ScreensTests
 
 		Assert.DoesNotContain(box, Env.play.info.GetInventory());
 		Assert.Single(Env.play.info.GetPendingNotifications<MysteryBoxDropNotification>());
+		DialogBuilder.NoErrors();
 	}
 
 	[Fact]
@@ -375,6 +382,7 @@ public class ScreensTests
 		Assert.Empty(prizes.ElementsList.GetComponentsInChildren<PVPItemCard>());
 		ScreenBuilder.Click(UIManager.GUIManager.MainTopPlate.BackButton);
 		Assert.Same(main, GUIManager.Instance.CurrentVisibleScreen);
+		DialogBuilder.NoErrors();
 	}
 }
 
