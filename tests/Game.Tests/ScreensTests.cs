@@ -388,14 +388,20 @@ public class ScreensTests
 
 public class PvpTutorialTests
 {
+	/// <summary>The menus of a player past the tutorial whose PvP tutorial is at the given state.</summary>
+	static GameObject MenuAt(PvpTutorialState state)
+	{
+		DialogBuilder.StartPastTutorial();
+		Env.play.SavePvpTutorialState(state);
+		Env.play.pvpTutorial.HandleState(state);
+		return ScreenBuilder.Menu();
+	}
+
 	[Fact]
 	public void The_pvp_screen_first_opened_explains_pvp_in_the_mechanics_message_whose_ok_leads_on_to_the_random_race()
 	{
 		// A player past the tutorial, new to PvP.
-		DialogBuilder.StartPastTutorial();
-		Env.play.SavePvpTutorialState(PvpTutorialState.WELCOME_MESSAGE);
-		Env.play.pvpTutorial.HandleState(PvpTutorialState.WELCOME_MESSAGE);
-		GameObject menu = ScreenBuilder.Menu();
+		GameObject menu = MenuAt(PvpTutorialState.WELCOME_MESSAGE);
 
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
 		Assert.Same(ScreenBuilder.Screen<PVPMainScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
@@ -417,10 +423,7 @@ public class PvpTutorialTests
 	[Fact]
 	public void In_the_pvp_tutorials_boost_step_a_bike_boost_bought_in_the_consumables_shop_moves_it_on_to_fitting_the_boost()
 	{
-		DialogBuilder.StartPastTutorial();
-		Env.play.SavePvpTutorialState(PvpTutorialState.BOOST_MESSAGE);
-		Env.play.pvpTutorial.HandleState(PvpTutorialState.BOOST_MESSAGE);
-		GameObject menu = ScreenBuilder.Menu();
+		GameObject menu = MenuAt(PvpTutorialState.BOOST_MESSAGE);
 		PVPConsumablesScreen consumables = ScreenBuilder.Screen<PVPConsumablesScreen>(menu);
 		System.Action mechanicsOk = () => ScreenBuilder.Click(DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialMechanicContent/ButtonOk").GetComponent<ButtonHelper>());
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
