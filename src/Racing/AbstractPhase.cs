@@ -189,13 +189,19 @@ namespace Racing
             return null;
         }
 
+        /// <summary>
+        /// A phase with taps names its input profile the HUD's current trick.
+        /// </summary>
         protected virtual void Handle_PhaseStartup()
         {
+            if(IsHudAssigned() && IsPhaseUsingString())
+                StartPhaseInput(_stringSetup);
         }
 
         public virtual void StartPhase()
         {
             enabled = true;
+            Handle_PhaseStartup();
         }
 
         public virtual void Finish()
@@ -282,10 +288,12 @@ namespace Racing
 
         protected void StartPhaseInput(PhaseInputProfile setup)
         {
+            UIManager.HUDManager.SetCurrentTrick(setup);
         }
 
         protected void FinishPhaseInput()
         {
+            UIManager.HUDManager.SetCurrentTrick(null);
         }
 
         protected void UpdatePhaseInput(PhaseInputProfile info)

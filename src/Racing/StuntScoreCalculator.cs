@@ -117,7 +117,7 @@ namespace Racing
                     : StatsContext.PvP
             );
 
-            _maxScore = _trickStats.BaseTrickScore;
+            _maxScore = msg.trickScoring;
 
             // apply score penalty depending on the tap zone
             switch (_lastTappedZone)

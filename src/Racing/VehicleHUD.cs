@@ -86,6 +86,7 @@ namespace Racing
 			UIManager.HUDManager.UpdateSpeedIndicator(_vehiclePh.GetCurrentSpeed());
 			// The ABS lamp lights when wheel slipping is below 0.97.
 			UIManager.HUDManager.UpdateABSLampState( (_vehiclePh.GetWheelSlipping() < 0.97f) );
+			UIManager.HUDManager.UpdateTrickPosition(_vehicle.GetDistanceTraveled());
 		}
 
 		// =================================== reaction part ========================================

@@ -311,6 +311,23 @@ namespace Racing
 			_crashPhase = gameObject.AddComponent<CrashPhase>();
 			_crashPhase.Init(0f);
 
+			// The player's HUD gets the taps of every lap on its tricks line.
+			if (GetComponent<VehicleHUD>() != null)
+			{
+				List<PhaseInputProfile> tricks = new List<PhaseInputProfile>();
+				for (int lap = 0; lap < _navigator.GetLapsCount(); ++lap)
+				{
+					foreach (Entry entry in _entries)
+					{
+						if (entry.component.GetInputProfile() != null)
+						{
+							tricks.Add(entry.component.CloneInputProfileWithOffset(lap * _navigator.GetLapLength()));
+						}
+					}
+				}
+				UIManager.HUDManager.SetAllTricks(tricks);
+			}
+
 			_index = 0;
 			Enter(_entries[0].component, Phase.START);
 		}

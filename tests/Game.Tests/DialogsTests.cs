@@ -60,16 +60,11 @@ public class RaceMapTests
 	/// <summary>
 	/// The menu scene with the race map, its tiers' markers and their chains' markers, and the given screens besides.
 	/// </summary>
-	static RaceMapScreen Map(params System.Type[] screens)
+	internal static RaceMapScreen Map(params System.Type[] screens)
 	{
 		GameObject root = DialogBuilder.Scene(new List<System.Type>(screens) { typeof(RaceMapScreen), typeof(StorylineScreen), typeof(RaceMapController),
 			typeof(RaceTypePanelController), typeof(Background2D), typeof(Background3D) }.ToArray());
-		foreach (string tier in new[] { "t1", "t2" })
-			DialogBuilder.Add<RaceMapGameEvent>(Part<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_" + tier);
-		GameObject chains = Part<RaceTypePanelController>(root).EventsParentTransform.gameObject;
-		foreach (string chain in new[] { "t1_tutorial", "t1_story", "t1_expo", "t1_ladder", "t1_daily", "t2_story", "t2_expo" })
-			DialogBuilder.Add(DialogBuilder.Add<RaceTypeGameEvent>(chains, "event_map_" + chain).gameObject, typeof(RaceTypeSelectIndicator));
-		Part<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		ScreenBuilder.MapMarkers(root);
 		if (System.Array.IndexOf(screens, typeof(EnergyScreen)) >= 0)
 		{
 			Part<EnergyScreen>(root).PrefabPVE = (GameObject)Resources.Load("Prefabs/Screens/EnergyScreen/EnergyScreenPVE");
@@ -84,7 +79,7 @@ public class RaceMapTests
 		return DialogBuilder.Screen<RaceMapScreen>();
 	}
 
-	static T Marker<T>(string name) where T : Component
+	internal static T Marker<T>(string name) where T : Component
 	{
 		foreach (T marker in UIManager.Instance.gameObject.GetComponentsInChildren<T>(true))
 			if (marker.name == name) return marker;

@@ -147,8 +147,9 @@ public class RaceTests
 	}
 
 	/// <summary>
-	/// A Motocross run over a kicker's jump: the player taps at the jump's perfect zone, takes off
-	/// over the ramp, lands the jump beyond it and rides on to the finish.
+	/// A Motocross run over a kicker's jump: a press of the HUD's trick button before the jump's zone
+	/// is a misstap, a press at its perfect zone takes the bike off over the ramp, and it lands the
+	/// jump beyond it and rides on to the finish.
 	/// </summary>
 	[Fact]
 	public void A_motocross_jump_over_a_kicker_lands_and_rides_on_to_the_finish()
@@ -158,8 +159,11 @@ public class RaceTests
 		RaceLog log = RaceLog.Create();
 		Vehicle player = race.PlayerVehicle;
 
-		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.JUMP), 1500), "no jump zone");
-		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+		Assert.True(FrameLoop.RunUntil(() => player.GetPhase() == Phase.JUMP, 1500), "no jump");
+		RaceLevel.TapTrick();
+		Assert.True(log.Has<OnPilotPerformInput>(m => m.vehicle == player && m.input == PhaseInput.MISSTAP), "an early press was not a misstap");
+		Assert.True(RaceLevel.RunToPerfectZone(log, player, Phase.JUMP), "no jump zone");
+		RaceLevel.TapTrick();
 		float highest = 0f;
 		Assert.True(FrameLoop.RunUntil(() => { highest = Mathf.Max(highest, player.transform.position.y); return log.Has<OnPilotPerformJumpLanding>(m => m.vehicle == player); }, 300), "the jump did not land");
 		Assert.True(highest > 3f, "the bike did not fly off the kicker's lip");
@@ -184,8 +188,8 @@ public class RaceTests
 		RaceLog log = RaceLog.Create();
 		Vehicle player = race.PlayerVehicle, opponent = race.OpponentVehicle;
 
-		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.STEP_UP), 1500), "no step-up zone");
-		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+		Assert.True(RaceLevel.RunToPerfectZone(log, player, Phase.STEP_UP), "no step-up zone");
+		RaceLevel.TapTrick();
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
 
@@ -195,6 +199,7 @@ public class RaceTests
 		Assert.Equal(2, jumps.Count);
 		Assert.Equal(2, opponentJumps.Count);
 		Assert.True(jumps[0] > jumps[1], "the perfect tap did not jump higher");
+		Assert.True(log.Has<OnPilotPerformInput>(m => ReferenceEquals(m.vehicle, player) && m.input == PhaseInput.MISS), "the untapped jump was no miss");
 
 		EventResults results = Env.play.currentEventResults;
 		Assert.Equal(jumps, results.playerResult.attemptValues);
@@ -229,12 +234,12 @@ public class RaceTests
 
 		// (The vehicles are compared by reference: once the post-race level is loaded they are destroyed.)
 		// The tricks line hands on the player's taps as PhaseInput, with their precision (0: perfect).
-		Assert.True(FrameLoop.RunUntil(() => log.Has<OnPilotPassingTapZone>(m => m.vehicle == player && m.zone == TapZone.PERFECT && player.GetPhase() == Phase.STUNT), 1500), "no stunt zone");
-		UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, 0f);
+		Assert.True(RaceLevel.RunToPerfectZone(log, player, Phase.STUNT), "no stunt zone");
+		RaceLevel.PressTrick(true);
 		Assert.True(FrameLoop.RunUntil(() => player.GetComponent<VehiclePh>().GetStuntProgress() > 0.75f, 300), "no stunt");
 		if (release)
 		{
-			UIManager.HUDManager.OnZoneTapped(PhaseInput.RELEASE_FOR_ENDLESS);
+			RaceLevel.PressTrick(false);
 		}
 
 		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
@@ -258,6 +263,60 @@ public class RaceTests
 			Assert.False(result.won);
 			Assert.Equal(0f, result.speedAndStyle_TimeBonus);
 		}
+		DialogBuilder.NoErrors();
+	}
+
+	/// <summary>
+	/// The tutorial's first stunt race, which a player at its stunts step starts from the garage's
+	/// Next and the race map's GO, in a freestyle event whose judge prefers the player's trick (its
+	/// 100 worth 120): pressed at the tutorial's hint and held, the stunt reaches 120, where the HUD
+	/// shows MAX and the tutorial holds the race with its release hint; released, it scores 120.
+	/// </summary>
+	[Fact]
+	public void In_the_tutorials_first_stunt_race_a_stunt_held_to_its_judges_score_shows_MAX_and_brings_the_release_hint()
+	{
+		string folder = GameRun.NewDataFolder();
+		GameRun.Start(folder);
+		Env.play.SaveTutorialState(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
+		GameRun.Start(folder);
+		AStats.ClearEvents();
+		GameObject menu = ScreenBuilder.Menu();
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonNext);
+		Assert.True(FrameLoop.RunUntil(() => DialogBuilder.ShownBox() != null, 60), "no tutorial tooltip");
+		ScreenBuilder.Click(DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialGirlContent/ButtonOk").GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(ScreenBuilder.Screen<GarageScreen>(menu).buttonNext);
+		Assert.True(FrameLoop.RunUntil(() => DialogBuilder.Content<Day1PrizeContent>() != null, 90), "no day's gift");
+		ScreenBuilder.Click(DialogBuilder.Content<Day1PrizeContent>().ButtonOK);
+		GameRun.Frames(60);
+		UIEventListener ladder = RaceMapTests.Marker<RaceTypeGameEvent>("event_map_t1_ladder").LabelsEventListener;
+		ladder.onPress(ladder.gameObject, true);
+		Assert.Equal("t1_ladder_m1", ScreenBuilder.Screen<RaceMapScreen>(menu).GetSelectedEvent().id);
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).mapEventInfoPanel.ButtonGO);
+		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == "track_dirt", 600), "the race did not load");
+
+		Race race = RaceLevel.Build(RaceLevel.Straight(200f, RaceLevel.At(100f, PathFlag.STUNT_UP)));
+		RaceLevel.Ramp(101f, 3f, 10f);
+		RaceLog log = RaceLog.Create();
+		Vehicle player = race.PlayerVehicle;
+		TutorialPanel panel = RaceLevel.Hud.tutorialPanel;
+		// The countdown's popups, each tapped away.
+		Assert.True(FrameLoop.RunUntil(TutorialPanel.IsShown, 300), "no countdown popup");
+		while (TutorialPanel.IsShown())
+		{
+			GameRun.Frames(20);
+			ScreenBuilder.Click(panel.FullscreenBlocker);
+		}
+		Assert.True(FrameLoop.RunUntil(() => TutorialPanel.IsShown() && player.GetPhase() == Phase.STUNT, 900), "no stunt hint");
+		RaceLevel.PressTrick(true);
+		Assert.False(TutorialPanel.IsShown());
+		Assert.True(FrameLoop.RunUntil(TutorialPanel.IsShown, 300), "no release hint");
+		Assert.Contains(AStats.Events, e => e.Name == TutorialStep._57_M4_RELEASE.ToString());
+		Assert.Equal(new[] { "MAX SCORE", "RELEASE!" }, new[] { RaceLevel.Hud.StuntMeter.ValueLabel.text, RaceLevel.Hud.StuntMeter.NameLabel.text });
+		RaceLevel.PressTrick(false);
+		Assert.False(TutorialPanel.IsShown());
+
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+		Assert.Equal(120f, ((OnStuntScoreAcheived)log.messages.Find(m => m is OnStuntScoreAcheived s && ReferenceEquals(s.vehicle, player))).score);
 		DialogBuilder.NoErrors();
 	}
 }
@@ -320,6 +379,7 @@ static class RaceLevel
 	public static Race Start(string eventId, Node[] nodes)
 	{
 		// A player past the tutorial, whose first start would load the tutorial's own race.
+		DialogBuilder.Listen();
 		string folder = GameRun.NewDataFolder();
 		GameRun.Start(folder);
 		Env.play.SaveTutorialState(TutorialState.SHOP_COMPLETE);
@@ -341,7 +401,10 @@ static class RaceLevel
 		return race;
 	}
 
-	/// <summary>Runs frames until the race's result is applied and the post-race level is loaded.</summary>
+	/// <summary>
+	/// Runs frames until the race's result is applied and the post-race level is loaded; fails the
+	/// test if a frame logged an exception meanwhile.
+	/// </summary>
 	public static bool RunToResult(Race race, int maxFrames)
 	{
 		if (!FrameLoop.RunUntil(() => Application.loadedLevelName == "PostGameplay", maxFrames))
@@ -349,6 +412,7 @@ static class RaceLevel
 			return false;
 		}
 		BuildPostGameplay();
+		DialogBuilder.NoErrors();
 		return true;
 	}
 
@@ -458,8 +522,31 @@ static class RaceLevel
 		top.OpponentInfoLabels = new[] { Widget<UILabel>(top.transform, "Opponent1"), Widget<UILabel>(top.transform, "Opponent2"), Widget<UILabel>(top.transform, "Opponent3") };
 		hud.hudTopPlate = top;
 		hud.tutorialPanel = DialogBuilder.Add<TutorialPanel>(root, "TutorialPanel");
+		hud.tricksLineController = TricksLine(root, hud.TrickButton);
 		root.AddComponent<UIManager>();
 		Hud = hud;
+	}
+
+	/// <summary>
+	/// The HUD's tricks line: its controller, and one line object holding the three line kinds on
+	/// the trick button, built asleep so that its parts wake with their fields set.
+	/// </summary>
+	static TricksLineController TricksLine(GameObject root, ButtonHelper trickButton)
+	{
+		TricksLineController controller = DialogBuilder.Add<TricksLineController>(root, "TricksLine");
+		controller.TrickButtonGlow.gameObject.AddComponent<Animation>();
+		GameObject line = DialogBuilder.Child(controller.gameObject, "Line");
+		line.SetActive(false);
+		foreach (Type kind in new[] { typeof(TricksLineSimpleTap), typeof(TricksLineTapAndHold), typeof(TricksLineTapEndless) })
+		{
+			((TricksLineBase)line.AddComponent(kind)).TrickButton = trickButton;
+			DialogBuilder.Add(line, kind);
+		}
+		foreach (TrickLineFire fire in line.GetComponentsInChildren<TrickLineFire>(true))
+			fire.gameObject.AddComponent<UITexture>();
+		controller.TrickLines.Add(line.GetComponent<TricksLineSimpleTap>());
+		line.SetActive(true);
+		return controller;
 	}
 
 	public static HUDManager2 Hud;
@@ -469,6 +556,27 @@ static class RaceLevel
 	{
 		Hud.GasButton.gameObject.SendMessage("OnPress", true);
 		Hud.GasButton.gameObject.SendMessage("OnPress", false);
+	}
+
+	/// <summary>The player's press (true) or release (false) of the HUD's trick button.</summary>
+	public static void PressTrick(bool pressed)
+	{
+		Hud.TrickButton.gameObject.SendMessage("OnPress", pressed);
+	}
+
+	public static void TapTrick()
+	{
+		PressTrick(true);
+		PressTrick(false);
+	}
+
+	/// <summary>Runs frames until the player is in the phase and passes its perfect zone.</summary>
+	public static bool RunToPerfectZone(RaceLog log, Vehicle player, Phase phase)
+	{
+		if (!FrameLoop.RunUntil(() => player.GetPhase() == phase, 1500))
+			return false;
+		int seen = log.messages.Count;
+		return FrameLoop.RunUntil(() => log.messages.Skip(seen).Any(m => m is OnPilotPassingTapZone z && z.vehicle == player && z.zone == TapZone.PERFECT), 300);
 	}
 }
 
@@ -501,6 +609,7 @@ class RaceLog : MonoBehaviour
 	}
 
 	void OnPilotPassingTapZone(OnPilotPassingTapZone msg) { Add(msg); }
+	void OnPilotPerformInput(OnPilotPerformInput msg) { Add(msg); }
 	void OnPilotPerformStart(OnPilotPerformStart msg) { Add(msg); }
 	void OnPilotChangesPhase(OnPilotChangesPhase msg) { Add(msg); }
 	void OnVehicleNavPerformFinish(OnVehicleNavPerformFinish msg) { Add(msg); }

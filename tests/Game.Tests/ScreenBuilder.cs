@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class ScreenBuilder
 {
-	static readonly Type[] plates = { typeof(Background2D), typeof(Background3D), typeof(GUIMainTopPlate), typeof(CarParametersPlate), typeof(SkillParametersPlate), typeof(TricksPreview) };
+	static readonly Type[] plates = { typeof(Background2D), typeof(Background3D), typeof(GUIMainTopPlate), typeof(CarParametersPlate), typeof(SkillParametersPlate), typeof(TricksPreview), typeof(RaceMapController), typeof(RaceTypePanelController) };
 	/// <summary>The scene's icon atlas, given to every sprite: it holds an entry for each item's icon.</summary>
 	static UIAtlas atlas;
 
@@ -78,7 +78,7 @@ public static class ScreenBuilder
 		}
 		upgrades.scrollButtons.Buttons = upgrades.upgradeButtons;
 		upgrades.ratingDelta.gameObject.AddComponent<UILabel>();
-		Screen<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
+		MapMarkers(root);
 		Screen<TokensInBikeShop>(root).gameObject.AddComponent<UIPanel>();
 		GameObject card = Prefab(typeof(PVPItemCard));
 		foreach (PVPItemCardBase variant in card.GetComponentsInChildren<PVPItemCardBase>(true)) variant.gameObject.AddComponent<UIEventListener>();
@@ -103,6 +103,19 @@ public static class ScreenBuilder
 		root.SetActive(true);
 		FrameLoop.Run(2);
 		return root;
+	}
+
+	/// <summary>
+	/// The race map's markers: its tiers' on the world view, their chains' on the city view.
+	/// </summary>
+	public static void MapMarkers(GameObject root)
+	{
+		foreach (string tier in new[] { "t1", "t2" })
+			DialogBuilder.Add<RaceMapGameEvent>(Screen<RaceMapController>(root).EventsParentTransform.gameObject, "event_map_" + tier);
+		GameObject chains = Screen<RaceTypePanelController>(root).EventsParentTransform.gameObject;
+		foreach (string chain in new[] { "t1_tutorial", "t1_story", "t1_expo", "t1_ladder", "t1_daily", "t2_story", "t2_expo" })
+			DialogBuilder.Add(DialogBuilder.Add<RaceTypeGameEvent>(chains, "event_map_" + chain).gameObject, typeof(RaceTypeSelectIndicator));
+		Screen<RaceMapScreen>(root).ButtonPvPTimer.gameObject.AddComponent<SelfCountdownLabel>();
 	}
 
 	public static T Screen<T>(GameObject root) where T : Component
