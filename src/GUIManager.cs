@@ -80,6 +80,7 @@ public class GUIManager : MonoBehaviour
     public GUIScreen CurrentVisibleScreen { get; private set; }
 
     private readonly List<GUIScreen> _screens = new List<GUIScreen>();
+    private Game.UI_TutorialGirlTooltip _shownTooltip;
 
     public static void SetDefaultScreen(GUIScreenType screenType)
     {
@@ -212,11 +213,12 @@ public class GUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The menu polls the pending notifications, which show as pop-ups.
+    /// The menu polls the pending notifications, which show as pop-ups, and the tutorial's tooltips.
     /// </summary>
     void Update()
     {
         UIManager.NotificationManager.CheckNewMessages();
+        ShowTooltip();
     }
 
     void OnDestroy()
@@ -253,11 +255,20 @@ public class GUIManager : MonoBehaviour
             previous.Hide();
         CurrentVisibleScreen = screen;
         screen.ShowFrom(previous, backward);
+        ShowTooltip();
+    }
 
-        // The tutorial girl's tooltip for this screen shows over it until closed, which marks it done.
+    /// <summary>
+    /// The tutorial girl's pending tooltip for the visible screen shows over it (once) until closed,
+    /// which marks it done.
+    /// </summary>
+    private void ShowTooltip()
+    {
         Game.UI_TutorialGirlTooltip tooltip = null == Env.play ? null : Env.play.exclusions.Get<Game.UI_TutorialGirlTooltip>();
-        if (null != tooltip && GetScreen(tooltip.screen) == screen)
-            UIMessages.CreateTutorialGirlMessage(tooltip, tooltip.textLocalized, tooltip.onClosed);
+        if (null == tooltip || tooltip == _shownTooltip || null == CurrentVisibleScreen || GetScreen(tooltip.screen) != CurrentVisibleScreen)
+            return;
+        _shownTooltip = tooltip;
+        UIMessages.CreateTutorialGirlMessage(tooltip, tooltip.textLocalized, tooltip.onClosed);
     }
 
     private void Register(GUIScreen screen)

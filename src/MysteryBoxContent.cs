@@ -6,7 +6,7 @@ using Zenmetor.Localization;
 
 /// <summary>
 /// Message box listing what a mystery box may hold, with the box's own actions: Open for a box the
-/// player has, or Buy for a box on sale (and for its discounted multi-box, when there is one). A
+/// player has, and Buy for a box on sale (and for its discounted multi-box, when there is one). A
 /// bought box is offered for opening; once the box is opened the message box closes and the caller's
 /// action runs; the dropped items arrive as notifications.
 /// </summary>
@@ -75,14 +75,13 @@ public class MysteryBoxContent : MonoBehaviour
 		SetActive(BuyObject, false);
 		SetActive(BuySaleObject, false);
 
+		ButtonOpen.SetFlowType(UIElement.PVP_ButtonMysteryboxOpen);
 		ButtonOpen.SetOnClickDelegate(() => DoOpen(box));
 	}
 
 	private void InitForPurchase(MysteryBoxSaleRef sale, Action afterUse, MessageBox ownMBox)
 	{
-		Init(sale.singleBox, afterUse, ownMBox);
-
-		SetActive(OpenObject, false);
+		InitForOpen(sale.singleBox, afterUse, ownMBox);
 
 		SetActive(BuyObject, true);
 		InitPrice(BuyPrice, sale.singleBox);
@@ -154,6 +153,10 @@ public class MysteryBoxContent : MonoBehaviour
 		{
 			_ownMBox.Close();
 			_afterUse();
+			// The PvP tutorial's box step moves on once its box is opened.
+			UI_HandleBikeBoostPurchase handler = Env.play.GetExclusion<UI_HandleBikeBoostPurchase>();
+			if (null != handler)
+				handler.onPurchase(box);
 		});
 	}
 

@@ -355,7 +355,7 @@ public class PVPConsumablesInventoryPlate : MonoBehaviour
     {
         GameObject newItem = GameObject.Instantiate(_itemCardPrefab) as GameObject;
         PVPItemCard card = newItem.GetComponent<PVPItemCard>();
-        card.InitForMysteryBox(mysbox, false, false, null, FillList);
+        card.InitForMysteryBox(mysbox, true, false, null, FillList);
 
         ElementsList.AddTouchEventListener(card.GetEventListener());
         ElementsList.AddElement(newItem, card.GetCardWidth());

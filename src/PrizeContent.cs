@@ -40,6 +40,7 @@ public class PrizeContent : MonoBehaviour
             card.InitForInventoryItem(item, PVPItemCard_InventoryItem.UseFlow.View);
         }
 
+        ButtonUse.SetFlowType(UIElement.PVP_ButtonMysteryboxClaim);
         ButtonUse.SetOnClickDelegate(OnButtonUseClick);
     }
 

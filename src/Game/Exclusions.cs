@@ -101,15 +101,21 @@ namespace Game
 		}
 
 		/// <summary>
-		/// The screen that follows the given one: the one an override of the UI flow names, else the
-		/// usual next screen.
+		/// The screen that follows the given one: the one an override of the UI flow names (the race
+		/// map on the view it names), else the usual next screen.
 		/// </summary>
 		public GUIScreen GetNextScreenThroughOverrided(UIScreen from, GUIScreen next)
 		{
 			foreach (Exclusion e in exclusions)
 			{
 				UI_OverrideUIFlow flow = e as UI_OverrideUIFlow;
-				if (flow != null && flow.from == from) return GUIManager.Instance.GetScreen(flow.to);
+				if (flow != null && flow.from == from)
+				{
+					// The race map opens on the view that the flow names.
+					RaceMapScreen map = GUIManager.Instance.GetScreen(flow.to) as RaceMapScreen;
+					if (map != null) map.SetStartState(flow.to);
+					return GUIManager.Instance.GetScreen(flow.to);
+				}
 			}
 			return next;
 		}
