@@ -548,18 +548,9 @@ public class PostRaceTests
 			WinLose = new GameplayResultCurrencyLine { CurrencyType = GameplayResultData.CurrencyType.SoftCurrency, Value = 250 },
 			TotalSCCurrencyValue = 250, TotalHCCurrencyValue = 2
 		};
-		// The post-race scene's UI root holds the post-race manager in place of the menus' GUIManager.
-		GameObject root = DialogBuilder.Scene();
-		Object.DestroyImmediate(root.GetComponent<GUIManager>());
-		PostGameplayManager manager = (PostGameplayManager)DialogBuilder.Add(root, typeof(PostGameplayManager));
+		PostGameplayManager manager = RaceLevel.BuildPostGameplay();
 		PostGameplayScreen screen = manager.PGScreen;
-		screen.FullScreenCollider.gameObject.AddComponent<ButtonHelper>();
-		ResultLine line = DialogBuilder.Add<ResultLine>(screen.InfoPanel.gameObject, "Line1");
-		line.NameLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Name"));
-		line.ValueLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Value"));
-		screen.InfoPanel.Lines.Add(line);
-		screen.InfoPanel.Totals.Add(DialogBuilder.Add<TotalLine>(screen.InfoPanel.gameObject, "Total"));
-		DialogBuilder.Wake(root);
+		ResultLine line = screen.InfoPanel.Lines[0];
 		GameRun.Frames(2);
 
 		DialogBuilder.NoErrors();

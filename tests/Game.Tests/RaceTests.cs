@@ -411,8 +411,8 @@ static class RaceLevel
 		{
 			return false;
 		}
-		BuildPostGameplay();
 		DialogBuilder.NoErrors();
+		BuildPostGameplay();
 		return true;
 	}
 
@@ -471,12 +471,24 @@ static class RaceLevel
 		return typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
 	}
 
-	/// <summary>The post-race level: the UI root with the post-race manager, which reports the result.</summary>
-	public static void BuildPostGameplay()
+	/// <summary>
+	/// The post-race level: its UI root holds the post-race manager, which reports the result, in
+	/// place of the menus' GUIManager, and its screen with a line and a total of the rewards.
+	/// </summary>
+	public static PostGameplayManager BuildPostGameplay()
 	{
-		GameObject root = UIRootWithCameras();
-		root.AddComponent<PostGameplayManager>();
-		root.AddComponent<UIManager>();
+		GameObject root = DialogBuilder.Scene();
+		UnityEngine.Object.DestroyImmediate(root.GetComponent<GUIManager>());
+		PostGameplayManager manager = (PostGameplayManager)DialogBuilder.Add(root, typeof(PostGameplayManager));
+		PostGameplayScreen screen = manager.PGScreen;
+		screen.FullScreenCollider.gameObject.AddComponent<ButtonHelper>();
+		ResultLine line = DialogBuilder.Add<ResultLine>(screen.InfoPanel.gameObject, "Line1");
+		line.NameLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Name"));
+		line.ValueLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Value"));
+		screen.InfoPanel.Lines.Add(line);
+		screen.InfoPanel.Totals.Add(DialogBuilder.Add<TotalLine>(screen.InfoPanel.gameObject, "Total"));
+		DialogBuilder.Wake(root);
+		return manager;
 	}
 
 	static GameObject UIRootWithCameras()
