@@ -473,7 +473,7 @@ static class RaceLevel
 
 	/// <summary>
 	/// The post-race level: its UI root holds the post-race manager, which reports the result, in
-	/// place of the menus' GUIManager, and its screen with a line and a total of the rewards.
+	/// place of the menus' GUIManager, and its screen with the lines and a total of the rewards.
 	/// </summary>
 	public static PostGameplayManager BuildPostGameplay()
 	{
@@ -482,10 +482,13 @@ static class RaceLevel
 		PostGameplayManager manager = (PostGameplayManager)DialogBuilder.Add(root, typeof(PostGameplayManager));
 		PostGameplayScreen screen = manager.PGScreen;
 		screen.FullScreenCollider.gameObject.AddComponent<ButtonHelper>();
-		ResultLine line = DialogBuilder.Add<ResultLine>(screen.InfoPanel.gameObject, "Line1");
-		line.NameLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Name"));
-		line.ValueLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Value"));
-		screen.InfoPanel.Lines.Add(line);
+		for (int i = 1; i <= 5; i++)
+		{
+			ResultLine line = DialogBuilder.Add<ResultLine>(screen.InfoPanel.gameObject, "Line" + i);
+			line.NameLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Name"));
+			line.ValueLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Value"));
+			screen.InfoPanel.Lines.Add(line);
+		}
 		screen.InfoPanel.Totals.Add(DialogBuilder.Add<TotalLine>(screen.InfoPanel.gameObject, "Total"));
 		DialogBuilder.Wake(root);
 		return manager;

@@ -79,6 +79,10 @@ public static class ScreenBuilder
 		upgrades.scrollButtons.Buttons = upgrades.upgradeButtons;
 		upgrades.ratingDelta.gameObject.AddComponent<UILabel>();
 		MapMarkers(root);
+		StorylineMultiPersonePresentationScr team = Screen<StorylineScreen>(root).MultiPersonePresentation;
+		team.Plates = new StorylineSmallPersPlate[3];
+		for (int i = 0; i < 3; i++)
+			team.Plates[i] = (StorylineSmallPersPlate)Fill(Child(team.PlatesOffset.gameObject, "Plate" + i), typeof(StorylineSmallPersPlate), 1);
 		Screen<TokensInBikeShop>(root).gameObject.AddComponent<UIPanel>();
 		GameObject card = Prefab(typeof(PVPItemCard));
 		foreach (PVPItemCardBase variant in card.GetComponentsInChildren<PVPItemCardBase>(true)) variant.gameObject.AddComponent<UIEventListener>();
@@ -166,7 +170,7 @@ public static class ScreenBuilder
 	/// <summary>
 	/// Adds the component and gives each of its unset widget fields (GameObject, Transform, or a
 	/// concrete component other than a screen) a child of that name, filled the same way, a few
-	/// levels deep; a renderer gets a material, a sprite the atlas, a countdown its label. Other
+	/// levels deep; a renderer or a material field gets a material, a sprite the atlas, a countdown its label. Other
 	/// serialized fields get what Unity's serializer gives them when unset: "" for a string, an empty
 	/// array or list, a new object of a serializable class.
 	/// </summary>
@@ -189,6 +193,7 @@ public static class ScreenBuilder
 				else if (ft.IsArray) f.SetValue(component, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && (ft.IsSerializable || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
 					&& ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(ft));
+				else if (ft == typeof(Material)) f.SetValue(component, new Material((Shader)null));
 				else if (ft == typeof(GameObject)) f.SetValue(component, Child(go, f.Name));
 				else if (ft == typeof(Transform)) f.SetValue(component, Child(go, f.Name).transform);
 				else if (depth < 3 && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !typeof(GUIScreen).IsAssignableFrom(ft)
