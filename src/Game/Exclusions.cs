@@ -111,10 +111,10 @@ namespace Game
 				UI_OverrideUIFlow flow = e as UI_OverrideUIFlow;
 				if (flow != null && flow.from == from)
 				{
+					GUIScreen screen = GUIManager.Instance.GetScreen(flow.to);
 					// The race map opens on the view that the flow names.
-					RaceMapScreen map = GUIManager.Instance.GetScreen(flow.to) as RaceMapScreen;
-					if (map != null) map.SetStartState(flow.to);
-					return GUIManager.Instance.GetScreen(flow.to);
+					if (screen is RaceMapScreen) ((RaceMapScreen)screen).SetStartState(flow.to);
+					return screen;
 				}
 			}
 			return next;
