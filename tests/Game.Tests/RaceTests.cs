@@ -473,7 +473,8 @@ static class RaceLevel
 
 	/// <summary>
 	/// The post-race level: its UI root holds the post-race manager, which reports the result, in
-	/// place of the menus' GUIManager, and its screen with a line and a total of the rewards.
+	/// place of the menus' GUIManager, and its screen with a line and a total of the rewards and
+	/// the PvP result's two lines.
 	/// </summary>
 	public static PostGameplayManager BuildPostGameplay()
 	{
@@ -487,6 +488,8 @@ static class RaceLevel
 		line.ValueLabels.Add(DialogBuilder.Add<UILabel>(line.gameObject, "Value"));
 		screen.InfoPanel.Lines.Add(line);
 		screen.InfoPanel.Totals.Add(DialogBuilder.Add<TotalLine>(screen.InfoPanel.gameObject, "Total"));
+		// The PvP result's win streak and next tier lines.
+		for (int i = 0; i < 2; i++) screen.InfoPanel.SimpleLabels.Add(DialogBuilder.Add<SpawnedStr>(screen.InfoPanel.gameObject, "Simple" + i));
 		DialogBuilder.Wake(root);
 		return manager;
 	}

@@ -166,9 +166,9 @@ public static class ScreenBuilder
 	/// <summary>
 	/// Adds the component and gives each of its unset widget fields (GameObject, Transform, or a
 	/// concrete component other than a screen) a child of that name, filled the same way, a few
-	/// levels deep; a renderer gets a material, a sprite the atlas, a countdown its label. Other
-	/// serialized fields get what Unity's serializer gives them when unset: "" for a string, an empty
-	/// array or list, a new object of a serializable class.
+	/// levels deep, and each material field a material; a renderer gets a material, a sprite the
+	/// atlas, a countdown its label. Other serialized fields get what Unity's serializer gives them
+	/// when unset: "" for a string, an empty array or list, a new object of a serializable class.
 	/// </summary>
 	static Component Fill(GameObject go, Type type, int depth)
 	{
@@ -189,6 +189,7 @@ public static class ScreenBuilder
 				else if (ft.IsArray) f.SetValue(component, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && (ft.IsSerializable || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
 					&& ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(ft));
+				else if (ft == typeof(Material)) f.SetValue(component, new Material((Shader)null));
 				else if (ft == typeof(GameObject)) f.SetValue(component, Child(go, f.Name));
 				else if (ft == typeof(Transform)) f.SetValue(component, Child(go, f.Name).transform);
 				else if (depth < 3 && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !typeof(GUIScreen).IsAssignableFrom(ft)

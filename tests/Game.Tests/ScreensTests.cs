@@ -388,59 +388,106 @@ public class ScreensTests
 
 public class PvpTutorialTests
 {
-	/// <summary>The menus of a player past the tutorial whose PvP tutorial is at the given state.</summary>
-	static GameObject MenuAt(PvpTutorialState state)
+	[Fact]
+	public void A_player_new_to_pvp_walks_the_pvp_tutorial_from_its_welcome_to_its_end_by_presses_alone()
 	{
-		DialogBuilder.StartPastTutorial();
-		Env.play.SavePvpTutorialState(state);
-		Env.play.pvpTutorial.HandleState(state);
-		return ScreenBuilder.Menu();
+		// A player past the main tutorial, new to PvP.
+		string folder = GameRun.NewDataFolder();
+		GameRun.Start(folder);
+		Env.play.SaveTutorialState(TutorialState.SHOP_COMPLETE);
+		GameRun.Start(folder);
+		Assert.Equal(PvpTutorialState.WELCOME_MESSAGE, Env.play.state.pvpTutorialState);
+		GameObject menu = ScreenBuilder.Menu();
+
+		// WELCOME_MESSAGE: the race map's PvP button, the welcome's OK, the random race, its race.
+		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
+		Ok("Competing against other players costs energy");
+		menu = Race(ScreenBuilder.Screen<PVPMainScreen>(menu).ButtonMMRandomRace);
+		Assert.Equal(PvpTutorialState.BOOST_MESSAGE, Env.play.state.pvpTutorialState);
+
+		// BOOST_MESSAGE: the boost message's OK, the mechanic, the box message's OK, the inventory, the box's contents, its Open.
+		PVPMainScreen main = ScreenBuilder.Screen<PVPMainScreen>(menu);
+		PVPConsumablesScreen consumables = ScreenBuilder.Screen<PVPConsumablesScreen>(menu);
+		Ok("activate a Boost to give you the edge");
+		ScreenBuilder.Click(main.ButtonMechanic);
+		Ok("Here's a complimentary Box for you to open.");
+		ScreenBuilder.Click(consumables.ButtonInventory);
+		ScreenBuilder.Click(ScreensTests.Card(consumables.InventoryPlate.ElementsList, Env.play.reference.Get<MysteryBoxRef>("mb_pvp_tut").name).CardMysteryBox.ButtonContents);
+		ScreenBuilder.Click(DialogBuilder.Content<MysteryBoxContent>().ButtonOpen);
+		Assert.True(FrameLoop.RunUntil(() => Env.play.state.pvpTutorialState == PvpTutorialState.EQUIP_BOOST, 1000), "the box's opening did not move the tutorial on");
+
+		// EQUIP_BOOST: the drop's Use claims the boost, the equip message's OK, the boost's card's Use, the bike's first slot.
+		VehicleSocketItemRef torque = Env.play.reference.Get<VehicleSocketItemRef>("vs_torque_s");
+		Assert.True(FrameLoop.RunUntil(() => DialogBuilder.Content<PrizeContent>() != null, 100), "no drop");
+		ScreenBuilder.Click(DialogBuilder.Content<PrizeContent>().ButtonUse);
+		Assert.Contains(torque, Env.play.info.GetInventory());
+		Ok("Let's equip the boost you just received");
+		ScreenBuilder.Click(ScreensTests.Card(consumables.InventoryPlate.ElementsList, torque.name).CardInventoryItem.ButtonUse);
+		ScreenBuilder.Click(consumables.BoostBikePlate.GetComponentsInChildren<PVPItemCard>()[0].CardBike);
+		Assert.Same(torque, Env.play.info.GetVehicleSocketedItemsBySockets(Env.play.info.GetSelectedVehicle().vehicle)[Socket.Slot1]);
+		Assert.Equal(PvpTutorialState.EQUIP_BOOST_COMPLETE, Env.play.state.pvpTutorialState);
+		Assert.Same(main, GUIManager.Instance.CurrentVisibleScreen);
+
+		// EQUIP_BOOST_COMPLETE: a motocross race, then the big prizes message's OK.
+		menu = Race(main.ButtonMMMotocross);
+		Ok("earn big prizes");
+		Assert.Equal(PvpTutorialState.WIN_STREAK_EXPLAIN, Env.play.state.pvpTutorialState);
+
+		// WIN_STREAK_EXPLAIN: motocross races until one unlocks the next win-streak tier, then the win streak message's OK.
+		do menu = Race(ScreenBuilder.Screen<PVPMainScreen>(menu).ButtonMMMotocross);
+		while (DialogBuilder.ShownBox() == null);
+		Ok("you got your first win streak bonus");
+		Assert.Equal(PvpTutorialState.COMPLETE, Env.play.state.pvpTutorialState);
+		// The new tier's prize collected and the rate-me that the win streak brings put off.
+		ScreenBuilder.Click(Shown("CenterPoint/PrizesContent/CollectButton").GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(Shown("CenterPoint/RateMeContent/ButtonLater").GetComponent<ButtonHelper>());
+		GameRun.Frames(1);
+		Assert.Null(DialogBuilder.ShownBox());
+		DialogBuilder.NoErrors();
 	}
 
-	[Fact]
-	public void The_pvp_screen_first_opened_explains_pvp_in_the_mechanics_message_whose_ok_leads_on_to_the_random_race()
+	/// <summary>The shown tutorial mechanic message, whose text holds the given one: its OK pressed.</summary>
+	static void Ok(string text)
 	{
-		// A player past the tutorial, new to PvP.
-		GameObject menu = MenuAt(PvpTutorialState.WELCOME_MESSAGE);
-
-		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
-		Assert.Same(ScreenBuilder.Screen<PVPMainScreen>(menu), GUIManager.Instance.CurrentVisibleScreen);
-		Transform message = DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialMechanicContent");
-		Assert.Contains("Competing against other players costs energy", message.FindChild("Text").GetComponent<UILabel>().text);
+		Transform message = Shown("CenterPoint/TutorialMechanicContent");
+		Assert.Contains(text, message.FindChild("Text").GetComponent<UILabel>().text);
 		ScreenBuilder.Click(message.FindChild("ButtonOk").GetComponent<ButtonHelper>());
-		GameRun.Frames(1);
+	}
 
-		Assert.Null(DialogBuilder.ShownBox());
-		Assert.True(Env.play.pvpExclusions.IsEmphasized(UIElement.PVP_ButtonGoRandomRace));
-		DialogBuilder.NoErrors();
+	/// <summary>The object at the path in the shown message box, once one shows it.</summary>
+	static Transform Shown(string path)
+	{
+		Transform found = null;
+		Assert.True(FrameLoop.RunUntil(() => (found = DialogBuilder.ShownBox()?.transform.FindChild(path)) != null, 60), "no " + path);
+		return found;
 	}
 
 	/// <summary>
-	/// The boost step: the PvP screen's mechanic, then the consumables' inventory, bring the step
-	/// that waits for a bike boost; one bought in the consumables' shop moves the tutorial on to
-	/// fitting it.
+	/// The PvP screen's race button and the opponent's GO; the race ridden from a perfect start
+	/// and won; the post-race Next to the menus, built again, whose storyline is skipped to the
+	/// PvP screen.
 	/// </summary>
-	[Fact]
-	public void In_the_pvp_tutorials_boost_step_a_bike_boost_bought_in_the_consumables_shop_moves_it_on_to_fitting_the_boost()
+	static GameObject Race(ButtonHelper raceButton)
 	{
-		GameObject menu = MenuAt(PvpTutorialState.BOOST_MESSAGE);
-		PVPConsumablesScreen consumables = ScreenBuilder.Screen<PVPConsumablesScreen>(menu);
-		System.Action mechanicsOk = () => ScreenBuilder.Click(DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialMechanicContent/ButtonOk").GetComponent<ButtonHelper>());
-		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).ButtonPvP);
-		mechanicsOk();
-		ScreenBuilder.Click(ScreenBuilder.Screen<PVPMainScreen>(menu).ButtonMechanic);
-		mechanicsOk();
-		ScreenBuilder.Click(consumables.ButtonInventory);
-		Assert.Equal(PvpTutorialState.BOOST_MESSAGE, Env.play.state.pvpTutorialState);
-
-		// The step leaves only its box's buttons usable, the shop's Get More too: the shop is shown as that button shows it.
-		consumables.SwitchPanels(PVPConsumablesScreen.States.Shop, true);
-		ScreenBuilder.Click(consumables.InventoryShopPlate.TabBikes);
-		ScreenBuilder.Click(ScreensTests.Card(consumables.InventoryShopPlate.ElementsList, Env.play.reference.Get<VehicleSocketItemRef>("vs_torque_s").name).CardInventoryItem.ButtonBuy);
-		ScreenBuilder.Click(ScreenBuilder.Screen<ConfirmationContent>(UIManager.Instance.gameObject).YesButton);
-
-		Assert.Equal(PvpTutorialState.EQUIP_BOOST, Env.play.state.pvpTutorialState);
-		Assert.NotNull(Env.play.GetExclusion<UI_HandleBoostEquip>());
+		ScreenBuilder.Click(raceButton);
+		PVPOpponentScreen opponent = ScreenBuilder.Screen<PVPOpponentScreen>(raceButton.transform.root.gameObject);
+		Assert.True(FrameLoop.RunUntil(() => opponent.ButtonGoNormalRace.gameObject.activeSelf, 1000), "no opponent found");
+		ScreenBuilder.Click(opponent.ButtonGoNormalRace);
+		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == Env.play.currentEvent.evt.track.trackPrefab, 1000), "the race's track did not load");
+		Racing.Race race = RaceLevel.Build(RaceLevel.Straight(120f));
+		RaceLog log = RaceLog.Create();
+		Assert.True(FrameLoop.RunUntil(() => log.Has<Racing.Events.OnPilotPassingTapZone>(m => m.vehicle == race.PlayerVehicle && m.zone == TapZone.PERFECT), 500), "no perfect start zone");
+		RaceLevel.TapGas();
+		Assert.True(RaceLevel.RunToResult(race, 3000), "the race did not reach its result");
+		Assert.True(Env.play.currentEventResults.playerResult.won, "the player lost");
+		ScreenBuilder.Click(Object.FindObjectOfType<PostGameplayManager>().PGScreen.NextButton);
+		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == "GUI", 1000), "the menus did not load");
 		DialogBuilder.NoErrors();
+		GameObject menu = ScreenBuilder.Menu();
+		StorylineSpeechPresentationScr speech = ScreenBuilder.Screen<StorylineScreen>(menu).SpeechPresentationScr;
+		Assert.True(FrameLoop.RunUntil(() => speech.gameObject.activeSelf, 60), "no storyline");
+		ScreenBuilder.Click(speech.ButtonSkipAllReplics);
+		Assert.True(FrameLoop.RunUntil(() => GUIManager.Instance.CurrentVisibleScreen is PVPMainScreen, 60), "not back on the PvP screen");
+		return menu;
 	}
 }
