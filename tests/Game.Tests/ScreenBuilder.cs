@@ -170,9 +170,9 @@ public static class ScreenBuilder
 	/// <summary>
 	/// Adds the component and gives each of its unset widget fields (GameObject, Transform, or a
 	/// concrete component other than a screen) a child of that name, filled the same way, a few
-	/// levels deep; a renderer or a material field gets a material, a sprite the atlas, a countdown its label. Other
-	/// serialized fields get what Unity's serializer gives them when unset: "" for a string, an empty
-	/// array or list, a new object of a serializable class.
+	/// levels deep, and each material field a material; a renderer gets a material, a sprite the
+	/// atlas, a countdown its label. Other serialized fields get what Unity's serializer gives them
+	/// when unset: "" for a string, an empty array or list, a new object of a serializable class.
 	/// </summary>
 	static Component Fill(GameObject go, Type type, int depth)
 	{
