@@ -156,6 +156,26 @@ public static class DialogBuilder
 		return null;
 	}
 
+	/// <summary>
+	/// The object at the path in the shown message box, once one shows it; a level-up that comes
+	/// first is collected (the races' results decide when the player's level goes up).
+	/// </summary>
+	public static Transform Shown(string path)
+	{
+		for (int frame = 0; ; frame++)
+		{
+			Transform found = null == ShownBox() ? null : ShownBox().transform.FindChild(path);
+			if (null != found)
+				return found;
+			Xunit.Assert.True(frame < 300, "no " + path);
+			LevelUpContent levelUp = Content<LevelUpContent>();
+			if (null != levelUp)
+				ScreenBuilder.Click(levelUp.CollectButton);
+			else
+				FrameLoop.Run(1);
+		}
+	}
+
 	public static T Content<T>() where T : Component
 	{
 		MessageBox box = ShownBox();

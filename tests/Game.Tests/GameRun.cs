@@ -22,6 +22,18 @@ public static class GameRun
 		Xunit.Assert.True(Program.Start(folder, Program.OfflineFlags, 3000), "the game did not start");
 	}
 
+	/// <summary>
+	/// Starts the game for a player whose tutorial stands at the given state, as a start finds it
+	/// saved (a new player's first start would load the tutorial's own race).
+	/// </summary>
+	public static void StartAt(Game.TutorialState state)
+	{
+		string folder = NewDataFolder();
+		Start(folder);
+		Env.play.SaveTutorialState(state);
+		Start(folder);
+	}
+
 	public static void Frames(int count)
 	{
 		FrameLoop.Run(count);

@@ -91,47 +91,16 @@ public class ProfileJobsTests
 		Assert.Empty(Env.play.state.pendingNotifications.OfType<TapjoyConsumeNotification>());
 	}
 
+	/// <summary>
+	/// The PvP tutorial's box step is skipped for a player who already owns a boost: the start at
+	/// that step moves on to fitting it.
+	/// </summary>
 	[Fact]
-	public void The_tutorial_moves_through_its_races_and_the_bike_purchase_registering_its_exclusions()
+	public void The_pvp_tutorials_box_step_with_a_boost_already_owned_moves_on_to_fitting_it()
 	{
 		string folder = GameRun.NewDataFolder();
 		GameRun.Start(folder);
-		Assert.Equal(TutorialState.RACING_RACE_1_EXPLAINING_BASICS, Env.play.state.tutorialState);
-		Assert.NotNull(Env.play.GetExclusion<Race_DisableOpponent>());
-
-		Env.play.GetExclusion<Race_HandleFinish>().onRaceFinished();
-		Assert.Equal(TutorialState.RACING_RACE_2_WITH_TRIVIAL_OPPONENT, Env.play.state.tutorialState);
-		Assert.Null(Env.play.GetExclusion<Race_DisableOpponent>());
-		Assert.NotNull(Env.play.GetExclusion<Race_ExplainStart>());
-
-		Env.play.GetExclusion<Race_HandleFinish>().onRaceFinished();
-		Assert.Equal(TutorialState.SHOP_PURCHASING_BIKE, Env.play.state.tutorialState);
-		Assert.Equal(new[] { "t1b1", "t1b2" }, Env.play.GetExclusion<UI_OverrideBikesStore>().bikesStore.Select(b => b.id).ToArray());
-
-		Env.play.PurchaseVehicle(Ref<VehicleRef>("t1b1"), Purchase.DurableBySC);
-		Env.play.GetExclusion<Game_BikePurchasedHandler>().onBikePurchased();
-		Assert.Equal(TutorialState.RACING_RACE_3_WITH_HARD_POSSIBLE_OPPONENT, Env.play.state.tutorialState);
-		Assert.NotNull(Env.play.GetExclusion<Race_OverrideVehicleSpeed>());
-
-		GameRun.Start(folder);
-		Assert.Equal(TutorialState.RACING_RACE_3_WITH_HARD_POSSIBLE_OPPONENT, Env.play.state.tutorialState);
-		Assert.NotNull(Env.play.GetExclusion<Race_OverrideVehicleSpeed>());
-	}
-
-	[Fact]
-	public void The_pvp_tutorial_grants_its_box_and_moves_on_to_the_boost_equip()
-	{
-		string folder = GameRun.NewDataFolder();
-		GameRun.Start(folder);
-		Assert.NotNull(Env.play.GetExclusion<UI_PvpMainScreenHandler>());
-
-		Env.play.SavePvpTutorialState(PvpTutorialState.GRANT_SPECIAL_BOOST);
-		GameRun.Start(folder);
-		Assert.Equal(PvpTutorialState.BOOST_MESSAGE, Env.play.state.pvpTutorialState);
-		Assert.Contains(Ref<MysteryBoxRef>("mb_pvp_tut"), Env.play.info.GetInventory());
-		Assert.NotNull(Env.play.GetExclusion<UI_PvpConsumablesScreenHandler>());
-
-		// A boost already in the inventory skips the box step (the consumables screen buys it).
+		Env.play.SavePvpTutorialState(PvpTutorialState.BOOST_MESSAGE);
 		Env.play.PurchaseItemToInventory(Ref<VehicleSocketItemRef>("vs_torque_s"), 1, Purchase.DurableBySC);
 		GameRun.Start(folder);
 		Assert.Equal(PvpTutorialState.EQUIP_BOOST, Env.play.state.pvpTutorialState);

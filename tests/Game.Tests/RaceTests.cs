@@ -275,10 +275,7 @@ public class RaceTests
 	[Fact]
 	public void In_the_tutorials_first_stunt_race_a_stunt_held_to_its_judges_score_shows_MAX_and_brings_the_release_hint()
 	{
-		string folder = GameRun.NewDataFolder();
-		GameRun.Start(folder);
-		Env.play.SaveTutorialState(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
-		GameRun.Start(folder);
+		GameRun.StartAt(TutorialState.RACING_RACE_8_EXPLAINING_STUNTS);
 		AStats.ClearEvents();
 		GameObject menu = ScreenBuilder.Menu();
 		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonNext);
@@ -378,12 +375,9 @@ static class RaceLevel
 	/// </summary>
 	public static Race Start(string eventId, Node[] nodes)
 	{
-		// A player past the tutorial, whose first start would load the tutorial's own race.
+		// A player past the tutorial.
 		DialogBuilder.Listen();
-		string folder = GameRun.NewDataFolder();
-		GameRun.Start(folder);
-		Env.play.SaveTutorialState(TutorialState.SHOP_COMPLETE);
-		GameRun.Start(folder);
+		GameRun.StartAt(TutorialState.SHOP_COMPLETE);
 
 		StaticEventRef evt = Env.play.reference.Get<StaticEventRef>(eventId);
 		Env.play.currentEvent = new EventProfile { evt = evt };

@@ -392,10 +392,7 @@ public class PvpTutorialTests
 	public void A_player_new_to_pvp_walks_the_pvp_tutorial_from_its_welcome_to_its_end_by_presses_alone()
 	{
 		// A player past the main tutorial, new to PvP.
-		string folder = GameRun.NewDataFolder();
-		GameRun.Start(folder);
-		Env.play.SaveTutorialState(TutorialState.SHOP_COMPLETE);
-		GameRun.Start(folder);
+		GameRun.StartAt(TutorialState.SHOP_COMPLETE);
 		Assert.Equal(PvpTutorialState.WELCOME_MESSAGE, Env.play.state.pvpTutorialState);
 		GameObject menu = ScreenBuilder.Menu();
 
@@ -439,8 +436,8 @@ public class PvpTutorialTests
 		Ok("you got your first win streak bonus");
 		Assert.Equal(PvpTutorialState.COMPLETE, Env.play.state.pvpTutorialState);
 		// The new tier's prize collected and the rate-me that the win streak brings put off.
-		ScreenBuilder.Click(Shown("CenterPoint/PrizesContent/CollectButton").GetComponent<ButtonHelper>());
-		ScreenBuilder.Click(Shown("CenterPoint/RateMeContent/ButtonLater").GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(DialogBuilder.Shown("CenterPoint/PrizesContent/CollectButton").GetComponent<ButtonHelper>());
+		ScreenBuilder.Click(DialogBuilder.Shown("CenterPoint/RateMeContent/ButtonLater").GetComponent<ButtonHelper>());
 		GameRun.Frames(1);
 		Assert.Null(DialogBuilder.ShownBox());
 		DialogBuilder.NoErrors();
@@ -449,17 +446,9 @@ public class PvpTutorialTests
 	/// <summary>The shown tutorial mechanic message, whose text holds the given one: its OK pressed.</summary>
 	static void Ok(string text)
 	{
-		Transform message = Shown("CenterPoint/TutorialMechanicContent");
+		Transform message = DialogBuilder.Shown("CenterPoint/TutorialMechanicContent");
 		Assert.Contains(text, message.FindChild("Text").GetComponent<UILabel>().text);
 		ScreenBuilder.Click(message.FindChild("ButtonOk").GetComponent<ButtonHelper>());
-	}
-
-	/// <summary>The object at the path in the shown message box, once one shows it.</summary>
-	static Transform Shown(string path)
-	{
-		Transform found = null;
-		Assert.True(FrameLoop.RunUntil(() => (found = DialogBuilder.ShownBox()?.transform.FindChild(path)) != null, 60), "no " + path);
-		return found;
 	}
 
 	/// <summary>

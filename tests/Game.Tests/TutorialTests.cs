@@ -58,8 +58,7 @@ public class TutorialTests
 		TutorialWalk.Ok("Keep practicing");
 		Assert.True(Env.play.exclusions.IsEmphasized(UIElement.GARAGE_NEXT_BTN));
 		ScreenBuilder.Click(garage.buttonNext);
-		Assert.True(FrameLoop.RunUntil(() => DialogBuilder.Content<Day1PrizeContent>() != null, 90), "no day's gift");
-		ScreenBuilder.Click(DialogBuilder.Content<Day1PrizeContent>().ButtonOK);
+		ScreenBuilder.Click(DialogBuilder.Shown("CenterPoint/Day1PrizeContent").GetComponent<Day1PrizeContent>().ButtonOK);
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).mapEventInfoPanel.ButtonGO);
 		TutorialWalk.Race(TutorialWalk.Stunt(100f), TutorialWalk.Stunt(200f));
 
@@ -72,7 +71,9 @@ public class TutorialTests
 		ScreenBuilder.Click(DialogBuilder.Content<ConfirmationContent>().YesButton);
 		ScreenBuilder.Click(skills.EquipButton);
 		ScreenBuilder.Click(skills.TopButtonSlot1.OwnButton);
-		TutorialWalk.CollectLevelUp();
+		// (The trick bought may raise the player's level: its box is collected.)
+		if (FrameLoop.RunUntil(() => DialogBuilder.Content<LevelUpContent>() != null, 10))
+			ScreenBuilder.Click(DialogBuilder.Content<LevelUpContent>().CollectButton);
 		ScreenBuilder.Click(ScreenBuilder.Screen<GUIMainTopPlate>(menu).BackButton);
 		TutorialWalk.Ok("I think you know all the basics now");
 
@@ -81,10 +82,10 @@ public class TutorialTests
 		Env.play.state.durables.OfType<TimedBonus>().Single().durableToBeFinished = System.DateTime.UtcNow;
 		ScreenBuilder.Click(ScreenBuilder.Screen<GarageScreen>(menu).buttonNext);
 		// (The tutorial's achievement goes by itself first.)
-		Assert.True(FrameLoop.RunUntil(() => DialogBuilder.Content<Day1PrizeCompleteContent>() != null, 200), "no gift given");
-		Assert.Equal("Here is your gift", DialogBuilder.Content<Day1PrizeCompleteContent>().Text.text);
+		Day1PrizeCompleteContent gift = DialogBuilder.Shown("CenterPoint/Day1PrizeCompleteContent").GetComponent<Day1PrizeCompleteContent>();
+		Assert.Equal("Here is your gift", gift.Text.text);
 		Assert.Equal(hardCurrency + 10, Env.play.info.GetHardCurrencyOwned());
-		ScreenBuilder.Click(DialogBuilder.Content<Day1PrizeCompleteContent>().ButtonOpen);
+		ScreenBuilder.Click(gift.ButtonOpen);
 
 		Assert.Equal(TutorialState.SHOP_COMPLETE, Env.play.state.tutorialState);
 		Assert.Equal("t1t2", Env.play.info.GetTrickAtSlot(TrickSlot.Slot1).id);
@@ -176,19 +177,10 @@ static class TutorialWalk
 		return menu;
 	}
 
-	/// <summary>Collect on a level-up box, when the player's level went up (the races' results decide when).</summary>
-	public static void CollectLevelUp()
-	{
-		if (FrameLoop.RunUntil(() => DialogBuilder.Content<LevelUpContent>() != null, 10))
-			ScreenBuilder.Click(DialogBuilder.Content<LevelUpContent>().CollectButton);
-	}
-
 	/// <summary>OK on the tutorial girl's tooltip, which starts with the given text.</summary>
 	public static void Ok(string text)
 	{
-		CollectLevelUp();
-		Assert.True(FrameLoop.RunUntil(() => DialogBuilder.ShownBox() != null && DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialGirlContent") != null, 90), "no tooltip: " + text);
-		Transform tooltip = DialogBuilder.ShownBox().transform.FindChild("CenterPoint/TutorialGirlContent");
+		Transform tooltip = DialogBuilder.Shown("CenterPoint/TutorialGirlContent");
 		Assert.StartsWith(text, tooltip.FindChild("Text").GetComponent<UILabel>().text);
 		ScreenBuilder.Click(tooltip.FindChild("ButtonOk").GetComponent<ButtonHelper>());
 	}
