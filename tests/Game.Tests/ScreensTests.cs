@@ -12,7 +12,7 @@ public class ScreensTests
 		GameObject menu = ScreenBuilder.Menu();
 		BikeShopScreen shop = ScreenBuilder.Screen<BikeShopScreen>(menu);
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
-		garage.Show();
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonNext);
 
 		ScreenBuilder.Click(garage.buttonShop);
 		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
@@ -45,13 +45,14 @@ public class ScreensTests
 		GameRun.Start(folder);
 		GameObject menu = ScreenBuilder.Menu();
 		SettingsScreen settings = ScreenBuilder.Screen<SettingsScreen>(menu);
-		settings.Show();
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonOptions);
 
 		ScreenBuilder.Click(settings.settingsPlate.MusicSwitcher.TouchListener);
 		GameRun.Frames(1);
 		GameRun.Start(folder);
-		settings = ScreenBuilder.Screen<SettingsScreen>(ScreenBuilder.Menu());
-		settings.Show();
+		menu = ScreenBuilder.Menu();
+		settings = ScreenBuilder.Screen<SettingsScreen>(menu);
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonOptions);
 
 		Assert.Equal(0f, SRSoundManager.smInstance.VolumeMusic);
 		Assert.Equal(UIBoolSwitcher.SwitcherState.Left, settings.settingsPlate.MusicSwitcher.CurrentState);
@@ -94,7 +95,7 @@ public class ScreensTests
 		UpgradesScreen upgrades = ScreenBuilder.Screen<UpgradesScreen>(menu);
 		// The first bike bought earns its achievement, which pops up and goes by itself.
 		GameRun.Frames(100);
-		garage.Show();
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonNext);
 
 		ScreenBuilder.Click(garage.buttonUpgrades);
 		Assert.Same(upgrades, GUIManager.Instance.CurrentVisibleScreen);
@@ -130,7 +131,7 @@ public class ScreensTests
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
 		CustomizationScreen customization = ScreenBuilder.Screen<CustomizationScreen>(menu);
 		CustomizationCategoryScreen category = ScreenBuilder.Screen<CustomizationCategoryScreen>(menu);
-		garage.Show();
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonNext);
 
 		ScreenBuilder.Click(garage.buttonCustomize);
 		ScreenBuilder.Click(customization.ButtonJersey);
@@ -157,7 +158,7 @@ public class ScreensTests
 		GameObject menu = ScreenBuilder.Menu();
 		GarageScreen garage = ScreenBuilder.Screen<GarageScreen>(menu);
 		SkillShopScreen shop = ScreenBuilder.Screen<SkillShopScreen>(menu);
-		garage.Show();
+		ScreenBuilder.Click(ScreenBuilder.Screen<SafeHouseScreen>(menu).ButtonNext);
 
 		ScreenBuilder.Click(garage.buttonTricks);
 		Assert.Same(shop, GUIManager.Instance.CurrentVisibleScreen);
