@@ -164,13 +164,15 @@ namespace Analytics {
 				sb.Append("0.0");
 			}
 			else {
-				// The vehicle part is always two fields: "0.0" when empty, ".id" for one item,
-				// ".id.id" for two; further items are dropped.
-				sb.Append(".");
+				// The vehicle part is always two fields: "0.0" when empty, "id.0" for one item,
+				// "id.id" for two; further items are dropped.
 				sb.Append(vehicleItems[0].id);
+				sb.Append(".");
 				if (vehicleItems.Count > 1) {
-					sb.Append(".");
 					sb.Append(vehicleItems[1].id);
+				}
+				else {
+					sb.Append("0");
 				}
 			}
 
@@ -178,9 +180,8 @@ namespace Analytics {
 			foreach(TrickSlot slot in Enum.GetValues(typeof(TrickSlot))) {
 				TrickRef trick = rules.GetTrickAtSlot(slot);
 				TrickSocketItemRef trickItem = null;
-				// Only the first socketed item is logged; an empty non-null list would throw on
-				// index 0.
-				if(trick != null && rules.GetTrickSocketedItems(trick) != null) {
+				// Only the first socketed item is logged; an empty list logs as no item.
+				if(trick != null && rules.GetTrickSocketedItems(trick) != null && rules.GetTrickSocketedItems(trick).Count > 0) {
 					trickItem = rules.GetTrickSocketedItems(trick)[0];
 				}
 				
