@@ -229,6 +229,10 @@ public class BankDialog : MonoBehaviour
     {
         Env.iaps.EndIAPs();
         ScrollList.Clear();
+        if (null != _OnClose)
+        {
+            _OnClose();
+        }
     }
 
     void OnDestroy()
