@@ -27,6 +27,7 @@ public class BezierLine : MonoBehaviour
 
 	private MeshFilter _mFilter;
 	private MeshRenderer _mRenderer;
+	private Mesh _lineMesh;
 	public RaceMapGameEvent EventFrom;
 	public RaceMapGameEvent EventTo;
 
@@ -281,6 +282,11 @@ public class BezierLine : MonoBehaviour
 			mesh.uv = uvs;
 		}			
 		
+		if(null != _lineMesh)
+		{
+			if(Application.isPlaying) Destroy(_lineMesh); else DestroyImmediate(_lineMesh);
+		}
+		_lineMesh = mesh;
 		_mFilter.mesh = mesh;
 	}
 	
