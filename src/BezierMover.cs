@@ -48,9 +48,9 @@ public class BezierMover
 
         directionPos = directionPos + _startPos;
 
-        // The first perpendicular is only used for the dot-product side test, so its length does
-        // not affect the curve unless that test fails.
-        Vector3 perpVector = GetPerpVector(_startPos, _destPos, 1555f, -1f);
+        // The first perpendicular is used for the dot-product side test and, when the offset lies
+        // on its side, for the curve as well, with the same length of 5 as the opposite side.
+        Vector3 perpVector = GetPerpVector(_startPos, _destPos, 5f, -1f);
         float dot = Vector3.Dot(perpVector, (_startPos - directionPos));
         // A negative dot means the offset lies on the other side, so the curve flips to the
         // opposite perpendicular with a length of 5.
