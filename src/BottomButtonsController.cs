@@ -25,7 +25,7 @@ public class BottomButtonsController : MonoBehaviour {
         // 2 columns, a step of 250 and positions -250, 0 and 250.
         var columnCount = (Elements.Length - 1) / 2 + 1;
         var stepSize = 0.5f * ActiveScreenWidth / columnCount;
-        float startPos = -0.5f * ActiveScreenWidth + stepSize;
+        float startPos = -0.5f * (Elements.Length - 1) * stepSize;
         for (int i = 0; i < Elements.Length;++i )
         {
             Elements[i].transform.localPosition = new Vector3(startPos, 0, 0);
@@ -47,7 +47,7 @@ public class BottomButtonsController : MonoBehaviour {
 
         var columnCount = (Elements.Length - 1) / 2 + 1;
         var stepSize = 0.5f * ActiveScreenWidth / columnCount;
-        float startPos = -0.5f * ActiveScreenWidth + stepSize;
+        float startPos = -0.5f * (Elements.Length - 1) * stepSize;
         for (int i = 0; i < Elements.Length; ++i)
         {
             Elements[i].transform.localPosition = new Vector3(startPos, 0, 0);
