@@ -25,7 +25,7 @@ public class Button : ButtonHelper
 		get{return _enable;}
 		set
 		{
-			if(value == _enable) return;
+			if(value == _enable && value == gameObject.activeSelf) return;
 			
 			_enable = value;
 			gameObject.SetActive( _enable );
