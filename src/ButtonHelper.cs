@@ -104,6 +104,7 @@ public class ButtonHelper : MonoBehaviour
 	public void RemoveOnTapDelegate(Action onTapDelegate)
 	{
 		_onTapDelegate -= onTapDelegate;
+		if (null == _onTapDelegate) _onTapDelegate = () => {};
 	}
 
 	public void AddOnTapDelegate(Action onTapDelegate)
@@ -127,6 +128,7 @@ public class ButtonHelper : MonoBehaviour
 	public void RemoveOnReleaseDelegate(Action onReleaseDelegate)
 	{
 		_onReleaseDelegate -= onReleaseDelegate;
+		if (null == _onReleaseDelegate) _onReleaseDelegate = () => {};
 	}
 
 	public void AddOnReleaseDelegate(Action onReleaseDelegate)
@@ -172,6 +174,7 @@ public class ButtonHelper : MonoBehaviour
 	public void RemoveOnClickDelegate(Action onClickDelegate)
 	{
 		_onClickDelegate -= onClickDelegate;
+		if (null == _onClickDelegate) _onClickDelegate = () => {};
 	}
 
 	public void AddOnClickDelegate(Action onClickDelegate)
