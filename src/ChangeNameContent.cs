@@ -134,9 +134,9 @@ public class ChangeNameContent : MonoBehaviour
 	
 	private void OnButtonOkClick()
 	{
-		// Done and the button both call this; ignoring it outside editing prevents repeated
-		// requests.
-		if( _currentState != State.EditName )
+		// Done and the button both call this; ignoring it outside editing or while awaiting
+		// the server answer prevents repeated requests.
+		if( _currentState != State.EditName || _timeblockedMsg != null )
 			return;
 
 		bool validationResult = Env.play.info.ValidateNickname( EditBox.text );
