@@ -96,11 +96,11 @@ public class EffectTrigger : AbstractTrigger {
 	}
 
 	private void StopFireSound() {
-		// The reference is not cleared after Dispose, so later PlayFireSound calls return early at
-		// the null check.
+		// The reference is cleared after Dispose, so a later PlayFireSound call spawns a new instance.
 		if (_fireSoundInstance != null) {
 			_fireSoundInstance.Stop();
 			_fireSoundInstance.Dispose();
+			_fireSoundInstance = null;
 		}
 	}
 
