@@ -207,12 +207,12 @@ public class GUIMainTopPlate : MonoBehaviour
 				
 				if ( ButtonGPlus.gameObject.activeSelf )
 				{
-					// This runs every frame while the button is visible, so the delegate is added
+					// This runs every frame while the button is visible, so the delegate is set
 					// and the sprites reassigned repeatedly. The sprite indices into the atlas
 					// list pick the signed-in or signed-out look.
 					if ( PlayGameServices.IsSignedIn )
 					{
-						ButtonGPlus.AddOnClickDelegate( OnButtonGPlusShow );
+						ButtonGPlus.SetOnClickDelegate( OnButtonGPlusShow );
 						
 						if ( UnityUtils.FindChild(ButtonGPlus.gameObject, "Background") )
 						{	
@@ -232,7 +232,7 @@ public class GUIMainTopPlate : MonoBehaviour
 					}
 					else
 					{
-						ButtonGPlus.AddOnClickDelegate( OnButtonGPlusLogin );
+						ButtonGPlus.SetOnClickDelegate( OnButtonGPlusLogin );
 						
 						if ( UnityUtils.FindChild(ButtonGPlus.gameObject, "Background") )
 						{	
@@ -305,6 +305,7 @@ public class GUIMainTopPlate : MonoBehaviour
 			else
 			{
                 tierNumAndCarQualityPlate.gameObject.SetActive(true);
+                BikeNameLabel.gameObject.SetActive(true);
                 tierNumAndCarQualityPlate.UpdateByCar(Env.play.info.GetSelectedVehicle());
 			}
         }
