@@ -496,10 +496,10 @@ namespace Game
 
             // Top speed is maxRpm × 0.12π × wheelRadius / mg. Above the cap, maxRpm is solved back
             // from the capped speed. Example: wheelRadius 0.3 and mg 10 give a factor of about
-            // 0.0113, so 10000 rpm is about 113. Unlike torque, a speed cap of zero or less still
-            // applies.
+            // 0.0113, so 10000 rpm is about 113. As with torque, a speed cap of zero or less is not
+            // applied.
             float maxSpeed = (p.maxRpm * (0.12f * Mathf.PI * p.wheelRadius)) / p.mg;
-            if (maxSpeed > ref_cap.maxSpeed)
+            if (maxSpeed > ref_cap.maxSpeed && ref_cap.maxSpeed > 0)
             {
                 p.maxRpm = (ref_cap.maxSpeed * p.mg) / (0.12f * Mathf.PI * p.wheelRadius);
             }
@@ -1036,8 +1036,8 @@ namespace Game
             {
                 return true;
             }
-            // Checks the selected vehicle, not the vehicle passed in.
-            return GetSelectedVehicle().vehicle.tier == evtChain.tier;
+            // Checks the vehicle passed in.
+            return vehicle.vehicle.tier == evtChain.tier;
         }
 
         /// <summary>
