@@ -52,11 +52,9 @@ namespace Game {
 
 			var itemsWithWeights = new List<PackageItemRef>();
 			foreach (var pi in itemPackage) {
-				// Each entry is listed in proportion to its weight: weight 0.25 gives 250 copies,
-				// 1.0 gives 1000. Anything at or above 1.0 is capped at 1000, and anything that
-				// rounds to 0 still gets 1 copy, so weights only mean something between 0.001 and
-				// 1. weightsSum is not used.
-				int timesToRoll = Mathf.Clamp(Mathf.RoundToInt(pi.weight / 1f * 1000), 1, 1000);
+				// Each entry is listed in proportion to its share of weightsSum: a share of 0.25
+				// gives 250 copies, 1.0 gives 1000. Anything that rounds to 0 still gets 1 copy.
+				int timesToRoll = Mathf.Clamp(Mathf.RoundToInt(pi.weight / weightsSum * 1000), 1, 1000);
 				for(int i = 0; i < timesToRoll; i++) {
 					itemsWithWeights.Add(pi);
 				}
@@ -350,9 +348,9 @@ namespace Game {
 
 				var prize = GetSeasonMainPrize(season);
 
-				// This assumes a running season has a TokensEnough prize. If it has none, prize is
-				// null and this line throws.
-				if (prize.tokensRequired <= GetTokensOwned(season.token)) {
+				// A running season may have no TokensEnough prize. If it has none, prize is
+				// null and nothing is granted here.
+				if (prize != null && prize.tokensRequired <= GetTokensOwned(season.token)) {
 
 					// The vehicle check only blocks repeat vehicle grants. A non-vehicle main
 					// prize is granted again on every sync while enough tokens remain, unless
