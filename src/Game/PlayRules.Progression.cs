@@ -7,11 +7,15 @@ namespace Game
 {
     public partial class PlayRules : IPlayInfo
     {
+		bool xpAlreadyScaled = false;
+
 		public void GrantXP(int xp)
 		{
 			// The coefficient is applied before the zero check, so a grant that rounds to 0
 			// returns early and queues no leaderboard update.
-			xp = Mathf.RoundToInt(xp * gameCfg.grant_xp_coeff);
+			if( xpAlreadyScaled == false )
+				xp = Mathf.RoundToInt(xp * gameCfg.grant_xp_coeff);
+			xpAlreadyScaled = false;
 
 			if( (flags.ignoreXpGrant == true) || (xp == 0) )
 				return;
@@ -61,6 +65,7 @@ namespace Game
 					// added back.
 					playState.xp = newNextLevel.xpRequired - 1;
 					//recursion
+					xpAlreadyScaled = true;
 					GrantXP(savedXp - playState.xp);
 				}
 			}
