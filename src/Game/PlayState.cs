@@ -255,6 +255,7 @@ namespace Game {
 		/// with zeros above are initialized where they are declared.
 		/// </summary>
 		public PlayState() {
+			conversions = new List<string>();
 			vehiclesOwned = new List<VehicleState>();
 			staticEventGroupsUnLocked = new List<StaticEventGroupRef>();
 			staticEventChainsRunned = new List<StaticEventChainState>();
