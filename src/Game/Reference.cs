@@ -245,7 +245,7 @@ namespace Game
                 try
                 {
                     // A comma is taken as the decimal point: "1,5" becomes "1.5".
-                    return float.Parse(strAttributeValue.Replace(",", "."));
+                    return float.Parse(strAttributeValue.Replace(",", "."), CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
