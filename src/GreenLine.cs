@@ -135,6 +135,9 @@ public class GreenLine : MonoBehaviour
     {
         Length = length;
         _sharedMaterial.SetFloat("_Length", Length);
+
+        // update bounds
+        RecalculateBounds();
     }
 
     private void RecalculateBounds()
