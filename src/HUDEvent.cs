@@ -28,6 +28,6 @@ public class HUDEvent
 
     public void ToDo()
     {
-        _delegate();
+        if (_delegate != null) _delegate();
     }
 }
