@@ -63,7 +63,7 @@ public class HUDTutorialContent : MonoBehaviour
 
             hudMessage.transform.FindChild("Panel/Label").gameObject.GetComponent<UILabel>().text = hint;
             Transform buttonOkRT = hudMessage.transform.FindChild("Panel/ButtonOk");
-            if (null != buttonOkRT && null != OnClickAction)
+            if (null != buttonOkRT)
             {
                 buttonOkRT.GetComponent<ButtonHelper>().SetOnClickDelegate(
                     delegate()
@@ -71,7 +71,10 @@ public class HUDTutorialContent : MonoBehaviour
                         // Close the box before running the action so the action may open another
                         // message.
                         mBox.Close();
-                        OnClickAction();
+                        if (null != OnClickAction)
+                        {
+                            OnClickAction();
+                        }
                     });
             }
 
