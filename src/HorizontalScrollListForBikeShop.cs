@@ -120,7 +120,7 @@ public class HorizontalScrollListForBikeShop : MonoBehaviour {
     /// </summary>
     public void FinishAddingElements()
     {
-        _canScroll = _fullWidth > UIManager.ActiveScreenWidth;
+        _canScroll = _fullWidth > ListWidth;
         if( !_canScroll )
         {
             _currentOffset.x = ( UIManager.ActiveScreenWidth - _fullWidth ) * 0.5f;
@@ -208,6 +208,8 @@ public class HorizontalScrollListForBikeShop : MonoBehaviour {
     /// </summary>
     public float GetScrollValue()
     { 
+        if( _fullWidth == ListWidth )
+            return 0;
         return -_currentOffset.x / (_fullWidth - ListWidth);
     }
 
