@@ -153,9 +153,9 @@ public class MechanicScreen : MonoBehaviour
         BoostTimeLeftLabel.gameObject.GetComponent<SelfCountdownLabel>().Show(mta.durableToBeFinished.AddSeconds(1), LocalizationStrings.GetParticularString("Mechanic  screen", "REMAINED : {0}"));
         BoostTimeLeftLabel.gameObject.GetComponent<SelfCountdownLabel>().OnFinishAction = ()=> 
         {
-            // Setting No here makes the next Update differ from the stored state and rebuild the
-            // offers, provided the time assistance is gone by then.
-            _astate = AssistState.No;
+            // Resetting the state here makes the next Update differ from the stored state and rebuild
+            // the offers, provided the time assistance is gone by then.
+            _astate = AssistState.Unknown;
         };
     }
 
