@@ -203,14 +203,15 @@ public class MessageBox : MonoBehaviour
 
     public void SetText(string text)
     {
-        // Passing null throws here; an empty string hides the text label, which stays hidden even
-        // if text is set later.
+        // Passing null throws here; an empty string hides the text label until non-empty text is
+        // set.
         if (text.Equals(string.Empty))
         {
             _text.gameObject.SetActive(false);
         }
         else
         {
+            _text.gameObject.SetActive(true);
             _text.text = text;
         }
     }
@@ -350,9 +351,11 @@ public class MessageBox : MonoBehaviour
     /// </summary>
     public void Close()
     {
-        // SetOnCloseDelegate(null) makes this call throw, because it replaces the empty default
-        // delegate.
-        _onCloseDelegate();
+        // SetOnCloseDelegate(null) replaces the empty default delegate, so null is skipped here.
+        if (_onCloseDelegate != null)
+        {
+            _onCloseDelegate();
+        }
 
         Destroy(gameObject);
     }
