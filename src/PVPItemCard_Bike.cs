@@ -79,6 +79,11 @@ public class PVPItemCard_Bike : PVPItemCardBase
 		BoostIcon.gameObject.SetActive(true);
 
 		Game.VehicleSocketItemBuff vsBuff = GetVehicleSocketItemBuff(vsRef);
+		if(null == vsBuff)
+		{
+			InitByEmpty();
+			return;
+		}
 
 		UpperPart.gameObject.SetActive(true);
 		Caption.text = vsRef.name;
