@@ -54,6 +54,8 @@ public class PhotoFlashController : MonoBehaviour {
 		}
 
 		// Each flash needs a collider, since its bounds are used for the test.
+		// An inactive collider reports empty bounds, so the flash is activated before the test.
+		currentFlash.SetActive(true);
 		bool visible = GeometryUtility.TestPlanesAABB(_cameraPlanes, currentFlash.collider.bounds);
 
 		currentFlash.SetActive(visible);
