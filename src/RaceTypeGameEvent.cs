@@ -169,9 +169,9 @@ public class RaceTypeGameEvent : MonoBehaviour {
 	private void OnPress(GameObject go, bool state) {
 		if(_isCompleteAndNotReplayable)
 			return;		
-		// The click fires on the press edge only when no press is held and no drag occurred since
+		// The click fires on the release edge only when a press is held and no drag occurred since
 		// the last press change.
-		if(false == _isPressed && false == _wasMoved)
+		if(false == state && _isPressed && false == _wasMoved)
 			OnClickEvent(gameObject);
 		_isPressed = state;
 		_wasMoved = false;

@@ -106,7 +106,13 @@ public class RaceMapTests
 		GameRun.Frames(60);
 
 		RaceTypeGameEvent story = Marker<RaceTypeGameEvent>("event_map_t1_story");
+		// A press that drags the map opens nothing; a press released where it began opens the chain.
 		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, true);
+		story.LabelsEventListener.onDrag(story.LabelsEventListener.gameObject, new Vector2(40f, 0f));
+		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, false);
+		Assert.NotEqual("t1_story_m1", screen.GetSelectedEvent().id);
+		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, true);
+		story.LabelsEventListener.onPress(story.LabelsEventListener.gameObject, false);
 		StaticEventRef opened = screen.GetSelectedEvent();
 		Assert.Equal("t1_story_m1", opened.id);
 		Assert.True(screen.mapEventInfoPanel.gameObject.activeSelf);

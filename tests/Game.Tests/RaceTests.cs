@@ -287,6 +287,7 @@ public class RaceTests
 		GameRun.Frames(60);
 		UIEventListener ladder = RaceMapTests.Marker<RaceTypeGameEvent>("event_map_t1_ladder").LabelsEventListener;
 		ladder.onPress(ladder.gameObject, true);
+		ladder.onPress(ladder.gameObject, false);
 		Assert.Equal("t1_ladder_m1", ScreenBuilder.Screen<RaceMapScreen>(menu).GetSelectedEvent().id);
 		ScreenBuilder.Click(ScreenBuilder.Screen<RaceMapScreen>(menu).mapEventInfoPanel.ButtonGO);
 		Assert.True(FrameLoop.RunUntil(() => Application.loadedLevelName == "track_dirt", 600), "the race did not load");
