@@ -146,6 +146,7 @@ public class RaceTypePanelController : MonoBehaviour {
 		// selection.
 		if(Env.play.exclusions.Has<Game.UI_OverrideEventGroupState>()){		// congnitive events
 			Game.UI_OverrideEventGroupState cog = Env.play.exclusions.Get<Game.UI_OverrideEventGroupState>();
+			_statEventGroupRef			= _statEventGroupRef ?? Env.play.info.GetEventGroupForTier(1);
 			for(int i = 0 ; i < cog.OverridesStatEventChains.Count; ++i) {
 	 			GameObject obj = AddStaticEventChain(cog.OverridesStatEventChains[i], false);
 				lastObj = obj;
