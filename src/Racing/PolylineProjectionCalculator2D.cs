@@ -55,6 +55,11 @@ namespace Racing
 
             for (int index = 0; index < _segments.Length; ++index)
             {
+                if (_segments[index].length <= 0f)
+                {
+                    continue;
+                }
+
                 float projDistance = 0f;
                 // The first segment whose span contains the projection wins, even if a later
                 // segment is nearer.
