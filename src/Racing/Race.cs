@@ -588,7 +588,7 @@ namespace Racing
                 if (data.tricksRating.ContainsKey(strValue))
                     data.tricksRating[strValue] = data.tricksRating[strValue] + 1;
                 else
-                    data.tricksRating.Add(strValue, 0);
+                    data.tricksRating.Add(strValue, 1);
             }
 
             return data;
@@ -710,7 +710,7 @@ namespace Racing
             for (int i = 0; i < pJumps.Length; i++)
             {
                 float pJump = pJumps[i];
-                float oJump = oJumps[i];
+                float oJump = (i < oJumps.Length) ? oJumps[i] : 0f;
                 versusData.Lines.Add(new GameplayResultVersusDataLine(pJump.ToString("0.00"), oJump.ToString("0.00"), jumpNames[i]));
             }
             versusData.Total = new GameplayResultVersusDataLine(pHighJump.ToString("0.00"), oHighJump.ToString("0.00"), VersusDataLineName.BEST_HEIGHT);
