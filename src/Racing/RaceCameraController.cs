@@ -778,7 +778,7 @@ namespace Racing
 
             if (_currentCameraBehaviorSettings == _camerasSet.IntroCamera)
             {
-                Invoke("FinishIntroCamera", intFadeTime);
+                Invoke("BroadcastIntroCameraFinished", intFadeTime);
             }
         }
 
@@ -960,6 +960,11 @@ namespace Racing
         void FinishIntroCamera()
         {
             _cameraFinished = true;
+            Messager.BroadcastGlobalMessage(new OnRaceIntroCameraFinished());
+        }
+
+        private void BroadcastIntroCameraFinished()
+        {
             Messager.BroadcastGlobalMessage(new OnRaceIntroCameraFinished());
         }
 
