@@ -49,6 +49,7 @@ namespace Racing
         Transform _camFovDummy;
 
         bool _finishedFirst; // if _targetVehicle won playoff
+        bool _otherFinished; // if any vehicle other than _targetVehicle has finished
 
         #region interface
 
@@ -210,6 +211,7 @@ namespace Racing
         IEnumerator DelayedCutsceneStop(float delay)
         {
             yield return new WaitForSeconds(delay);
+            UIManager.ForegroundTouch.Deactivate();
             StopCutscene();
         }
 
@@ -221,11 +223,14 @@ namespace Racing
             if (msg.vehicle != _targetVehicle)
             {
                 _finishedFirst = false;
+                _otherFinished = true;
                 return;
             }
 
             if (_currentRace.raceMode == Game.RaceMode.StepUp)
                 return;
+
+            _finishedFirst = !_otherFinished;
 
             StartCoroutine(DelayedFinishAnim());
         }
