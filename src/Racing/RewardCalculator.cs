@@ -28,11 +28,13 @@ namespace Racing {
 		}
 		
 		/// <summary>
-		/// Runs when the START phase begins. _actionCount and _stuntCount are never reset here, so
-		/// a second START makes them add up again.
+		/// Runs when the START phase begins. _actionCount and _stuntCount are reset here, so
+		/// a second START counts them afresh.
 		/// </summary>
 		private void Init() {
 			Phase[] seq = _phaser.GetPhaseSequence();
+			_actionCount = 0;
+			_stuntCount = 0;
 
 			// In case of a Step-Up race we'll set fixed actions count = 4
 			if (Env.play.currentEvent.evt.rules.raceMode == RaceMode.StepUp) {
@@ -105,6 +107,8 @@ namespace Racing {
 			_memory.totalTaps = 0;
 			_memory.perfectTaps = 0;
 			_memory.normalTaps = 0;
+			_memory.stuntScReward = 0;
+			_memory.skillScReward = 0;
 		}
 		
 		private void CalculateStuntReward(float stuntScore) {
