@@ -108,8 +108,8 @@ namespace Racing {
         /// <returns>The perfect tap 1 milestone.</returns>
         protected override float GetPerfectTap1Milestone() {
             // Perfect tap point sits half a tap area plus one unit before the step-up node, so the
-            // perfect window ends one unit short of the node. Note this uses the step-up width
-            // while the tap 1 width below is the jump width.
+            // perfect window ends one unit short of the node. The tap 1 width below uses the same
+            // step-up width.
             return _stepUpNode.milestone - _penalties.stepup_TapAreaWidth/2 - 1f;
         }
 
@@ -128,9 +128,9 @@ namespace Racing {
         /// </summary>
         /// <returns>The tap 1 area width.</returns>
         protected override float GetTap1AreaWidth() {
-            // The tap area width reported here is the jump width, not the step-up width used for
-            // the perfect point.
-            return _penalties.jump_TapAreaWidth;
+            // The tap area width reported here is the step-up width, the same one used for the
+            // perfect point.
+            return _penalties.stepup_TapAreaWidth;
         }
 
         /// <summary>
