@@ -158,6 +158,7 @@ namespace Racing {
             _stuntUpNode = _navigator.FindNextNodeWithFlag(PathFlag.STUNT_UP, startDistance);
             _state = State.PRE_STUNT;
             _tappedZone = Game.TapZone.UNDEFINED;
+            _landingPerformed = false;
             base.Init(startDistance);
             // The score calculator is created on first use and reused afterwards, so there is only
             // one per object.
