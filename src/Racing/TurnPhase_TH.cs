@@ -250,10 +250,9 @@ namespace Racing
 								if (zone == Game.TapZone.UNDEFINED) { break; } // exclusion rejected user input
 							}
 
-							// Uses msg.zone rather than the zone returned by the explainer, unlike
-							// the SLOWDOWN branch.
-							PerformAccelerate(msg.zone);
-							ShowResultMessage(State.ACCELERATE, msg.zone);
+							// Uses the zone returned by the explainer, like the SLOWDOWN branch.
+							PerformAccelerate(zone);
+							ShowResultMessage(State.ACCELERATE, zone);
 							break;
 						}
 					}
