@@ -407,8 +407,10 @@ namespace Racing
 			StopAndClearControllableEffect<Zenmetor.SoundManager.ISoundEffectInstance>(ref _landingFXInst);
 			StopAndClearControllableEffect<Zenmetor.SoundManager.ISoundEffectInstance>(ref _crashFXInst);
 			StopAndClearControllableEffect<Zenmetor.SoundManager.ISoundEffectInstance>(ref _whoopsLoopControl);
+			StopAndClearControllableEffect<Zenmetor.SoundManager.ISoundEffectInstance>(ref _wheelspinFXInst);
 			DisposeSoundFX(_landingFX);
 			DisposeSoundFX(_crashFX);
+			DisposeSoundFX(_wheelspinFX);
 		}
 	
 	}
