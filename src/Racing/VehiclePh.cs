@@ -279,7 +279,7 @@ namespace Racing {
 			// about 10 m/s.
 			float Dvert = Mathf.Pow(2 * _g * Svert, 0.5f);
 			// Fall time from average speed: 2 * 5.1 / 10 gives about 1.02 s.
-			float flyt = 2 * Svert / Dvert;
+			float flyt = Dvert > 0 ? 2 * Svert / Dvert : 0f;
 			float tstunt = tvert + flyt;
 			//horizontal stunt
 			float thorz = sx / _deccelX;
@@ -317,7 +317,7 @@ namespace Racing {
 				// Extra fall from launch height down to the ground, starting with downward speed
 				// flyy: solves hitY = flyy*t + g*t*t/2 for t.
 				float Dvert2 = Mathf.Pow(2 * _g * hitY + flyyy * flyyy, 0.5f);
-				float flyt2 = 2 * hitY / (Dvert2 + flyyy);
+				float flyt2 = (Dvert2 + flyyy) > 0 ? 2 * hitY / (Dvert2 + flyyy) : 0f;
 
 				tstunt += flyt2;
 				_stuntFinishPos = hit.point;
