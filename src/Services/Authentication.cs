@@ -48,7 +48,7 @@ namespace Services
 		{
 			// Each attempt builds a new sequence; the counter and flag live on this object, so
 			// they carry across retries.
-			GameAction opp = new ActionSequence(
+			opp = new ActionSequence(
 					new AuthenticationAttempt (
 						()=>
 						{
@@ -105,8 +105,7 @@ namespace Services
 		public override void Terminate ()
 		{
 			base.Terminate ();
-			// Terminates the opp field, which Attempt never assigns because it declares a local of
-			// the same name.
+			// Terminates the opp field, which holds the sequence of the current attempt.
 			if (actionState == ActionState.Started)
 			{
 				opp.Terminate();
