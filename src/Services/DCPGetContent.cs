@@ -119,9 +119,9 @@ namespace Services
 
 		void Handle_DeprecatedForcedUpdate(ForcedUpdateResolver resolver)
 		{
-			// The deprecated case raises the obsolete callback as well.
+			// The deprecated case raises the deprecated callback.
 			resolver.StopPipeline();
-			LangUtils.InvokeEvent(onVerObsolete);
+			LangUtils.InvokeEvent(onVerDeprecated);
 			Finish();
 		}
 
