@@ -153,10 +153,10 @@ namespace Services
 								IList<ItemDescription> itemList = e.Items;
 					
 								foreach (ItemDescription item in itemList) {
-										// Dictionary.Add throws on a repeated SKU, so a second
-										// successful query in one session fails unless the
-										// dictionary is cleared first.
-										_itemsRecieved.Add (item.SKU, item);
+										// A repeated SKU replaces the earlier entry, so a second
+										// successful query in one session updates the
+										// dictionary.
+										_itemsRecieved [item.SKU] = item;
 								}
 						}
 				}
