@@ -144,7 +144,11 @@ namespace Services
 			status.Reset(Status.DefferExceptionHandling);
 
 			if(pausedExceptionOpp != null) {
-				HandleOperationException(pausedExceptionOpp, pausedExceptionErr);
+				Operation heldOpp = pausedExceptionOpp;
+				OperationError heldErr = pausedExceptionErr;
+				pausedExceptionOpp = null;
+				pausedExceptionErr = null;
+				HandleOperationException(heldOpp, heldErr);
 			}
 		}
 
@@ -217,9 +221,11 @@ namespace Services
 
 		public void HandleOperationException(Operation opp, OperationError error)
 		{
-			// Every failure is reported, including stale ones ignored below; unlike the success
-			// path there is no null check on the reporter.
-			Env.kontagent.APP__NETWORK_OPP_FAILED(error);
+			// Every failure is reported, including stale ones ignored below; as on the success
+			// path, reporting is skipped when the reporter is not set.
+			if(Env.kontagent != null) {
+				Env.kontagent.APP__NETWORK_OPP_FAILED(error);
+			}
 
 			// ignore if it's an old operation for some reason
 			if(opp != ongoingOperation) {
