@@ -167,6 +167,7 @@ namespace Services
 		{
 			LeaveModalMode();
 			if(actionState == ActionState.Terminated) return;
+			TerminateOperation();
 			
 			status.Reset(Status.EXECUTING);
 			status.Reset(Status.SOLVING_PROBLEM);
