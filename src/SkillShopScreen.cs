@@ -229,9 +229,10 @@ public class SkillShopScreen : GUIScreen
             _trickForShown = FindBestAvailableTrick();
             if (_trickForShown == null)
             {
-                // Falls back to the remembered index; this throws if the list is empty or if it
-                // has shrunk below that index.
-                SelectElement(_selectedelement);
+                // Falls back to the remembered index, clamped to the current list; nothing is
+                // selected if the list is empty.
+                if (ScrollList.GetElements().Count > 0)
+                    SelectElement(Mathf.Min(_selectedelement, ScrollList.GetElements().Count - 1));
             }
             else
             {
