@@ -158,10 +158,13 @@ public class SlowMotionManager : MonoSingleton<SlowMotionManager>
     void Update()
     {
         float scale = Time.timeScale;
-        // While paused the chain does not advance; the real-time mark is not updated, so the first
-        // frame after resuming gets the whole paused span as its delta.
+        // While paused the chain does not advance; the real-time mark keeps following real time, so
+        // the paused span is not counted after resuming.
         if (_paused)
+        {
+            _prevRealTime = Time.realtimeSinceStartup;
             return;
+        }
 
         // setting timeScale is executed only in the next frame
         // also, update time property changes only in the next frame
