@@ -60,7 +60,7 @@ public class  StuntMeter2D :MonoBehaviour
         _boomLabelScale = _defLabelScale*1.5f;
 
         Vector3 hudPanelGlobalPos = CalculatePosition(HUDPanelLabel.transform);
-        Vector3 ownLabelLocalPos = CalculatePosition(OwnLabel.transform) + OwnLabel.transform.localPosition;
+        Vector3 ownLabelLocalPos = CalculatePosition(OwnLabel.transform) - OwnLabel.transform.localPosition;
         // This is the offset that places OwnLabel over the HUD label, measured in the space below
         // the nearest UIAnchor.
         _ownLabelGlobalAddVector = hudPanelGlobalPos - ownLabelLocalPos;
