@@ -75,8 +75,7 @@ public class TricksLineController : MonoBehaviour
     {
         TricksLineBase trickLineToUse = null;
 
-        // The free line found here is never used; the trick only goes on the queue and waits for a
-        // line to finish.
+        // The trick goes on the queue; a free line, if any, takes the next queued trick at once.
         foreach( TricksLineBase trickLine in TrickLines )
         {
             if( !trickLine.IsWork() )
@@ -84,6 +83,9 @@ public class TricksLineController : MonoBehaviour
         }
 
         _tricksInfoStack.Add(trickInfo);
+
+        if( null != trickLineToUse )
+            OnTrickProcessFinish(trickLineToUse);
     }
 
     public void SetAllTricks(List<PhaseInputProfile> allTricksInfo)
