@@ -146,7 +146,7 @@ public class TricksLineTapAndHold : TricksLineBase
 
         // With this exclusion, a press during the hold is scored as a success at the first-tap
         // coefficient.
-        if (_phase == 2 && Env.play.exclusions.Has<Race_IgnoreWrongTouchUp>())
+        else if (_phase == 2 && Env.play.exclusions.Has<Race_IgnoreWrongTouchUp>())
         {            
             UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, _perfect1Coeff);
         }
