@@ -132,7 +132,7 @@ public class TricksLineTapEndless : TricksLineBase
 
         // As in tap-and-hold, a press during the hold with this exclusion scores a success at the
         // first-tap coefficient.
-        if (_phase == 2 && Env.play.exclusions.Has<Race_IgnoreWrongTouchUp>())
+        else if (_phase == 2 && Env.play.exclusions.Has<Race_IgnoreWrongTouchUp>())
             UIManager.HUDManager.OnZoneTapped(PhaseInput.SUCCESS, _perfect1Coeff);
     }
 
