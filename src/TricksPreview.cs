@@ -60,6 +60,8 @@ public class TricksPreview : MonoBehaviour {
 		}
 		StopAllCoroutines();
 		_cycleCoroutineStarted = false;
+		_stopPreviewCycle = false;
+		_onCycleEnd = null;
 		bikeViewCamera.transform.parent = transform;
 		Destroy(_vehicleTr.gameObject);
 		_vehicleTr = null;
@@ -107,6 +109,8 @@ public class TricksPreview : MonoBehaviour {
 		}
 		StopAllCoroutines();
 		_cycleCoroutineStarted = false;
+		_stopPreviewCycle = false;
+		_onCycleEnd = null;
 	}
 
 	private void UpdateTransitionAction(int layerId) {
