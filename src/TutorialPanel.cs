@@ -553,6 +553,7 @@ public class TutorialPanel : MonoBehaviour
         preset.textAlign                = TextAlign.Center;
 
         preset.needActionZoneLabel      = true;
+        preset.actionZoneLabelText      = Strings.GetParticularString("Tutorial msg", "HOLD");
         preset.needTrackMarkerLabel     = false;
         preset.needTapToContinueLabel   = false;
         preset.needTapZoneFinger        = false;
