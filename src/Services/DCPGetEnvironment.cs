@@ -184,8 +184,7 @@ namespace Services
 		{
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			resolver.StopPipeline();
-			// The deprecated case raises the obsolete callback as well.
-			LangUtils.InvokeEvent(onVerObsolete);
+			LangUtils.InvokeEvent(onVerDeprecated);
 			Finish();
 		}
 
