@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4, jobs 8 to 11 and 15: events, ranked PvP, leaderboards, notifications and timed patches,
+/// Events, ranked PvP, leaderboards, notifications and timed patches,
 /// from the started game through Env.play.
 /// </summary>
 public class EventJobsTests

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4, jobs 12 to 14: the profile, paid purchases and the tutorials, from the started game
+/// The profile, paid purchases and the tutorials, from the started game
 /// through Env.play.
 /// </summary>
 public class ProfileJobsTests
