@@ -246,7 +246,7 @@ namespace Racing
             yield return null;
             yield return null;
 
-            // In Arcade finishing first is enough to win; otherwise the target must be the race
+            // In Motocross finishing first is enough to win; otherwise the target must be the race
             // winner.
             bool playWinAnim = (_finishedFirst && _currentRace.raceMode == Game.RaceMode.Motocross) ||
                 (_finishedFirst == false && _currentRace.GetWinner() == _targetVehicle);
