@@ -120,8 +120,8 @@ namespace Racing {
 			float modeCoef = Env.play.currentEvent.evt.rules.raceMode == RaceMode.SpeedAndStyle ? 0.5f : 1f;
 			// For example, a losing reward of 100, a score rate of 0.8, Speed and Style mode (0.5)
 			// and 4 stunts gives ceil(100 * 0.5 * 0.8 / 4) = 10. Rounding up means any stunt with
-			// a positive score pays at least 1.
-			totalSC = Mathf.CeilToInt(_baseLoseSc * modeCoef * scoreRate / _stuntCount);
+			// a positive score pays at least 1. A Step-Up race counts no stunts, so a stunt there pays nothing.
+			totalSC = _stuntCount > 0 ? Mathf.CeilToInt(_baseLoseSc * modeCoef * scoreRate / _stuntCount) : 0;
 			
 			_memory.stuntScReward += totalSC;
 			_memory.tricksPerformed.Add(new VehicleMemory.TrickPerformInfo
